@@ -1,0 +1,9 @@
+namespace galneTra
+{
+    public enum eValveSpeed
+    {
+        slow = 0,
+        normal,
+        fast
+    }
+}

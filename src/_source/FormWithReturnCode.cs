@@ -1,0 +1,25 @@
+namespace galneTra
+{
+    public class FormWithReturnCode : System.Windows.Forms.Form
+    {
+        eFormRetCode formBase_ReturnCode;
+
+        public bool closeRun;
+
+        public eFormRetCode getRetCode()
+        {
+            return formBase_ReturnCode;
+        }
+
+        public void closeWithRetCode(eFormRetCode c)
+        {
+            formBase_ReturnCode = c;
+            Close();
+        }
+
+        public void setRetCode(eFormRetCode c)
+        {
+            formBase_ReturnCode = c;
+        }
+    }
+}
