@@ -497,7 +497,7 @@ namespace galneTra
             VMCcom vmcCom = Globals.getVMCCom();
             VMCdataFile vmcDataFile = Globals.getVMCDataFile();
 
-            if (eErrorSelection.OK == vmcStatus.isSelectionAvailableEx(selNum, true, eLockMode.ONLY_API))
+            if (eVMCSelectionAvailError.None == vmcStatus.isSelectionAvailableEx(selNum, true, eLockMode.ONLY_API))
             {
                 vmcStatus.InitializeSel(selNum);
                 if (vmcStatus.isFreeVendActive())
@@ -531,7 +531,7 @@ namespace galneTra
             VMCstatus vmcStatus = Globals.getVMCStatus();
             VMCcom vmcCom = Globals.getVMCCom();
 
-            if (eErrorSelection.OK == vmcStatus.isSelectionAvailableEx(selNum, true, eLockMode.ONLY_API))
+            if (eVMCSelectionAvailError.None == vmcStatus.isSelectionAvailableEx(selNum, true, eLockMode.ONLY_API))
             {
                 byte creditTypeBackup = vmcStatus.CreditType;
                 if ((vmcStatus.CreditType & 0x04) == 0)

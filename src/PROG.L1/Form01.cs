@@ -1,8 +1,6 @@
 using System;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using ICSharpCode.SharpZipLib.Zip;
-using Rebex.Net;
 
 namespace galneTra.Prog
 {
@@ -87,7 +85,7 @@ namespace galneTra.Prog
                     getVMCDataFile().VMCSelections[selnum].ArmDelay = 0;
 
                     byte NumShots = getVMCDataFile().VMCGen.NumProducts;
-                    if (getVMCDataFile().VMCGen.getVMCType() == VMCType.soda)
+                    if (getVMCDataFile().VMCGen.getVMCType() == eVMCType.soluble)
                     {
                         myDeviceID = 1;
                     }

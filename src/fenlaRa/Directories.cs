@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Management;
-using Rebex.Net;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using ICSharpCode.SharpZipLib.Zip;

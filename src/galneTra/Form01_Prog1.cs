@@ -1,12 +1,5 @@
 using System;
 using System.Windows.Forms;
-using galneTra.KeyPad;
-using calvivelCustomControlSan;
-using calvivelAudit04;
-using galneTra.https;
-using calvivelCustomControlSan.Functions;
-using galneTra.EasyTime;
-using ICSharpCode.SharpZipLib.Zip;
 
 namespace galneTra.Prog
 {
@@ -63,6 +56,7 @@ namespace galneTra.Prog
 
                EndProg=99,
                debugMessage=100,
+               none = None,
             };
 
             private eTask whatToDo;

@@ -21,5 +21,8 @@ namespace galneTra
         FORCE_RESTART = 4,
         FORCE_SHOW_DESCALING = 5,
         FORCE_SHOW_DESCALING_FROM_PROG = 6,
+        FORCE_SHOW_DATA_AUDIT = 7,
+        FORCE_SHOW_FORM_LIV3 = 8,
+        FORCE_SHOW_FORM_MENU = 9,
     }
 }

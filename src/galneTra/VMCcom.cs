@@ -8,5 +8,6 @@ namespace galneTra
     PROG = 9,
     FREEVEND=10,
     TOTCOUNT = 11,
+    none = NONE,
    }
 }

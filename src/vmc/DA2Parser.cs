@@ -6,7 +6,6 @@ using System.Globalization;            // x parse number with dot as decimal sep
 using System.Xml;
 using System.Security.AccessControl;
 
-using calvivelCommonLib;                  // libreria comune
 
 namespace galneTra {
     class DA2Parser {

@@ -1,11 +1,9 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
-using ICSharpCode.SharpZipLib.BZip2;
 
 using System.Xml.Serialization;
 using System.Management;
-using calvivelCommonLib;
 using System.Net.Sockets;
 
 namespace galneTra

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using CalvivelCommLib;
 
 namespace galneTra.Prog
 {
@@ -169,7 +168,7 @@ namespace galneTra.Prog
             // 
             // pictureBoxParamDown_x10
             // 
-            this.pictureBoxParamDown_x10.Image = global::fenlaRa.Properties.Resources.nav_down_red_10;
+            this.pictureBoxParamDown_x10.Image = global::galneTra.Properties.Resources.nav_down_red_10;
             this.pictureBoxParamDown_x10.Location = new System.Drawing.Point(901, 449);
             this.pictureBoxParamDown_x10.Name = "pictureBoxParamDown_x10";
             this.pictureBoxParamDown_x10.Size = new System.Drawing.Size(96, 96);
@@ -180,7 +179,7 @@ namespace galneTra.Prog
             // 
             // pictureBoxParamUp_x10
             // 
-            this.pictureBoxParamUp_x10.Image = global::fenlaRa.Properties.Resources.nav_up_blue_10;
+            this.pictureBoxParamUp_x10.Image = global::galneTra.Properties.Resources.nav_up_blue_10;
             this.pictureBoxParamUp_x10.Location = new System.Drawing.Point(901, 354);
             this.pictureBoxParamUp_x10.Name = "pictureBoxParamUp_x10";
             this.pictureBoxParamUp_x10.Size = new System.Drawing.Size(96, 96);
@@ -191,7 +190,7 @@ namespace galneTra.Prog
             // 
             // pictureBoxGoBottom
             // 
-            this.pictureBoxGoBottom.Image = global::fenlaRa.Properties.Resources.go_bottom;
+            this.pictureBoxGoBottom.Image = global::galneTra.Properties.Resources.go_bottom;
             this.pictureBoxGoBottom.Location = new System.Drawing.Point(807, 603);
             this.pictureBoxGoBottom.Name = "pictureBoxGoBottom";
             this.pictureBoxGoBottom.Size = new System.Drawing.Size(64, 64);
@@ -201,7 +200,7 @@ namespace galneTra.Prog
             // 
             // pictureBoxGoTop
             // 
-            this.pictureBoxGoTop.Image = global::fenlaRa.Properties.Resources.go_top;
+            this.pictureBoxGoTop.Image = global::galneTra.Properties.Resources.go_top;
             this.pictureBoxGoTop.Location = new System.Drawing.Point(807, 47);
             this.pictureBoxGoTop.Name = "pictureBoxGoTop";
             this.pictureBoxGoTop.Size = new System.Drawing.Size(64, 64);
@@ -211,7 +210,7 @@ namespace galneTra.Prog
             // 
             // pictureBoxParamDown
             // 
-            this.pictureBoxParamDown.Image = global::fenlaRa.Properties.Resources.nav_down_red;
+            this.pictureBoxParamDown.Image = global::galneTra.Properties.Resources.nav_down_red;
             this.pictureBoxParamDown.Location = new System.Drawing.Point(894, 799);
             this.pictureBoxParamDown.Name = "pictureBoxParamDown";
             this.pictureBoxParamDown.Size = new System.Drawing.Size(96, 96);
@@ -222,7 +221,7 @@ namespace galneTra.Prog
             // 
             // pictureBoxParamUp
             // 
-            this.pictureBoxParamUp.Image = global::fenlaRa.Properties.Resources.nav_up_blue;
+            this.pictureBoxParamUp.Image = global::galneTra.Properties.Resources.nav_up_blue;
             this.pictureBoxParamUp.Location = new System.Drawing.Point(894, 704);
             this.pictureBoxParamUp.Name = "pictureBoxParamUp";
             this.pictureBoxParamUp.Size = new System.Drawing.Size(96, 96);
@@ -233,7 +232,7 @@ namespace galneTra.Prog
             // 
             // pictureBoxParamDown_x100
             // 
-            this.pictureBoxParamDown_x100.Image = global::fenlaRa.Properties.Resources.nav_down_red_100;
+            this.pictureBoxParamDown_x100.Image = global::galneTra.Properties.Resources.nav_down_red_100;
             this.pictureBoxParamDown_x100.Location = new System.Drawing.Point(804, 449);
             this.pictureBoxParamDown_x100.Name = "pictureBoxParamDown_x100";
             this.pictureBoxParamDown_x100.Size = new System.Drawing.Size(96, 96);
@@ -244,7 +243,7 @@ namespace galneTra.Prog
             // 
             // pictureBoxParamUp_x100
             // 
-            this.pictureBoxParamUp_x100.Image = global::fenlaRa.Properties.Resources.nav_up_blue_100;
+            this.pictureBoxParamUp_x100.Image = global::galneTra.Properties.Resources.nav_up_blue_100;
             this.pictureBoxParamUp_x100.Location = new System.Drawing.Point(804, 354);
             this.pictureBoxParamUp_x100.Name = "pictureBoxParamUp_x100";
             this.pictureBoxParamUp_x100.Size = new System.Drawing.Size(96, 96);
@@ -255,7 +254,7 @@ namespace galneTra.Prog
             // 
             // pictureBox_Cursor_Up
             // 
-            this.pictureBox_Cursor_Up.Image = global::fenlaRa.Properties.Resources.Cursor_Up;
+            this.pictureBox_Cursor_Up.Image = global::galneTra.Properties.Resources.Cursor_Up;
             this.pictureBox_Cursor_Up.Location = new System.Drawing.Point(866, 69);
             this.pictureBox_Cursor_Up.Name = "pictureBox_Cursor_Up";
             this.pictureBox_Cursor_Up.Size = new System.Drawing.Size(80, 80);
@@ -266,7 +265,7 @@ namespace galneTra.Prog
             // 
             // pictureBox_Cursor_Down
             // 
-            this.pictureBox_Cursor_Down.Image = global::fenlaRa.Properties.Resources.Cursor_Down;
+            this.pictureBox_Cursor_Down.Image = global::galneTra.Properties.Resources.Cursor_Down;
             this.pictureBox_Cursor_Down.Location = new System.Drawing.Point(866, 235);
             this.pictureBox_Cursor_Down.Name = "pictureBox_Cursor_Down";
             this.pictureBox_Cursor_Down.Size = new System.Drawing.Size(80, 80);
@@ -277,7 +276,7 @@ namespace galneTra.Prog
             // 
             // pictureBox_Cursor_Left
             // 
-            this.pictureBox_Cursor_Left.Image = global::fenlaRa.Properties.Resources.Cursor_Left;
+            this.pictureBox_Cursor_Left.Image = global::galneTra.Properties.Resources.Cursor_Left;
             this.pictureBox_Cursor_Left.Location = new System.Drawing.Point(820, 152);
             this.pictureBox_Cursor_Left.Name = "pictureBox_Cursor_Left";
             this.pictureBox_Cursor_Left.Size = new System.Drawing.Size(80, 80);
@@ -288,7 +287,7 @@ namespace galneTra.Prog
             // 
             // pictureBox_Cursor_Right
             // 
-            this.pictureBox_Cursor_Right.Image = global::fenlaRa.Properties.Resources.Cursor_Right;
+            this.pictureBox_Cursor_Right.Image = global::galneTra.Properties.Resources.Cursor_Right;
             this.pictureBox_Cursor_Right.Location = new System.Drawing.Point(913, 152);
             this.pictureBox_Cursor_Right.Name = "pictureBox_Cursor_Right";
             this.pictureBox_Cursor_Right.Size = new System.Drawing.Size(80, 80);

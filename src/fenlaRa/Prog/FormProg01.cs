@@ -3,9 +3,7 @@ using System.Resources;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
-using calvivelCustomControls;
 using galneTra.Properties;
-using galneTra.Data;
 using galneTra.Prog;
 
 namespace galneTra.Prog {

@@ -1,11 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using CalvivelCustomControl;
-using galneTra.VMCCo;
-using galneTra.MDB.ICP831;
 using System.Threading;
-using CalvivelEthNetCom0;
 using System.Collections.Generic;
 
 namespace galneTra.Prog
@@ -14,7 +10,6 @@ namespace galneTra.Prog
 	{
 		#region declaration
 
-		const int TAGINDEX_NODE_SELNAME = 3000;
 
         #endregion
 
@@ -267,12 +262,12 @@ namespace galneTra.Prog
 
 					if (myProgEl[IndexSelected].ArrayIndex < ndevices)
 					{
-						getVMCCom().runDeviceTest(myDeviceID, dur, param2);
+						getVMCCom().runDeviceTest(myDeviceID, dur, param2, 0);
 					}
 					else if (myProgEl[IndexSelected].ArrayIndex == ndevices)
 					{
 						myDeviceID = (byte)eDeviceId.led;    //led	
-						getVMCCom().runDeviceTest(myDeviceID, 2, 0, 0, true);
+						getVMCCom().runDeviceTest(myDeviceID, 2, 0, 0, true, false, false);
 					}
 					else if (myProgEl[IndexSelected].ArrayIndex == ndevices + 1)
 					{
@@ -338,7 +333,7 @@ namespace galneTra.Prog
                     if (myProgEl[IndexSelected].ParamKey == "VMCSelections_SelParam1")
                         dur = 0;
                     byte param2 = getVMCDataFile().VMCSelections[selIndex].getIgnitionParam1(ignIndex).viewAs_raw();
-					getVMCCom().runDeviceTest(myDeviceID, dur, param2);
+					getVMCCom().runDeviceTest(myDeviceID, dur, param2, 0);
 				}
 				timerTask.setWhat(TimerTask.eTask.DeviceTest);
 			}
@@ -634,7 +629,7 @@ namespace galneTra.Prog
 				byte deviceID = (byte)(eDeviceId.pgIntegrato1 + myProgEl[IndexSelected].ArrayIndex);
 				ushort dur = getVMCDataFile().VMCAdv.EspressoGroupType == 3 ? (ushort)0x3c : (ushort)0x28;		//solo significativo con ret espressi
 
-				getVMCCom().runDeviceTest(deviceID, dur, (byte)paramNumeric.Value);
+				getVMCCom().runDeviceTest(deviceID, dur, (byte)paramNumeric.Value, 0);
 				showPleaseWait(1);
 				timerTask.setWhat(TimerTask.eTask.GrinderCalibration);
 			}

@@ -4,13 +4,7 @@ using System.Collections.Generic;
 using System.Media;
 using System.Windows.Forms;
 
-using CalvivelPc;
-using CalvivelPc.Other;
-using CalvivelComponents;
-using CalvivelCustomControls;
 
-using galneTraCommonFunctions;
-using static fenlaRa.Globals;
 
 namespace galneTra.Prog
 {

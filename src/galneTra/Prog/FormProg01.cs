@@ -2,8 +2,6 @@
 
 using System.Windows.Forms;
 
-using rheaCustomControls.CustomControls;
-using galneTra.Dialog;
 
 #endregion
 

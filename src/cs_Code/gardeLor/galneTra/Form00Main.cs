@@ -4,16 +4,14 @@ using System.IO.Ports;
 using System.Management;
 using System.IO;
 using System.Drawing;
-using ixbeVel;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Linq;
 using galneTra.Prog;
-using beltaRo;
 
 namespace galneTra
 {
-	public class Form00Main : FormWithReturnCode
+	public partial class Form00Main : FormWithReturnCode
 	{
 		private Timer timerRunOnce;
 

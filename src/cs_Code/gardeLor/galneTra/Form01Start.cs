@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Management;
 using System.Windows.Forms;
-using ixbeVel;
 using System.IO;
 
 
@@ -402,7 +401,7 @@ namespace galneTra
 			// 
 			// velroTor
 			// 
-			this.velroTor.Image = fenlaRa.Properties.Resources.fendeLor;
+			this.velroTor.Image = Properties.Resources.fendeLor;
 			this.velroTor.InitialImage = null;
 			this.velroTor.Location = new System.Drawing.Point(159, 583);
 			this.velroTor.Name = "velroTor";

@@ -1,4 +1,3 @@
-using rheaCustomControlsUSB20;
 using System;
 using System.Windows.Forms;
 using Microsoft.Win32;

@@ -2,13 +2,7 @@ using System;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 
-using calvivelCommonLib;
-using calvivelUsbKeyLib;
-using calvivelCommonCtrl;
 
-using fenlaRaLib;
-using fenlaRa;
-using ConstantsNameSpace;
 
 namespace galneTra.Prog
 {
@@ -353,7 +347,7 @@ namespace galneTra.Prog
                         return;
                     }
 
-                    if(newVal == (int)VMCSelectionType.presel) { // non posso scegliere presel
+                    if(newVal == (int)eVMCSelectionType.presel) { // non posso scegliere presel
                         return;
                     }
 
@@ -497,7 +491,7 @@ namespace galneTra.Prog
         private void showPleaseWait(int min_time_sec_to_let_this_win_visible) {
             this.Enabled = false;
             if ( winPleaseWait == null ) {
-                winPleaseWait = new fenlaRa.Prog.FormProg01Wait();
+                winPleaseWait = new FormProg01Wait();
             }
             winPleaseWait.showMe(this, min_time_sec_to_let_this_win_visible);
             Application.DoEvents();
@@ -695,11 +689,11 @@ namespace galneTra.Prog
         private void btnPCRestart_Click(object sender, EventArgs e) {
                 SaveNodesVal();
                 getVMCDataFile().save();
-                closeWithRetCode( calvivelCommonCtrl.eFormRetCode.FORCE_SHOW_FORM_PROG );
+                closeWithRetCode( eFormRetCode.FORCE_SHOW_FORM_PROG );
         }
 
         private void btnPCClose_Click(object sender, EventArgs e) {
-                closeWithRetCode( calvivelCommonCtrl.eFormRetCode.FORCE_QUIT );
+                closeWithRetCode( eFormRetCode.FORCE_QUIT );
         }
 
         private VMCstatus getVMCStatus() { return Globals.getVMCStatus(); }

@@ -1,9 +1,3 @@
-using fenlaRa.Prog;
-using ICSharpCode.SharpZipLib.Zip;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using OPLib;
-using calvivelCommonLib;
 using System;
 using System.ComponentModel;
 using System.Drawing;

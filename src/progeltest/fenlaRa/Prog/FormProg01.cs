@@ -21,7 +21,7 @@ namespace galneTra.Prog
 
             pIndex = TAGINDEX_OPZIONI_AVANZATE;
             getVMCDataFile().VMCAdv.TemperatureSoluble = (byte)myProgEl[pIndex++].value;
-            if (getVMCDataFile().VMCGen.getVMCType() != eVmcType.iTypeSoluble)
+            if (getVMCDataFile().VMCGen.getVMCType() != eVMCType.soluble)
             {
                 // CASO "ALTA GAMMA/ESPRESSIONE/ECCELLENZA"
                 getVMCDataFile().VMCAdv.TemperatureEspresso = (byte)myProgEl[pIndex++].value;
@@ -49,7 +49,7 @@ namespace galneTra.Prog
 
             getVMCDataFile().VMCAdv.InstallationFlag = (byte)myProgEl[pIndex++].value;
 
-            if (getVMCDataFile().VMCGen.getVMCType() != eVmcType.iTypeSoluble)
+            if (getVMCDataFile().VMCGen.getVMCType() != eVMCType.soluble)
             {
                 // CASO "ALTA GAMMA/ESPRESSIONE/ECCELLENZA"
                 getVMCDataFile().VMCAdv.EspressoGrinderType = (byte)myProgEl[pIndex++].value;
@@ -70,7 +70,7 @@ namespace galneTra.Prog
 
             Int32 iTemperature;
             Int32 iTime;
-            if (getVMCDataFile().VMCGen.getVMCType() != eVmcType.iTypeSoluble)
+            if (getVMCDataFile().VMCGen.getVMCType() != eVMCType.soluble)
             {
                 // CASO "ALTA GAMMA/ESPRESSIONE/ECCELLENZA"
                 iTemperature = (Int32)myProgEl[pIndex++].value;
@@ -230,7 +230,7 @@ namespace galneTra.Prog
             {
                 getVMCDataFile().VMCxxx.CalibVC[L2] = (sbyte)myProgEl[pIndex++].value;
             }
-            if (getVMCDataFile().VMCGen.getVMCType() != eVmcType.iTypeSoluble && getVMCDataFile().isVMCModelCode_LuceZeroIH())
+            if (getVMCDataFile().VMCGen.getVMCType() != eVMCType.soluble && getVMCDataFile().isVMCModelCode_LuceZeroIH())
             {
                 pIndex++;
                 getVMCDataFile().VMCAdv.Varigrind_SelReference_Grinder_A = (byte)myProgEl[pIndex++].value;
@@ -243,7 +243,7 @@ namespace galneTra.Prog
             }
             getVMCDataFile().VMCxxx.DB1_CalibrationTime = (byte)myProgEl[pIndex++].value;
             getVMCDataFile().VMCxxx.DB2_CalibrationTime = (byte)myProgEl[pIndex++].value;
-            if (getVMCDataFile().VMCGen.getVMCType() != eVmcType.iTypeSoluble)
+            if (getVMCDataFile().VMCGen.getVMCType() != eVMCType.soluble)
             {
                 getVMCDataFile().VMCxxx.CalibEspressoPump = (sbyte)myProgEl[pIndex++].value;
             }

@@ -550,5 +550,9 @@ namespace galneTra
         Rfid_Jug_Repeat_Nr = 643,
 
         Rfid_Jug_Repeat_Nr_Desc = 644,
+
+        Freevend_NextOccurrence = 645,
+        Product = 646,          // 20 messages: Product + 0..19
+        WeekDayMon = 666,       // 7 messages: WeekDayMon + 0..6
     }
 }

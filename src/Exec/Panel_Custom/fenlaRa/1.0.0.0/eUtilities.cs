@@ -3,7 +3,8 @@ namespace galneTra
     public enum eParametroAccensione
     {
         duration,
-        param1
+        param1,
+        durataImpulso = duration
     }
     public enum eSelectionMode
     {
@@ -12,7 +13,8 @@ namespace galneTra
         DeviceTest = 0x0B,  //ATTENZIONE: passato come stringa lunga 2 -> "0B"
         TestVend= 0x0C,     //ATTENZIONE: passato come stringa lunga 2 -> "0C"
         Menu = 0x0D,     //ATTENZIONE: passato come stringa lunga 2 -> "0D"
-        WashingManual=0xFE  //ATTENZIONE: passato come stringa lunga 2 -> "FE"
+        WashingManual=0xFE,  //ATTENZIONE: passato come stringa lunga 2 -> "FE"
+        StepSelezione = 0x0E
     }
     public enum eUnitaMisuraAccensione
     {
@@ -51,7 +53,8 @@ namespace galneTra
         Cashless2,
         BillReader,
         Token,
-        RFID
+        RFID,
+        FreeVend
     }
     public enum eVMCSelectionAvailError
     {
@@ -85,7 +88,10 @@ namespace galneTra
         presel,         //preselection
         menu=5,     
         snackSide = 6,
-        washing = 7
+        washing = 7,
+        normal = active,
+        product = active,
+        freevend = 8
     }
     public enum eVMCState
     {
@@ -113,12 +119,16 @@ namespace galneTra
         SelWarmupInProgress=22,
         SelectionAlmostFinished=24,
         LavaggioManualeGruppo = 25,
-        unknown = 255
+        unknown = 255,
+        ErroreVMC = Errore
     }
     public enum eVMCType
     {
         soluble,
         espresso1,
         espresso2,
+        Undefined,
+        LF,
+        PasabanconotaNoFiscal,
     }
 }

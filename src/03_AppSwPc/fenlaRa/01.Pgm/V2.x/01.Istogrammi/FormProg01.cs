@@ -3,14 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Management;
 
-using calvivelCOMP0001;
-using calvivelStatusBox;
-using calvivelUtilityCOM;
 
-using SerialCommunicator;
 
-using fenlaRa.Config;
-using galneTraDataFile;
 
 namespace galneTra.Prog
 {

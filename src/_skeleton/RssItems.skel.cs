@@ -1,0 +1,7 @@
+// SKELETON generated from gaps.md: replace with the real class
+namespace galneTra
+{
+	public class RssItems
+	{
+	}
+}

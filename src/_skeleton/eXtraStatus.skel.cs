@@ -1,0 +1,8 @@
+// SKELETON generated from gaps.md: replace with the real class
+namespace galneTra
+{
+	public enum eXtraStatus
+	{
+		eXtraNotPresent,
+	}
+}
