@@ -2,6 +2,7 @@
 # Builds the program and its tests, then runs the tests under mono (inside Xvfb when there is no display).
 set -euo pipefail
 cd "$(dirname "$0")"
+bash stubs/build.sh
 dotnet build tests/galneTra.Tests.csproj -v q -nologo
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 xvfb=""; [ -n "${DISPLAY:-}" ] || xvfb="xvfb-run -a"
