@@ -2233,6 +2233,38 @@ namespace galneTra
             return CommunicationCPUStatus == Comm_CPU_Free;
         }
 
+        // porta CPU aperta e la CPU risponde (in timeout VMCstatus.ClearVMCstatusCom mette ComError)
+        public bool isCPUConnectionActive()
+        {
+            return serialCPU != null && serialCPU.IsOpen && getVMCStatus().VMCstate != eVMCState.ComError;
+        }
+
+        // versione firmware CPU come ricevuta con la risposta B
+        public string getCPUVersion()
+        {
+            return getVMCStatus().CPUVersionModules;
+        }
+
+        // modulo Wi-Fi (ESP) della CPU: questo protocollo non ne riceve lo stato, quindi resta "non connesso"
+        byte[] ESP_STA_IPaddr = new byte[4];
+        uint ESP_id;
+        bool ESP_statusPart2Received;
+
+        public bool checkStEspPart2()
+        {
+            return ESP_statusPart2Received;
+        }
+
+        public System.Net.IPAddress getSTA_IPaddr()
+        {
+            return new System.Net.IPAddress(ESP_STA_IPaddr);
+        }
+
+        public uint getESPid()
+        {
+            return ESP_id;
+        }
+
         private void PrepareCommandDescalingRequest(byte cmd)
         {
             byte n = 0;

@@ -271,6 +271,16 @@ namespace galneTra
 
         static public VMClocale getLocale() { return vmcLocale; }
 
+        // data e ora correnti come le mostrano le pagine di stato (FormBoot)
+        public class DATETIMEType
+        {
+            public string String() { return DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"); }
+        }
+        public static DATETIMEType DATETIME = new DATETIMEType();
+
+        // c'e' un file di aggiornamento (<root>/auto) che la pagina di boot deve applicare
+        static public bool getVMCComStUpdateFile() { return Form00Boot.IsAutoUpgradeFilePresent(); }
+
         static public VMCdataFile getVMCDataFile() { return vmcDataFile; }
         static public VMCstatus getVMCStatus() { return vmcStatus; }
         static public VMCcom getVMCCom() { return vmcCom; }

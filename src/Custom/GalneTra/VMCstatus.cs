@@ -231,6 +231,12 @@ namespace galneTra
         this.StatusFlagByte_B = 0;
     }
 
+    // messaggio esteso (eMsgExt) dell'errore VMC in corso: il codice d'errore della CPU
+    public int getExtendedMessageIndex()
+    {
+        return this.VMCErrorCode;
+    }
+
     public void ClearVMCstatusCom()
     {
         Globals.statoSelezioniSnack.reset();

@@ -132,6 +132,21 @@ namespace galneTra
 
             return iWebUpdater == 1;
         }
+
+        // internet serve solo al web updater
+        public static eInternetConnectionStatus getInternetConnectionStatus()
+        {
+            if (!hasWebUpdater())
+                return eInternetConnectionStatus.Disabled;
+            try
+            {
+                return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? eInternetConnectionStatus.Connected : eInternetConnectionStatus.NotConnected;
+            }
+            catch (Exception)
+            {
+                return eInternetConnectionStatus.Unknown;
+            }
+        }
         #endregion // public methods
     }
 

@@ -610,6 +610,25 @@ namespace galneTra
             return _currentLangCode;
         }
 
+        /// <summary>
+        /// translates the text of the control (and of its children) when it is the name of a T message
+        /// </summary>
+        /// <typeparam name="T">the eMsg type</typeparam>
+        /// <param name="control">the control to translate</param>
+        public void TranslateThis<T>(System.Windows.Forms.Control control) where T : struct
+        {
+            T message;
+            if (Enum.TryParse<T>(control.Text, out message))
+            {
+                control.Text = Translate<T>(message);
+            }
+
+            foreach (System.Windows.Forms.Control child in control.Controls)
+            {
+                TranslateThis<T>(child);
+            }
+        }
+
         #endregion
 
         #region Private methods
