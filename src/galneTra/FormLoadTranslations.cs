@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 
 namespace galneTra
@@ -42,15 +41,8 @@ namespace galneTra
 
 			// 3: custom messages (copied in bridaLor by the Boot screen)
 			showStep(3, Utils.LocalMsgFilePath);
-			if (bOK && Directory.Exists(Utils.LocalMsgFilePath))
-			{
-				string[] xmlFiles = Directory.GetFiles(Utils.LocalMsgFilePath, "*.xml");
-				if (xmlFiles.Length > 0)
-				{
-					Utils.LocalXmlFileName = xmlFiles.OrderBy(f => File.GetLastWriteTime(f)).Last();
-					Translator.Instance.InitCustomMessages(Utils.LoadRheaMessagesXML(Utils.LocalXmlFileName));
-				}
-			}
+			if (bOK && Utils.LocalXmlFileName != string.Empty)
+				Translator.Instance.InitCustomMessages(Utils.LoadRheaMessagesXML(Utils.LocalXmlFileName));
 
 			this.DialogResult = bOK ? DialogResult.OK : DialogResult.Abort;
 		}
