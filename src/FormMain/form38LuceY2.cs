@@ -2345,7 +2345,7 @@ namespace galneTra
 				System.Windows.Forms.Application.DoEvents();
 
 				int res;
-				res = VMCdataFile.UnzipToFolder(VMCdataFile.WebUpdater_tempGUI_zip_FilePath, getVMCDataFile().WebUpdater_destFolderGUI, "");
+				res = Globals.getDirectories().ExtractZipContent(VMCdataFile.WebUpdater_tempGUI_zip_FilePath, "", getVMCDataFile().WebUpdater_destFolderGUI) ? 0 : 1;
 				if (res != 0)
 				{
 					if (File.Exists(VMCdataFile.WebUpdater_tempGUI_zip_FilePath)) File.Delete(VMCdataFile.WebUpdater_tempGUI_zip_FilePath);
@@ -2373,7 +2373,7 @@ namespace galneTra
 					return;
 				}
 
-				if (VMCdataFile.XdirectoryCopy(new DirectoryInfo(getVMCDataFile().WebUpdater_destFolderGUI), new DirectoryInfo(Globals.getDirectories().GUIdirPath), "*", "*", true/*recursive*/, 100) == false)
+				if (Form00Boot.XdirectoryCopy(getVMCDataFile().WebUpdater_destFolderGUI, Globals.getDirectories().GUIdirPath, "*", "*", true/*recursive*/, 100) == false)
 				{
 					getVMCDataFile().WebUpdaterRes_GUI = 107;
 					return;

@@ -24,7 +24,7 @@ namespace galneTra {
         public static String FolderDAPenDrive = FolderPenDrive + "\\rhea\\rheaDataAudit";
         public static string FolderManualPenDrive = FolderPenDrive + "\\rhea\\rheaManual";
 
-        private string _abortErrorMsg = String.Empty;
+        private static string _abortErrorMsg = String.Empty;
         private string _currentMsg = String.Empty;
         private string _prevCurrentMsg = String.Empty;
         public bool OperationActive = false;
@@ -32,7 +32,7 @@ namespace galneTra {
         private bool _operationAborted = false;
         private int _progressBarMax = 0;
         private bool _partialOperationCompleted = false;
-        private int _elementsProcessed = 0;
+        private static int _elementsProcessed = 0;
 
         Timer myTimer;
         int myTimerCounter = 0;
@@ -1414,7 +1414,7 @@ namespace galneTra {
             return;
         }
 
-        public bool XdirectoryCopy(string sourcePath, string destinationPath, string FileFilter, string DirectoryFilter, bool Overwrite, int FolderLimit) {
+        public static bool XdirectoryCopy(string sourcePath, string destinationPath, string FileFilter, string DirectoryFilter, bool Overwrite, int FolderLimit) {
 #region Local Constructors
             DirectoryInfo directory = new DirectoryInfo(sourcePath);
             DirectoryInfo directoryToCopy = new DirectoryInfo(destinationPath);
@@ -1743,7 +1743,7 @@ namespace galneTra {
                     _operationAborted = true;
                 }
                 if (_operationAborted) {
-                    this._abortErrorMsg = this.TRANSLATE(eMsgProg.Boot_DAQ_Failed);
+                    _abortErrorMsg = this.TRANSLATE(eMsgProg.Boot_DAQ_Failed);
                 }
                 else {
                     _currentMsg = this.TRANSLATE(eMsgProg.Boot_DAQ_ReadOK);
@@ -1767,7 +1767,7 @@ namespace galneTra {
 
                 this.progressBarDA.Value = this._progressBarMax;
                 if (this._operationAborted) {
-                    this.labelDA.Text = this._abortErrorMsg;
+                    this.labelDA.Text = _abortErrorMsg;
                 }
                 else {
                     this.labelDA.Text = this._currentMsg;
@@ -1907,7 +1907,7 @@ namespace galneTra {
                 myTimer.Enabled = false;
 
                 if (this._operationAborted) {
-                    this.labelDA.Text = this._abortErrorMsg;
+                    this.labelDA.Text = _abortErrorMsg;
                 }
                 else {
                     this.labelDA.Text = this._currentMsg;
@@ -1987,8 +1987,8 @@ namespace galneTra {
                 myTimer.Enabled = false;
 
                 if (this._operationAborted) {
-                    if (this._abortErrorMsg != String.Empty)
-                        this.labelDA.Text = this._abortErrorMsg;
+                    if (_abortErrorMsg != String.Empty)
+                        this.labelDA.Text = _abortErrorMsg;
                     else
                         this.labelDA.Text = this.TRANSLATE(eMsgProg.Boot_DAQ_Failed);
                 }
@@ -2085,9 +2085,9 @@ namespace galneTra {
 
                 this.progressBarDA.Value = this._progressBarMax;
                 if (this._operationAborted) {
-                    if (this._abortErrorMsg != String.Empty) {
-                        this.labelDA.Text = this._abortErrorMsg;
-                        this._abortErrorMsg = string.Empty;
+                    if (_abortErrorMsg != String.Empty) {
+                        this.labelDA.Text = _abortErrorMsg;
+                        _abortErrorMsg = string.Empty;
                     }
                     else {
                         this.labelDA.Text = this.TRANSLATE(eMsgProg.Operation_Failed);
@@ -2715,7 +2715,7 @@ namespace galneTra {
                         _currentMsg = this.TRANSLATE(eMsgProg.Boot_DAQ_ReadOK) + " [size:" + getVMCCom().EvaDtsArrayIndex.ToString() + "b]";
                     }
                     else {
-                        this._abortErrorMsg = this.TRANSLATE(eMsgProg.Boot_DAQ_Failed) + " [size:" + getVMCCom().EvaDtsArrayIndex.ToString() + "b]";
+                        _abortErrorMsg = this.TRANSLATE(eMsgProg.Boot_DAQ_Failed) + " [size:" + getVMCCom().EvaDtsArrayIndex.ToString() + "b]";
                     }
                     this._operationCompleted = true;
                 }
