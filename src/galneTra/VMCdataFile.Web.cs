@@ -256,6 +256,7 @@ namespace galneTra
 				{
 					WebUpdater_TypeOfGUIupdate = priv_WebUpdater_readVersionFileValue(WebUpdater_tempGUI_ver_FilePath, "TypeOfGUIupdate");
 					if (Directory.Exists(WebUpdater_destFolderGUI)) Directory.Delete(WebUpdater_destFolderGUI, true);
+					Directory.CreateDirectory(WebUpdater_destFolderGUI);
 					WebUpdaterRes_GUI = 2;
 				}
 				else
