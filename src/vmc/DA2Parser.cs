@@ -10,7 +10,7 @@ using System.Security.AccessControl;
 namespace galneTra {
     class DA2Parser {
         // = = = = = = = = = =
-        private class Voce {
+        internal class Voce {
             private string      name;
             private bool        bIsArray;   // true se la voce è un array, ovvero i '§'
             private string      value;      // il valore è sempre memorizzato come stringa.
@@ -56,7 +56,7 @@ namespace galneTra {
 
 
         // = = = = = = = = = =
-        private class Section {
+        internal class Section {
             private bool bAllSectionIsAQuestion;    // se TRUE significa che la sezione (e le sue sottosezioni) sono tutte "?" e non ci si deve interessare.
                                                     // viene valorizzato da priv_doParseText(), da parte del parser XML (e della priv_doParseText)
             private string          name;           // nome della sezione
@@ -547,7 +547,7 @@ namespace galneTra {
 
         // = = = = = = = = = =
         private Section root;
-        const char ARRAY_SEP = '§';
+        internal const char ARRAY_SEP = '§';
 
 
         // = = = = = = = = = =
@@ -556,6 +556,11 @@ namespace galneTra {
         }
         public void reset() {
             root = null;
+        }
+        // ---------------------
+        public Section getRoot() {
+            if (root == null) root = new Section("quaradexVMCSettings", 0);
+            return root;
         }
 
         // ---------------------
