@@ -116,6 +116,7 @@ namespace galneTra
             if (readOption == eReadOption.partial)
             {
                 VMCxxxType machineSettings = VMCxxx;
+                VMCxxx = new VMCxxxType();
                 readFromDA2(p);
                 VMCxxx = machineSettings;
             }

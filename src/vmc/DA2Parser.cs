@@ -430,7 +430,7 @@ namespace galneTra {
                                     // e la differenza è TUTTO ... grr.
                                     if (subTrim == "?") subTrim = "";
 
-                                    psXMLContent += vClkH23.getName() + "=\"" + subTrim + "\";";
+                                    psXMLContent += vClkH23.getName() + "=\"" + System.Security.SecurityElement.Escape(subTrim) + "\";";
                                     continue;
                                 }
 
@@ -448,7 +448,7 @@ namespace galneTra {
                         }
                         else {
                             // altrimenti converto le stringhe
-                            psXMLContent += vClkH23.getName() + "=\"" + vClkH23.getValueAsString() + "\";";
+                            psXMLContent += vClkH23.getName() + "=\"" + System.Security.SecurityElement.Escape(vClkH23.getValueAsString()) + "\";";
                         }
                     }
                 }
