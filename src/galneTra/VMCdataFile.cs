@@ -11,30 +11,30 @@ namespace galneTra
     // una sezione <VMCSel S="n"> per ogni selezione.
     public partial class VMCdataFile
     {
-        public const int NUM_MAX_SELECTIONS = 64;
-        public const int NUM_MAX_IGNITIONS = 20;
-        public const int NUM_MAX_PRODUCTS = 10;
-        public const int NUM_MAX_VALVES = 8;
-        public const int NUM_MAX_MIXERS = 8;
-        public const int NUM_PRICE_LISTS = 4;         // Prices[0..3] = listini 1..4, Prices[4]/[5] = prezzi di SelSpare1/SelSpare2
-        public const int NUM_HAPPY_HOUR_BANDS = 3;
+        private const int NUM_MAX_SELECTIONS = 64;
+        private const int NUM_MAX_IGNITIONS = 20;
+        private const int NUM_MAX_PRODUCTS = 10;
+        private const int NUM_MAX_VALVES = 8;
+        private const int NUM_MAX_MIXERS = 8;
+        private const int NUM_PRICE_LISTS = 4;         // Prices[0..3] = listini 1..4, Prices[4]/[5] = prezzi di SelSpare1/SelSpare2
+        private const int NUM_HAPPY_HOUR_BANDS = 3;
 
         // device ID delle accensioni
-        public const byte DEVICE_ID_PRODUCT_1 = 1;    // prodotti 1..10 (solubili)
-        public const byte DEVICE_ID_GRINDER_1 = 21;   // portagruppo/macina 1 e 2 (espresso): prodotto 1 e 2
-        public const byte DEVICE_ID_GRINDER_2 = 22;
-        public const byte DEVICE_ID_VALVE_HOT_1 = 41;  // elettrovalvole calde 1..8
-        public const byte DEVICE_ID_VALVE_COLD_1 = 51; // elettrovalvole fredde 1..8
-        public const byte DEVICE_ID_MIXER_1 = 61;      // miscelatori 1..8
-        public const byte DEVICE_ID_BAG_BOX_1 = 91;    // bag in box 1 e 2
-        public const byte DEVICE_ID_BAG_BOX_2 = 92;
+        private const byte DEVICE_ID_PRODUCT_1 = 1;    // prodotti 1..10 (solubili)
+        private const byte DEVICE_ID_GRINDER_1 = 21;   // portagruppo/macina 1 e 2 (espresso): prodotto 1 e 2
+        private const byte DEVICE_ID_GRINDER_2 = 22;
+        private const byte DEVICE_ID_VALVE_HOT_1 = 41;  // elettrovalvole calde 1..8
+        private const byte DEVICE_ID_VALVE_COLD_1 = 51; // elettrovalvole fredde 1..8
+        private const byte DEVICE_ID_MIXER_1 = 61;      // miscelatori 1..8
+        private const byte DEVICE_ID_BAG_BOX_1 = 91;    // bag in box 1 e 2
+        private const byte DEVICE_ID_BAG_BOX_2 = 92;
 
-        public const byte VMC_MODEL_CODE_LUCEZERO_IH = 3;
+        private const byte VMC_MODEL_CODE_LUCEZERO_IH = 3;
 
-        public const int ERR_LOAD_NONE = 0;
-        public const int ERR_LOAD_FILE_MISSING = 1;
-        public const int ERR_LOAD_FILE_CORRUPTED = 2;
-        public const int ERR_LOAD_NO_SETTINGS = 3;
+        private const int ERR_LOAD_NONE = 0;
+        private const int ERR_LOAD_FILE_MISSING = 1;
+        private const int ERR_LOAD_FILE_CORRUPTED = 2;
+        private const int ERR_LOAD_NO_SETTINGS = 3;
 
         private const string LOCK_FILE_NAME = "LockingAndSelEnable.txt";
 
@@ -285,7 +285,9 @@ namespace galneTra
         private void priv_analizzaSelezioni()
         {
             isThereSel_BigCup = isThereSel_Cold = isThereSel_Cover = false;
-            isTherePreSel_NoCup = isTherePreSel_CupCover = isThereVariflex = false;
+            isTherePreSel_NoCup = isTherePreSel_CupCover = false;
+            isThereVariflex = VMCGen.Variflex != 0;
+            bestsellerUpdate = (VMCAdv.GuiOption_A & GUI_OPTION_A_BESTSELLER) != 0;
             isTherePreSel_NoCup_SelNum = 0;
             isThereSelSnackNum = 0;
             NumContainerFbt = 0;
@@ -309,17 +311,15 @@ namespace galneTra
                 if (sel.FlagReleaseCupCover != 0) isThereSel_Cover = true;
                 if (sel.FlagReleaseTea == RELEASE_TEA_FBT) NumContainerFbt++;
                 for (int acc = 0; acc < sel.NumAccensioni && acc < NUM_MAX_IGNITIONS; acc++)
-                {
                     if (IsIgnition_EVCold(sel.DeviceID[acc])) isThereSel_Cold = true;
-                    if (isIgnition_Espresso(sel.DeviceID[acc]) && sel.ignitionParam2[acc] != 0) isThereVariflex = true;
-                }
             }
         }
 
-        public const byte PRESEL_TYPE_NO_CUP = 25;       // vedi VMCstatus.InitializeSel
-        public const byte PRESEL_TYPE_CUP_COVER = 28;
-        public const int RELEASE_TEA_BAG = 1;
-        public const int RELEASE_TEA_FBT = 2;
+        private const int GUI_OPTION_A_BESTSELLER = 0x01;   // VMCAdv.GuiOption_A: la pagina menu mostra la classifica delle più vendute
+        private const byte PRESEL_TYPE_NO_CUP = 25;       // vedi VMCstatus.InitializeSel
+        private const byte PRESEL_TYPE_CUP_COVER = 28;
+        private const int RELEASE_TEA_BAG = 1;
+        private const int RELEASE_TEA_FBT = 2;
 
         // ================================================================ blocco macchina e abilitazione selezioni (CalvivelAPI)
         // file di testo accanto al .da2: riga 1 = eLockMode, riga 2 = un carattere '1'/'0' per selezione abilitata/disabilitata
@@ -1061,6 +1061,7 @@ namespace galneTra
             public string VMCModelName = "";
             internal byte VMCModelCode;
             internal byte VMCType = (byte)eVMCType.Undefined;
+            internal byte Variflex;                    // 1 = gruppo espresso con Variflex (pastiglia regolabile)
             public byte NumSelections;
             public byte NumProducts;
             public byte NumMixers;
