@@ -173,5 +173,46 @@ namespace galneTra.Tests
             Assert.Equal(20, data.VMCSelections[2].getIgnitionDuration(0).viewAs_dsec());   // the same 10 g at 5 g/s
             Assert.Equal(10M, data.VMCGen.getConversionFactorP(2).calcQuantitaInGrammiProdotta_time_dsec(20));
         }
+
+        [Fact]
+        public void LockAndSelectionEnableAreKeptBesideTheSettings()
+        {
+            VMCdataFile data = Load();
+            data.VMC_lockMode.Mode = eLockMode.ONLY_API;
+            Assert.True(data.SelectionEnable(1, false));
+            data.saveLockingAndSelEnable();
+
+            VMCdataFile again = Load();
+            again.loadLockingAndSelEnable();
+            Assert.Equal(eLockMode.ONLY_API, again.VMC_lockMode.Mode);
+            Assert.False(again.SelectionEnable(1));
+            Assert.True(again.SelectionEnable(0));
+            Assert.Equal(eVMCSelectionType.notActive, again.VMCSelections[1].getSelectionTypeAndEnable());
+            Assert.Equal(eVMCSelectionType.active, again.VMCSelections[1].getSelectionType());
+        }
+
+        [Fact]
+        public void StartSelectionFrameCarriesTheRecipe()
+        {
+            VMCdataFile data = Load();
+            VMCstatus status = (VMCstatus)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(VMCstatus));
+            status.selectionMode = eSelectionMode.Normal;
+            status.DeltaSug = 0;
+            typeof(Globals).GetField("vmcStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, status);
+            try
+            {
+                data.VMCxxx.CalibVH[0] = 10;                                  // hot valve 1 gives 10 % more
+                byte[] buf = new byte[256];
+                byte n = data.PrepareSelTiming(buf, 2, 3);
+                Assert.Equal(10 + 4 * 6, n);
+                Assert.Equal(new byte[] { 0x23, (byte)'S', 0, 0, 2, 120, 0, 3 << 4, 0x01, 4 }, new ArraySegment<byte>(buf, 0, 10));
+                // third ignition: hot valve 1 after 6.0 s for 6.0 s + 10 %, normal speed
+                Assert.Equal(new byte[] { 41, 60, 0, 66, 11, 0 }, new ArraySegment<byte>(buf, 10 + 2 * 6, 6));
+            }
+            finally
+            {
+                typeof(Globals).GetField("vmcStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            }
+        }
     }
 }
