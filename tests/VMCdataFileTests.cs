@@ -54,7 +54,7 @@ namespace galneTra.Tests
             Assert.Equal("Caffè & latte", again.VMCSelections[1].SelDisplayName);
             Assert.Equal(175, again.VMCSelections[1].Prices[3]);
             Assert.Equal(5, again.VMCSelections[1].NumAccensioni);
-            Assert.Equal(new byte[] { 21, 3, 2, 41, 61 }, new ArraySegment<byte>(again.VMCSelections[1].DeviceID, 0, 5));
+            Assert.Equal(new byte[] { 21, 3, 2, 41, 51 }, new ArraySegment<byte>(again.VMCSelections[1].DeviceID, 0, 5));
             Assert.Equal(25, again.VMCSelections[1].getIgnitionDuration(1).viewAs_raw());
             Assert.Equal(30, again.VMCSelections[1].getIgnitionDuration(2).viewAs_raw());
             Assert.Equal(-5, again.VMCxxx.CalibP[0]);
@@ -117,15 +117,15 @@ namespace galneTra.Tests
             VMCdataFile data = Load();
             Assert.Equal(1, data.isSelectionWithEspress(2));          // cappuccino: grinder 1
             Assert.Equal(0, data.isSelectionWithEspress(3));
-            Assert.Equal(40 + 80 + 90, data.getTotalDurationDevice(3, 3) + data.getTotalDurationDevice(3, 41) + data.getTotalDurationDevice(3, 61));
+            Assert.Equal(40 + 80 + 90, data.getTotalDurationDevice(3, 3) + data.getTotalDurationDevice(3, 41) + data.getTotalDurationDevice(3, 51));
             Assert.Equal(13000, data.GetTotalTimeSelection(2));       // last ignition ends at 6.0 + 7.0 s
 
             // the device list: products first (product 1 is the grinder on an espresso machine), then hot valves and mixers
             Assert.Equal(4 + 2 + 2, data.getNumDevices());
-            Assert.Equal(new decimal[] { 21, 2, 3, 4, 41, 42, 61, 62 }, data.getDeviceIDList());
+            Assert.Equal(new decimal[] { 21, 2, 3, 4, 41, 42, 51, 52 }, data.getDeviceIDList());
             Assert.Equal("Chocolate", data.getDeviceStringByIndex(2));
             Assert.Equal(eVMCDeviceType.EVHot, data.getDeviceType(data.getDeviceIDByIndex(4)));
-            Assert.True(data.isIgnition_MixerHot(62));
+            Assert.True(data.isIgnition_MixerHot(52));
             Assert.Equal(0, data.fromDeviceIDToProdottoNum(21));
             Assert.Equal(1, data.fromDeviceIDToValveNum(42));
         }

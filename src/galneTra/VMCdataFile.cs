@@ -11,22 +11,18 @@ namespace galneTra
     // una sezione <VMCSel S="n"> per ogni selezione.
     public partial class VMCdataFile
     {
-        private const int NUM_MAX_SELECTIONS = 64;
-        private const int NUM_MAX_IGNITIONS = 20;
-        private const int NUM_MAX_PRODUCTS = 10;
-        private const int NUM_MAX_VALVES = 8;
-        private const int NUM_MAX_MIXERS = 8;
-        private const int NUM_PRICE_LISTS = 4;         // Prices[0..3] = listini 1..4, Prices[4]/[5] = prezzi di SelSpare1/SelSpare2
+        // dimensioni: VMCConfig.NUM_MAX_...; Prices[0..3] = listini 1..4, Prices[4]/[5] = prezzi di SelSpare1/SelSpare2
+        private const int NUM_PRICE_LISTS = VMCConfig.NUM_SHOWN_PRICE_PROG;
         private const int NUM_HAPPY_HOUR_BANDS = 3;
 
         // device ID delle accensioni
         private const byte DEVICE_ID_PRODUCT_1 = 1;    // prodotti 1..10 (solubili)
-        private const byte DEVICE_ID_GRINDER_1 = 21;   // portagruppo/macina 1 e 2 (espresso): prodotto 1 e 2
+        private const byte DEVICE_ID_GRINDER_1 = 21;   // portagruppo/macina 1 e 2 (espresso): prodotto 1 e 2 (eDeviceId.pgIntegrato1)
         private const byte DEVICE_ID_GRINDER_2 = 22;
-        private const byte DEVICE_ID_VALVE_HOT_1 = 41;  // elettrovalvole calde 1..8
-        private const byte DEVICE_ID_VALVE_COLD_1 = 51; // elettrovalvole fredde 1..8
-        private const byte DEVICE_ID_MIXER_1 = 61;      // miscelatori 1..8
-        private const byte DEVICE_ID_BAG_BOX_1 = 91;    // bag in box 1 e 2
+        private const byte DEVICE_ID_VALVE_HOT_1 = 41;  // elettrovalvole calde 1..6
+        private const byte DEVICE_ID_MIXER_1 = 51;      // miscelatori 1..6 (eDeviceId.miscela0)
+        private const byte DEVICE_ID_VALVE_COLD_1 = 61; // elettrovalvole fredde 1..4
+        private const byte DEVICE_ID_BAG_BOX_1 = 91;    // bag in box 1..3
         private const byte DEVICE_ID_BAG_BOX_2 = 92;
 
         private const byte VMC_MODEL_CODE_LUCEZERO_IH = 3;
@@ -67,8 +63,8 @@ namespace galneTra
         public bool isSelWithFbt;
         public bool isSelWithBB1;
         public bool isSelWithBB2;
-        public string[] IgnitionMarkers = new string[NUM_MAX_IGNITIONS];
-        public string[] IgnitionAdjust = new string[NUM_MAX_IGNITIONS];
+        public string[] IgnitionMarkers = new string[VMCConfig.NUM_MAX_ACCENSIONI];
+        public string[] IgnitionAdjust = new string[VMCConfig.NUM_MAX_ACCENSIONI];
 
         public bool isNowHappyHour;
         public bool bestsellerUpdate;
@@ -81,9 +77,9 @@ namespace galneTra
 
         public VMCdataFile()
         {
-            VMCSelections = new VMCSelectionType[NUM_MAX_SELECTIONS + 1];
+            VMCSelections = new VMCSelectionType[VMCConfig.NUM_MAX_SELECTIONS + 1];
             for (int i = 0; i < VMCSelections.Length; i++) VMCSelections[i] = new VMCSelectionType();
-            for (int i = 0; i < NUM_MAX_IGNITIONS; i++) IgnitionMarkers[i] = IgnitionAdjust[i] = "";
+            for (int i = 0; i < VMCConfig.NUM_MAX_ACCENSIONI; i++) IgnitionMarkers[i] = IgnitionAdjust[i] = "";
         }
 
         // ================================================================ lettura / scrittura .da2
@@ -165,7 +161,7 @@ namespace galneTra
                 DA2Parser.Section s = root.findSubsectionByName(f.Name, 0);
                 if (s != null) priv_readSection(s, f.GetValue(this));
             }
-            for (int i = 0; i < NUM_MAX_SELECTIONS; i++)
+            for (int i = 0; i < VMCConfig.NUM_MAX_SELECTIONS; i++)
             {
                 DA2Parser.Section s = root.findSubsectionByName("VMCSel", i);
                 if (s != null) priv_readSection(s, VMCSelections[i]);
@@ -180,7 +176,7 @@ namespace galneTra
             DA2Parser.Section root = p.getRoot();
             foreach (FieldInfo f in priv_settingsSections())
                 priv_writeSection(root.addSubsection(f.Name, 0), f.GetValue(this));
-            for (int i = 0; i < VMCGen.NumSelections && i < NUM_MAX_SELECTIONS; i++)
+            for (int i = 0; i < VMCGen.NumSelections && i < VMCConfig.NUM_MAX_SELECTIONS; i++)
                 priv_writeSection(root.addSubsection("VMCSel", i), VMCSelections[i]);
             return p;
         }
@@ -291,7 +287,7 @@ namespace galneTra
             isTherePreSel_NoCup_SelNum = 0;
             isThereSelSnackNum = 0;
             NumContainerFbt = 0;
-            for (int i = 0; i < VMCGen.NumSelections && i < NUM_MAX_SELECTIONS; i++)
+            for (int i = 0; i < VMCGen.NumSelections && i < VMCConfig.NUM_MAX_SELECTIONS; i++)
             {
                 VMCSelectionType sel = VMCSelections[i];
                 eVMCSelectionType type = sel.getSelectionType();
@@ -310,7 +306,7 @@ namespace galneTra
                 if (sel.FlagCupSize == 1 || sel.FlagCupSize == 3 || sel.FlagCupSize == 4) isThereSel_BigCup = true;
                 if (sel.FlagReleaseCupCover != 0) isThereSel_Cover = true;
                 if (sel.FlagReleaseTea == RELEASE_TEA_FBT) NumContainerFbt++;
-                for (int acc = 0; acc < sel.NumAccensioni && acc < NUM_MAX_IGNITIONS; acc++)
+                for (int acc = 0; acc < sel.NumAccensioni && acc < VMCConfig.NUM_MAX_ACCENSIONI; acc++)
                     if (IsIgnition_EVCold(sel.DeviceID[acc])) isThereSel_Cold = true;
             }
         }
@@ -336,26 +332,26 @@ namespace galneTra
             int mode;
             if (lines.Length > 0 && int.TryParse(lines[0], out mode)) VMC_lockMode.Mode = (eLockMode)mode;
             if (lines.Length > 1)
-                for (int i = 0; i < lines[1].Length && i < NUM_MAX_SELECTIONS; i++) VMCSelections[i].bEnabled = lines[1][i] != '0';
+                for (int i = 0; i < lines[1].Length && i < VMCConfig.NUM_MAX_SELECTIONS; i++) VMCSelections[i].bEnabled = lines[1][i] != '0';
         }
 
         public void saveLockingAndSelEnable()
         {
             StringBuilder enables = new StringBuilder();
-            for (int i = 0; i < NUM_MAX_SELECTIONS; i++) enables.Append(VMCSelections[i].bEnabled ? '1' : '0');
+            for (int i = 0; i < VMCConfig.NUM_MAX_SELECTIONS; i++) enables.Append(VMCSelections[i].bEnabled ? '1' : '0');
             File.WriteAllLines(priv_lockFilePathAndName(), new string[] { ((int)VMC_lockMode.Mode).ToString(), enables.ToString() });
         }
 
         // selIndex 0 based
         public bool SelectionEnable(int selIndex)
         {
-            if (selIndex < 0 || selIndex >= NUM_MAX_SELECTIONS) return false;
+            if (selIndex < 0 || selIndex >= VMCConfig.NUM_MAX_SELECTIONS) return false;
             return VMCSelections[selIndex].bEnabled;
         }
 
         public bool SelectionEnable(int selIndex, bool bEnable)
         {
-            if (selIndex < 0 || selIndex >= NUM_MAX_SELECTIONS) return false;
+            if (selIndex < 0 || selIndex >= VMCConfig.NUM_MAX_SELECTIONS) return false;
             VMCSelections[selIndex].bEnabled = bEnable;
             return true;
         }
@@ -488,7 +484,7 @@ namespace galneTra
 
         public bool hasBagBoxes()
         {
-            for (int s = 0; s < VMCGen.NumSelections && s < NUM_MAX_SELECTIONS; s++)
+            for (int s = 0; s < VMCGen.NumSelections && s < VMCConfig.NUM_MAX_SELECTIONS; s++)
                 for (int i = 0; i < VMCSelections[s].NumAccensioni; i++)
                     if (VMCSelections[s].DeviceID[i] == DEVICE_ID_BAG_BOX_1 || VMCSelections[s].DeviceID[i] == DEVICE_ID_BAG_BOX_2) return true;
             return false;
@@ -503,7 +499,7 @@ namespace galneTra
         public void InitCurrentSelIgnitions(byte selNum)
         {
             VMCSelectionType sel = VMCSelections[selNum - 1];
-            for (int i = 0; i < NUM_MAX_IGNITIONS; i++)
+            for (int i = 0; i < VMCConfig.NUM_MAX_ACCENSIONI; i++)
             {
                 IgnitionMarkers[i] = IgnitionAdjust[i] = "";
                 if (i >= sel.NumAccensioni) continue;
@@ -527,15 +523,15 @@ namespace galneTra
         private byte[] priv_deviceIDs()
         {
             System.Collections.Generic.List<byte> ids = new System.Collections.Generic.List<byte>();
-            for (int p = 0; p < VMCGen.NumProducts && p < NUM_MAX_PRODUCTS; p++)
+            for (int p = 0; p < VMCGen.NumProducts && p < VMCConfig.NUM_MAX_PRODUCTS; p++)
             {
                 if (p == 0 && VMCGen.getVMCType() != eVMCType.soluble) ids.Add(DEVICE_ID_GRINDER_1);
                 else if (p == 1 && VMCGen.getVMCType() == eVMCType.espresso2) ids.Add(DEVICE_ID_GRINDER_2);
                 else ids.Add((byte)(DEVICE_ID_PRODUCT_1 + p));
             }
-            for (int v = 0; v < VMCGen.NumValvesHot && v < NUM_MAX_VALVES; v++) ids.Add((byte)(DEVICE_ID_VALVE_HOT_1 + v));
-            for (int v = 0; v < VMCGen.NumValvesCold && v < NUM_MAX_VALVES; v++) ids.Add((byte)(DEVICE_ID_VALVE_COLD_1 + v));
-            for (int m = 0; m < VMCGen.NumMixers && m < NUM_MAX_MIXERS; m++) ids.Add((byte)(DEVICE_ID_MIXER_1 + m));
+            for (int v = 0; v < VMCGen.NumValvesHot && v < VMCConfig.NUM_MAX_VALVEHOT; v++) ids.Add((byte)(DEVICE_ID_VALVE_HOT_1 + v));
+            for (int v = 0; v < VMCGen.NumValvesCold && v < VMCConfig.NUM_MAX_VALVEC; v++) ids.Add((byte)(DEVICE_ID_VALVE_COLD_1 + v));
+            for (int m = 0; m < VMCGen.NumMixers && m < VMCConfig.NUM_MAX_MIXER; m++) ids.Add((byte)(DEVICE_ID_MIXER_1 + m));
             if (hasBagBoxes())
             {
                 ids.Add(DEVICE_ID_BAG_BOX_1);
@@ -561,10 +557,10 @@ namespace galneTra
         public eVMCDeviceType getDeviceType(byte deviceID)
         {
             if (deviceID == DEVICE_ID_GRINDER_1 || deviceID == DEVICE_ID_GRINDER_2) return eVMCDeviceType.espresso;
-            if (deviceID >= DEVICE_ID_PRODUCT_1 && deviceID < DEVICE_ID_PRODUCT_1 + NUM_MAX_PRODUCTS) return eVMCDeviceType.solubile;
-            if (deviceID >= DEVICE_ID_VALVE_HOT_1 && deviceID < DEVICE_ID_VALVE_HOT_1 + NUM_MAX_VALVES) return eVMCDeviceType.EVHot;
-            if (deviceID >= DEVICE_ID_VALVE_COLD_1 && deviceID < DEVICE_ID_VALVE_COLD_1 + NUM_MAX_VALVES) return eVMCDeviceType.EVCold;
-            if (deviceID >= DEVICE_ID_MIXER_1 && deviceID < DEVICE_ID_MIXER_1 + NUM_MAX_MIXERS) return eVMCDeviceType.mixerHot;
+            if (deviceID >= DEVICE_ID_PRODUCT_1 && deviceID < DEVICE_ID_PRODUCT_1 + VMCConfig.NUM_MAX_PRODUCTS) return eVMCDeviceType.solubile;
+            if (deviceID >= DEVICE_ID_VALVE_HOT_1 && deviceID < DEVICE_ID_VALVE_HOT_1 + VMCConfig.NUM_MAX_VALVEHOT) return eVMCDeviceType.EVHot;
+            if (deviceID >= DEVICE_ID_VALVE_COLD_1 && deviceID < DEVICE_ID_VALVE_COLD_1 + VMCConfig.NUM_MAX_VALVEC) return eVMCDeviceType.EVCold;
+            if (deviceID >= DEVICE_ID_MIXER_1 && deviceID < DEVICE_ID_MIXER_1 + VMCConfig.NUM_MAX_MIXER) return eVMCDeviceType.mixerHot;
             return eVMCDeviceType.unknown;
         }
 
@@ -669,14 +665,14 @@ namespace galneTra
 
         public ConvFactorP[] getListaFattoriDiConversioneProd()
         {
-            ConvFactorP[] list = new ConvFactorP[NUM_MAX_PRODUCTS];
+            ConvFactorP[] list = new ConvFactorP[VMCConfig.NUM_MAX_PRODUCTS];
             for (int i = 0; i < list.Length; i++) list[i] = VMCGen.getConversionFactorP(i);
             return list;
         }
 
         public ConvFactorVH[] getListaFattoriDiConversioneValveH()
         {
-            ConvFactorVH[] list = new ConvFactorVH[NUM_MAX_VALVES];
+            ConvFactorVH[] list = new ConvFactorVH[VMCConfig.NUM_MAX_VALVEHOT];
             for (int i = 0; i < list.Length; i++)
                 list[i] = new ConvFactorVH(VMCGen.getSingleConversionFactorVH(eValveSpeed.slow, i), VMCGen.getSingleConversionFactorVH(eValveSpeed.normal, i), VMCGen.getSingleConversionFactorVH(eValveSpeed.fast, i));
             return list;
@@ -685,7 +681,7 @@ namespace galneTra
         // nuovi fattori: i tempi delle ricette in grammi/ml sono ricalcolati perché erogino le stesse quantità
         public void impostaNuoviFattoriDiConversioneERicalcolaTempiRicette(ConvFactorP[] newFactorsP, ConvFactorVH[] newFactorsVH)
         {
-            for (int s = 0; s < VMCGen.NumSelections && s < NUM_MAX_SELECTIONS; s++)
+            for (int s = 0; s < VMCGen.NumSelections && s < VMCConfig.NUM_MAX_SELECTIONS; s++)
             {
                 VMCSelectionType sel = VMCSelections[s];
                 for (int i = 0; i < sel.NumAccensioni; i++)
@@ -716,8 +712,8 @@ namespace galneTra
                     }
                 }
             }
-            for (int i = 0; i < newFactorsP.Length && i < NUM_MAX_PRODUCTS; i++) VMCGen.ConvFactor_Prod[i] = newFactorsP[i].g_sec_per_10;
-            for (int i = 0; i < newFactorsVH.Length && i < NUM_MAX_VALVES; i++)
+            for (int i = 0; i < newFactorsP.Length && i < VMCConfig.NUM_MAX_PRODUCTS; i++) VMCGen.ConvFactor_Prod[i] = newFactorsP[i].g_sec_per_10;
+            for (int i = 0; i < newFactorsVH.Length && i < VMCConfig.NUM_MAX_VALVEHOT; i++)
                 for (int speed = 0; speed < 3; speed++)
                     VMCGen.ConvFactor_ValveH[i * 3 + speed] = newFactorsVH[i].getSingleFactor((eValveSpeed)speed).internal_get_ml_sec_per_10();
         }
@@ -820,8 +816,8 @@ namespace galneTra
 
         // a (initial param C), orari e tarature: [3..30]risparmio energetico lun..dom (ora on, minuto on, ora off, minuto off)
         // [31]VMC_TempE_Standby [32]VMC_TempH_Standby [33..36]lavaggio 1 e 2 (ora, minuto) [37..48]fasce happy hour (ora on, minuto on, ora off, minuto off)
-        // [49..58]CalibP [59..66]CalibVH [67..74]CalibVC (% con segno) [75]CalibEspressoPump [76]DB1_CalibrationTime [77]DB2_CalibrationTime
-        // [78]enableFastDispensing [79..80]Varigrind_Rotation_Grinder_A [81..82]Varigrind_Rotation_Grinder_B
+        // [49..58]CalibP [59..64]CalibVH [65..68]CalibVC (% con segno) [69]CalibEspressoPump [70]DB1_CalibrationTime [71]DB2_CalibrationTime
+        // [72]enableFastDispensing [73..74]Varigrind_Rotation_Grinder_A [75..76]Varigrind_Rotation_Grinder_B
         public byte PrepareInitialParameters_a(byte[] buf)
         {
             byte n = 3;
@@ -929,7 +925,7 @@ namespace galneTra
 
         // ================================================================ preriscaldo prima della selezione (comando K 0x30)
         // SelectionWarmupState: 0 nessuno, 1 da inviare, 2 inviato (attesa fine), 3 fatto/non serve
-        // buffer: [0]device (bit0 espresso, bit1..7 valvole calde 1..7) [1]durata espresso dsec [2]durata valvole calde dsec [3..5]0
+        // buffer: [0]device (bit0 espresso, bit1..6 valvole calde 1..6) [1]durata espresso dsec [2]durata valvole calde dsec [3..5]0
         private readonly byte[] selectionWarmupBuffer = new byte[6];
         private DateTime lastEspressoSelection = DateTime.MinValue;
         private DateTime lastEvHotSelection = DateTime.MinValue;
@@ -942,7 +938,7 @@ namespace galneTra
         // = true: la selezione è finita, da qui si contano gli intervalli
         public bool SelectionWarmupBySelection(byte selNum, bool bSelectionEnded)
         {
-            if (selNum == 0 || selNum > NUM_MAX_SELECTIONS) return false;
+            if (selNum == 0 || selNum > VMCConfig.NUM_MAX_SELECTIONS) return false;
             VMCSelectionType sel = VMCSelections[selNum - 1];
             bool withEspresso = isSelectionWithEspress(selNum) != 0;
             byte evHotMask = 0;
@@ -1067,9 +1063,9 @@ namespace galneTra
             public byte NumMixers;
             public byte NumValvesHot;
             public byte NumValvesCold;
-            public string[] ProductsName = new string[NUM_MAX_PRODUCTS];
-            internal int[] ConvFactor_Prod = new int[NUM_MAX_PRODUCTS];            // grammi/sec x10 di ogni prodotto (0 = non calibrato)
-            internal int[] ConvFactor_ValveH = new int[NUM_MAX_VALVES * 3];         // ml/sec x10 di ogni valvola calda, 3 velocità (eValveSpeed)
+            public string[] ProductsName = new string[VMCConfig.NUM_MAX_PRODUCTS];
+            internal int[] ConvFactor_Prod = new int[VMCConfig.NUM_MAX_PRODUCTS];            // grammi/sec x10 di ogni prodotto (0 = non calibrato)
+            internal int[] ConvFactor_ValveH = new int[VMCConfig.NUM_MAX_VALVEHOT * 3];         // ml/sec x10 di ogni valvola calda, 3 velocità (eValveSpeed)
 
             public VMCGenType()
             {
@@ -1215,9 +1211,9 @@ namespace galneTra
             public byte AutoRestart;
             public string MachineUniqueStringIdentifier = "";
             public byte MachineTypeIdentifier;
-            public sbyte[] CalibP = new sbyte[NUM_MAX_PRODUCTS];
-            public sbyte[] CalibVH = new sbyte[NUM_MAX_VALVES];
-            public sbyte[] CalibVC = new sbyte[NUM_MAX_VALVES];
+            public sbyte[] CalibP = new sbyte[VMCConfig.NUM_MAX_PRODUCTS];
+            public sbyte[] CalibVH = new sbyte[VMCConfig.NUM_MAX_VALVEHOT];
+            public sbyte[] CalibVC = new sbyte[VMCConfig.NUM_MAX_VALVEC];
             public sbyte CalibEspressoPump;
             public byte DB1_CalibrationTime;
             public byte DB2_CalibrationTime;
@@ -1243,7 +1239,7 @@ namespace galneTra
             public string SelFriendlyName = "";
             public string SelDisplayName = "";
             internal byte SelType = (byte)eVMCSelectionType.notActive;   // eVMCSelectionType
-            public ushort[] Prices = new ushort[NUM_PRICE_LISTS + 2];
+            public ushort[] Prices = new ushort[VMCConfig.NUM_MAX_PRICE_LISTS];
             public byte FlagCupSize;                // 0 piccolo, 1 grande, 2 nessuno, 3 piccolo o grande, 4 grande o piccolo
             public byte FlagSpade;
             public byte FlagSpadeAfter;
@@ -1265,12 +1261,12 @@ namespace galneTra
             public string PreSelP1 = "";
             public int PreSelDeltaSign;
             public byte NumAccensioni;
-            public byte[] DeviceID = new byte[NUM_MAX_IGNITIONS];
-            internal ushort[] DurationTime = new ushort[NUM_MAX_IGNITIONS];
-            public int[] DelayTime = new int[NUM_MAX_IGNITIONS];
-            public int[] ProductVar = new int[NUM_MAX_IGNITIONS];
-            internal byte[] SelParam1 = new byte[NUM_MAX_IGNITIONS];
-            public int[] ignitionParam2 = new int[NUM_MAX_IGNITIONS];
+            public byte[] DeviceID = new byte[VMCConfig.NUM_MAX_ACCENSIONI];
+            internal ushort[] DurationTime = new ushort[VMCConfig.NUM_MAX_ACCENSIONI];
+            public int[] DelayTime = new int[VMCConfig.NUM_MAX_ACCENSIONI];
+            public int[] ProductVar = new int[VMCConfig.NUM_MAX_ACCENSIONI];
+            internal byte[] SelParam1 = new byte[VMCConfig.NUM_MAX_ACCENSIONI];
+            public int[] ignitionParam2 = new int[VMCConfig.NUM_MAX_ACCENSIONI];
             [NonSerialized] internal bool bEnabled = true;      // abilitazione da CalvivelAPI, salvata con saveLockingAndSelEnable()
 
             public eVMCSelectionType getSelectionType() { return (eVMCSelectionType)SelType; }
@@ -1289,11 +1285,11 @@ namespace galneTra
             // inserisce un'accensione vuota in posizione pos (0 based), spostando avanti le seguenti
             public void addIgnitionAtPos(int pos)
             {
-                if (NumAccensioni >= NUM_MAX_IGNITIONS) return;
+                if (NumAccensioni >= VMCConfig.NUM_MAX_ACCENSIONI) return;
                 if (pos > NumAccensioni) pos = NumAccensioni;
                 foreach (Array a in priv_ignitionArrays())
                 {
-                    Array.Copy(a, pos, a, pos + 1, NUM_MAX_IGNITIONS - pos - 1);
+                    Array.Copy(a, pos, a, pos + 1, VMCConfig.NUM_MAX_ACCENSIONI - pos - 1);
                     Array.Clear(a, pos, 1);
                 }
                 NumAccensioni++;
@@ -1306,8 +1302,8 @@ namespace galneTra
                 if (pos >= NumAccensioni) pos = NumAccensioni - 1;
                 foreach (Array a in priv_ignitionArrays())
                 {
-                    Array.Copy(a, pos + 1, a, pos, NUM_MAX_IGNITIONS - pos - 1);
-                    Array.Clear(a, NUM_MAX_IGNITIONS - 1, 1);
+                    Array.Copy(a, pos + 1, a, pos, VMCConfig.NUM_MAX_ACCENSIONI - pos - 1);
+                    Array.Clear(a, VMCConfig.NUM_MAX_ACCENSIONI - 1, 1);
                 }
                 NumAccensioni--;
             }
