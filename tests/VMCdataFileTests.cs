@@ -54,7 +54,7 @@ namespace galneTra.Tests
             Assert.Equal("Caffè & latte", again.VMCSelections[1].SelDisplayName);
             Assert.Equal(175, again.VMCSelections[1].Prices[3]);
             Assert.Equal(5, again.VMCSelections[1].NumAccensioni);
-            Assert.Equal(new byte[] { 21, 3, 2, 41, 61 }, new ArraySegment<byte>(again.VMCSelections[1].DeviceID, 0, 5));
+            Assert.Equal(new byte[] { 21, 3, 2, 41, 51 }, new ArraySegment<byte>(again.VMCSelections[1].DeviceID, 0, 5));
             Assert.Equal(25, again.VMCSelections[1].getIgnitionDuration(1).viewAs_raw());
             Assert.Equal(30, again.VMCSelections[1].getIgnitionDuration(2).viewAs_raw());
             Assert.Equal(-5, again.VMCxxx.CalibP[0]);
@@ -117,15 +117,15 @@ namespace galneTra.Tests
             VMCdataFile data = Load();
             Assert.Equal(1, data.isSelectionWithEspress(2));          // cappuccino: grinder 1
             Assert.Equal(0, data.isSelectionWithEspress(3));
-            Assert.Equal(40 + 80 + 90, data.getTotalDurationDevice(3, 3) + data.getTotalDurationDevice(3, 41) + data.getTotalDurationDevice(3, 61));
+            Assert.Equal(40 + 80 + 90, data.getTotalDurationDevice(3, 3) + data.getTotalDurationDevice(3, 41) + data.getTotalDurationDevice(3, 51));
             Assert.Equal(13000, data.GetTotalTimeSelection(2));       // last ignition ends at 6.0 + 7.0 s
 
             // the device list: products first (product 1 is the grinder on an espresso machine), then hot valves and mixers
             Assert.Equal(4 + 2 + 2, data.getNumDevices());
-            Assert.Equal(new decimal[] { 21, 2, 3, 4, 41, 42, 61, 62 }, data.getDeviceIDList());
+            Assert.Equal(new decimal[] { 21, 2, 3, 4, 41, 42, 51, 52 }, data.getDeviceIDList());
             Assert.Equal("Chocolate", data.getDeviceStringByIndex(2));
             Assert.Equal(eVMCDeviceType.EVHot, data.getDeviceType(data.getDeviceIDByIndex(4)));
-            Assert.True(data.isIgnition_MixerHot(62));
+            Assert.True(data.isIgnition_MixerHot(52));
             Assert.Equal(0, data.fromDeviceIDToProdottoNum(21));
             Assert.Equal(1, data.fromDeviceIDToValveNum(42));
         }
@@ -172,6 +172,47 @@ namespace galneTra.Tests
             Assert.Equal(3, data.VMCxxx.ComPortNumber);
             Assert.Equal(20, data.VMCSelections[2].getIgnitionDuration(0).viewAs_dsec());   // the same 10 g at 5 g/s
             Assert.Equal(10M, data.VMCGen.getConversionFactorP(2).calcQuantitaInGrammiProdotta_time_dsec(20));
+        }
+
+        [Fact]
+        public void LockAndSelectionEnableAreKeptBesideTheSettings()
+        {
+            VMCdataFile data = Load();
+            data.VMC_lockMode.Mode = eLockMode.ONLY_API;
+            Assert.True(data.SelectionEnable(1, false));
+            data.saveLockingAndSelEnable();
+
+            VMCdataFile again = Load();
+            again.loadLockingAndSelEnable();
+            Assert.Equal(eLockMode.ONLY_API, again.VMC_lockMode.Mode);
+            Assert.False(again.SelectionEnable(1));
+            Assert.True(again.SelectionEnable(0));
+            Assert.Equal(eVMCSelectionType.notActive, again.VMCSelections[1].getSelectionTypeAndEnable());
+            Assert.Equal(eVMCSelectionType.active, again.VMCSelections[1].getSelectionType());
+        }
+
+        [Fact]
+        public void StartSelectionFrameCarriesTheRecipe()
+        {
+            VMCdataFile data = Load();
+            VMCstatus status = (VMCstatus)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(VMCstatus));
+            status.selectionMode = eSelectionMode.Normal;
+            status.DeltaSug = 0;
+            typeof(Globals).GetField("vmcStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, status);
+            try
+            {
+                data.VMCxxx.CalibVH[0] = 10;                                  // hot valve 1 gives 10 % more
+                byte[] buf = new byte[256];
+                byte n = data.PrepareSelTiming(buf, 2, 3);
+                Assert.Equal(10 + 4 * 6, n);
+                Assert.Equal(new byte[] { 0x23, (byte)'S', 0, 0, 2, 120, 0, 3 << 4, 0x01, 4 }, new ArraySegment<byte>(buf, 0, 10));
+                // third ignition: hot valve 1 after 6.0 s for 6.0 s + 10 %, normal speed
+                Assert.Equal(new byte[] { 41, 60, 0, 66, 11, 0 }, new ArraySegment<byte>(buf, 10 + 2 * 6, 6));
+            }
+            finally
+            {
+                typeof(Globals).GetField("vmcStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            }
         }
     }
 }
