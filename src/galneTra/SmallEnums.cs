@@ -23,11 +23,11 @@ namespace galneTra
         Disabled,
     }
 
-    // device macinatura (calibrazione macine, VMCstatus.DeviceID)
+    // device macinatura (calibrazione macine, VMCstatus.DeviceID): le macine sono i device 0x15/0x16 (FormProg_00)
     public enum eSelectionDevice : byte
     {
-        DEV_GRIND_2 = 2,
-        DEV_GRIND_5 = 5,
+        DEV_GRIND_2 = 0x15,
+        DEV_GRIND_5 = 0x16,
     }
 
     // VMCdataFile.SelectionWarmupState: 0 nessun warm-up, 1 da inviare (comando K), 2 comando inviato, 3 in corso
