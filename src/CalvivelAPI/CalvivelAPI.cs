@@ -174,7 +174,7 @@ namespace galneTra
                 try
                 {
                     serialCom.Open();
-                    serialCom.ReadExisting();
+                    if (serialCom.BytesToRead > 0) serialCom.ReadExisting();
                     return true;
                 }
                 catch (Exception ex)

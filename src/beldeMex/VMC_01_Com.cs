@@ -225,7 +225,7 @@ namespace galneTra
             serialTouch.RtsEnable = true;
 
             serialTouch.Open();
-            serialTouch.ReadExisting();
+            if (serialTouch.BytesToRead > 0) serialTouch.ReadExisting();
         }
         // ******************************************************************
         public VMCcom()
@@ -352,13 +352,13 @@ namespace galneTra
                     if (serialCPU != null) { 
                         serialCPU.DiscardInBuffer();
                         serialCPU.DiscardOutBuffer();
-                        serialCPU.ReadExisting();
+                        if (serialCPU.BytesToRead > 0) serialCPU.ReadExisting();
                     }
                     if (serialTouch != null)
                     {
                         serialTouch.DiscardInBuffer();
                         serialTouch.DiscardOutBuffer();
-                        serialTouch.ReadExisting();
+                        if (serialTouch.BytesToRead > 0) serialTouch.ReadExisting();
                     }
                 }
                 catch (Exception) { }
@@ -380,7 +380,7 @@ namespace galneTra
             CommCPUEnableFlag = 1;
 
             serialCPU.Open();
-            serialCPU.ReadExisting();
+            if (serialCPU.BytesToRead > 0) serialCPU.ReadExisting();
 
             CommunicationCPUStatus = Comm_CPU_Free;
             CommCPUidleCounter = 0;
@@ -394,7 +394,7 @@ namespace galneTra
 
             ClearCommunicationStatus();
 
-            serialCPU.ReadExisting();
+            if (serialCPU.BytesToRead > 0) serialCPU.ReadExisting();
             serialCPU.Close();
             
             return 0;
@@ -2105,7 +2105,7 @@ namespace galneTra
         {
             CommTouchEnableFlag = 1;
 
-            serialTouch.ReadExisting();
+            if (serialTouch.BytesToRead > 0) serialTouch.ReadExisting();
             return 0;
         }
 

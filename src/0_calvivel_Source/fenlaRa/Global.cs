@@ -1126,7 +1126,7 @@ namespace galneTra
 
             if (com.serialTouch != null)
             {
-                com.serialTouch.ReadExisting();
+                if (com.serialTouch.BytesToRead > 0) com.serialTouch.ReadExisting();
                 com.serialTouch.Close();
             }
 

@@ -650,7 +650,7 @@ namespace galneTra {
                 serialCPU.DtrEnable = false;
                 serialCPU.RtsEnable = true;
                 serialCPU.Open();
-                serialCPU.ReadExisting();
+                if (serialCPU.BytesToRead > 0) serialCPU.ReadExisting();
 
                 numRetryCPU = 0;
                 stato_updateCPU = stato_updateCPU_initial;
@@ -681,7 +681,7 @@ namespace galneTra {
                     TxBuf[2] = 0x04;
                     TxBuf[3] = 0x7C;
                     TxDataCPU(4, 5);
-                    serialCPU.ReadExisting();
+                    if (serialCPU.BytesToRead > 0) serialCPU.ReadExisting();
                     stato_updateCPU = stato_updateCPU_waitk;
                     myTimer.Enabled = true;
                     break;
@@ -690,7 +690,7 @@ namespace galneTra {
                     myTimer.Interval = 10;
                     numRetryCPU++;
                     if ((numRetryCPU % 340) == 0) {
-                        serialCPU.ReadExisting();
+                        if (serialCPU.BytesToRead > 0) serialCPU.ReadExisting();
                         stato_updateCPU = stato_updateCPU_initial;
                         break;
                     }
@@ -750,7 +750,7 @@ namespace galneTra {
                     myTimer.Interval = 100;
 
                     byte ret;
-                    serialCPU.ReadExisting();
+                    if (serialCPU.BytesToRead > 0) serialCPU.ReadExisting();
                     int retry = 0;
                     do {
                         ret = RxDataCPU(1, 1000);
@@ -1003,7 +1003,7 @@ namespace galneTra {
                     TxBuf[1] = 0x55;
                     TxBuf[2] = 0x04;
                     TxBuf[3] = (byte)(TxBuf[0] + 0x55 + 0x04);
-                    getVMCCom().serialTouch.ReadExisting();
+                    if (getVMCCom().serialTouch.BytesToRead > 0) getVMCCom().serialTouch.ReadExisting();
                     TxDataCIO(4, 1);
                     stato_updateCIO = stato_updateCIO_waitj;
                     myTimer.Enabled = true;
@@ -1013,7 +1013,7 @@ namespace galneTra {
                     myTimer.Interval = 10;
                     numRetryCPU++;
                     if ((numRetryCPU % 480) == 0) {
-                        getVMCCom().serialTouch.ReadExisting();
+                        if (getVMCCom().serialTouch.BytesToRead > 0) getVMCCom().serialTouch.ReadExisting();
                         stato_updateCIO = stato_updateCIO_initial;
                         break;
                     }
@@ -1074,7 +1074,7 @@ namespace galneTra {
                 case stato_updateCIO_hex:
                     myTimer.Enabled = false;
                     myTimer.Interval = 100;
-                    getVMCCom().serialTouch.ReadExisting();
+                    if (getVMCCom().serialTouch.BytesToRead > 0) getVMCCom().serialTouch.ReadExisting();
                     labelUpdatingCPU.Text = "Writing CIO Flash";
                     progressBarCPU.Visible = true;
                     this.Refresh();
