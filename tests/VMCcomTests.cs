@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace galneTra.Tests
+{
+    // VMCcom against the board stand-in (stubs/board/board.py) on a pseudo-terminal linked as ./COM1 and ./COM2
+    public class VMCcomTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "vmccom-" + Guid.NewGuid().ToString("N"));
+        readonly string oldDir = Environment.CurrentDirectory;
+        readonly Process board;
+        readonly VMCcom com;
+
+        public VMCcomTests()
+        {
+            Directory.CreateDirectory(dir);
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "stubs/board/board.py"))) root = Path.GetDirectoryName(root);
+            board = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs/board/board.py") + "\" --dir \"" + dir + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true });
+            Assert.Equal("ready", board.StandardOutput.ReadLine());
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                SetGlobal("vmcDataFile", new VMCdataFile());
+                SetGlobal("vmcStatus", new VMCstatus());
+                com = new VMCcom();
+                SetGlobal("vmcCom", com);
+            }
+            catch (Exception) { Dispose(); throw; }
+        }
+
+        public void Dispose()
+        {
+            if (com != null) { com.DisableCommCPU(); com.serialTouch.Close(); }
+            board.Kill();
+            board.WaitForExit();
+            Environment.CurrentDirectory = oldDir;
+            Directory.Delete(dir, true);
+        }
+
+        static void SetGlobal(string name, object value)
+        {
+            typeof(Globals).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+        }
+
+        // runs the UI message loop (VMCcom works on a WinForms timer) until the condition holds or the time is up
+        static bool Pump(Func<bool> until, int msec)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!until() && sw.ElapsedMilliseconds < msec) { Application.DoEvents(); Thread.Sleep(10); }
+            return until();
+        }
+
+        [Fact]
+        public void InitChainRunsToTheEnd()
+        {
+            Assert.True(Pump(() => com.getRequestInitialParameterStatus() == 7, 15000));
+            Assert.True(Pump(() => Globals.getVMCStatus().VMCstate == eVMCState.Disponibile, 5000));
+            Assert.StartsWith("CPU ", Globals.getVMCStatus().CPUVersionModules);
+        }
+
+        [Fact]
+        public void VendEndsWithAuditCountersIncreased()
+        {
+            VMCstatus st = Globals.getVMCStatus();
+            Assert.True(Pump(() => com.getRequestInitialParameterStatus() == 7 && st.VMCstate == eVMCState.Disponibile, 20000));
+            board.StandardInput.WriteLine("credit 500");
+            board.StandardInput.Flush();
+
+            st.InitializeSel(1);
+            st.SetSelectionRequestToCPU();
+            Assert.True(Pump(() => st.VMCstate == eVMCState.PreparazioneBevanda, 10000));
+            Assert.True(Pump(() => st.VMCstate == eVMCState.Disponibile, 15000));
+
+            com.Init_EvaDtsDaqFromCPU();
+            Assert.True(Pump(() => !com.EvaDts_IsAcquireActive(), 10000));
+            string eva = Path.Combine(dir, "Eva.txt");
+            com.Eva_WriteFileFromArray(eva);
+            EvaDtsFile audit = new EvaDtsFile(eva);
+            Assert.Equal(EvaDtsFile.EvaDtsFileParseRes_OK, audit.EvaDtsFileParseRes);
+            Assert.Equal(1u, audit.VA102_Tot_Vend_F_Num);
+            Assert.Equal("1", audit.PA101_SelNum[0]);
+            Assert.Equal(1u, audit.PA201_Sel_Vend_F_Num[0]);
+        }
+    }
+}
