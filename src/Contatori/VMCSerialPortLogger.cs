@@ -67,7 +67,7 @@ namespace galneTra
             }
 	        // Creo file di log
 	        timeBWStarted = DateTime.Now;
-	        String fn = folder + "\\[" + timeBWStarted.ToString("yyyy-MM-dd-HH-mm-ss") + "] " + filenamePostfix + ".sniff";
+	        String fn = folder + "/[" + timeBWStarted.ToString("yyyy-MM-dd-HH-mm-ss") + "] " + filenamePostfix + ".sniff";
 	        fs = new FileStream(fn, FileMode.Create);
 	        bw = new BinaryWriter(fs);
         }

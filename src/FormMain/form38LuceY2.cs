@@ -829,7 +829,7 @@ namespace galneTra
 			//----------------------------
 			if (vmcStatus.VMCstate == eVMCState.Disponibile && getVMCDataFile().VMCxxx.AutoRestart != 0)
 			{
-				string Path = Globals.getDirectories().dataAuditDirectoryPath + "\\OH.txt";
+				string Path = Globals.getDirectories().dataAuditDirectoryPath + "/OH.txt";
 				if (File.Exists(Path) == true)
 				{
 					if (vmcStatus.stato_ciclo_caffe == 110 || vmcStatus.stato_gruppo_iniz == 110 || vmcStatus.GroupEspressoCode == 8)
@@ -1287,7 +1287,7 @@ namespace galneTra
 				Globals.GUIPar_changed = true;
 			}
 
-			string url = Globals.getDirectories().GUIdirPath + "\\web\\pageMenu.html";
+			string url = Globals.getDirectories().GUIdirPath + "/web/pageMenu.html";
 			string sUrl = Utils.ComposeUrlParam(this.LanguageNum);
 
 			if (File.Exists(url))
@@ -1525,7 +1525,7 @@ namespace galneTra
 				getVMCStatus().SelectionsAvailability_isChanged = false;
 				string sConfigUrl = getVMCDataFile().GetConfigStringUrlParameter();
 				sConfigUrl += sUrl;
-				Utils.mySetWebBroser(this.webBrowser1, Globals.getDirectories().GUIdirPath + "\\web\\Config.html", sConfigUrl);
+				Utils.mySetWebBroser(this.webBrowser1, Globals.getDirectories().GUIdirPath + "/web/Config.html", sConfigUrl);
 			}
 			else
 			{
@@ -1533,7 +1533,7 @@ namespace galneTra
 				{
 					if (this.webBrowser1.Url.OriginalString.IndexOf("pageMenu.html") >= 0)
 					{
-						string url = Globals.getDirectories().GUIdirPath + "\\web\\pageMenu.html";
+						string url = Globals.getDirectories().GUIdirPath + "/web/pageMenu.html";
 						Utils.mySetWebBroser(this.webBrowser1, url, sUrl);
 					}
 					else if (this.webBrowser1.Url.OriginalString.IndexOf("pageStandby01.html") < 0)
@@ -2643,7 +2643,7 @@ namespace galneTra
 			this.calvivel_CreditUpdate_GUI = false;
 
 			const string sTitle = "meta name=\"calvivelCreditLabel\"";
-			if (System.IO.File.ReadAllText(Globals.getDirectories().GUIdirPath + "\\web\\pageMenu.js").Contains("calvivel_CreditUpdate"))
+			if (System.IO.File.ReadAllText(Globals.getDirectories().GUIdirPath + "/web/pageMenu.js").Contains("calvivel_CreditUpdate"))
 			{
 				Globals.DEBUGMSG("Form38 => Found calvivel_CreditUpdate() in javascript", System.Drawing.Color.BlueViolet);
 				this.labelCredit.Location = new System.Drawing.Point(0, VMCConfig.getScreenH() + 40);//y
@@ -3204,7 +3204,7 @@ namespace galneTra
 		{
 			this.isGUIHandlingBigMsg = false;
 			const string sTitle = "UserMessageHandler_bigMsg";
-			if (System.IO.File.ReadAllText(Globals.getDirectories().GUIdirPath + "\\web\\pageMenu.js").Contains(sTitle))
+			if (System.IO.File.ReadAllText(Globals.getDirectories().GUIdirPath + "/web/pageMenu.js").Contains(sTitle))
 			{
 				Globals.DEBUGMSG("Form38 => Found UserMessageHandler_bigMsg() in javascript", System.Drawing.Color.BlueViolet);
 				this.isGUIHandlingBigMsg = true;
@@ -3232,7 +3232,7 @@ namespace galneTra
 			this.labelNoRest.Height = 32;
 			this.isGUIHandlingMsgNoRest = false;
 			const string sTitle = "UserMessageHandler_noRest";
-			if (System.IO.File.ReadAllText(Globals.getDirectories().GUIdirPath + "\\web\\pageMenu.js").Contains(sTitle))
+			if (System.IO.File.ReadAllText(Globals.getDirectories().GUIdirPath + "/web/pageMenu.js").Contains(sTitle))
 			{
 				Globals.DEBUGMSG("Form38 => Found UserMessageHandler_noRest() in javascript", System.Drawing.Color.BlueViolet);
 				this.isGUIHandlingMsgNoRest = true;

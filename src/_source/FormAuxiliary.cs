@@ -17,7 +17,7 @@ namespace galneTra
         {
             InitializeComponent();
 
-            string pathManual = Globals.getDirectories().ManualDirPath + "\\index.html";
+            string pathManual = Globals.getDirectories().ManualDirPath + "/index.html";
             if (!File.Exists(pathManual))
             {
                 isManualPresent = false;

@@ -20,7 +20,7 @@ namespace galneTra
                 VersionInfo.getGPU_FW_DateCompiled();
                 if (VersionInfo.isWin10())
                 {
-                    string batchFile = exeDir + "\\win10_no_popup.bat";
+                    string batchFile = exeDir + "/win10_no_popup.bat";
                     createBatch_win10_disable_popup(batchFile);
                     executeBatch(batchFile);
                 }
@@ -35,9 +35,9 @@ namespace galneTra
 
                 if (Utils.trySetVideoResolutionBasedOnGUI())
                 {
-                    string parentDir = exeDir.Substring(0, exeDir.LastIndexOf("\\"));
+                    string parentDir = exeDir.Substring(0, exeDir.LastIndexOf(Path.DirectorySeparatorChar));
                     Process boot = new Process();
-                    boot.StartInfo.FileName = parentDir + "\\rheaBoot\\rheaPcVMCboot.exe";
+                    boot.StartInfo.FileName = parentDir + "/rheaBoot/rheaPcVMCboot.exe";
                     boot.Start();
                     Application.Exit();
                     return;
@@ -47,9 +47,9 @@ namespace galneTra
             }
             catch
             {
-                string parentDir = exeDir.Substring(0, exeDir.LastIndexOf("\\"));
+                string parentDir = exeDir.Substring(0, exeDir.LastIndexOf(Path.DirectorySeparatorChar));
                 Process boot = new Process();
-                boot.StartInfo.FileName = parentDir + "\\rheaBoot\\rheaPcVMCboot.exe";
+                boot.StartInfo.FileName = parentDir + "/rheaBoot/rheaPcVMCboot.exe";
                 boot.Start();
                 Application.Exit();
             }

@@ -29,11 +29,11 @@ namespace galneTra
             {
                 if (VersionInfo.isWin10())
                 {
-                    pathDir = @"D:\Touch_firmware\ucnano_23.6_win10\ucnano_23.6_win10_OK";
+                    pathDir = @"D:/Touch_firmware/ucnano_23.6_win10/ucnano_23.6_win10_OK";
                 }
                 else
                 {
-                    pathDir = @"D:\Touch_firmware\ucnano_23.6_XP";
+                    pathDir = @"D:/Touch_firmware/ucnano_23.6_XP";
                 }
 
                 fileName = "Burn 4+1+X NonStopBatch.bat";
@@ -92,7 +92,7 @@ namespace galneTra
 
         private void btnZCC236sx_Click(object sender, EventArgs e)
         {
-            string sPath = Path.Combine(Globals.getDirectories().parentRoot, "Touch_firmware\\ZCC-23.6-90sx");
+            string sPath = Path.Combine(Globals.getDirectories().parentRoot, "Touch_firmware/ZCC-23.6-90sx");
             string sFile = "One_Button_Update_FW.bat";
             if (File.Exists(Path.Combine(sPath, sFile)))
             {

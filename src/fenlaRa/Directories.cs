@@ -157,52 +157,52 @@ namespace galneTra
             m = thisExe.GetModules();
             //	Directory di acquisizione parametri
             WorkingDir = Path.GetDirectoryName(m[0].FullyQualifiedName);
-            parentRoot = WorkingDir.Substring(0, WorkingDir.LastIndexOf("\\"));
+            parentRoot = WorkingDir.Substring(0, WorkingDir.LastIndexOf(Path.DirectorySeparatorChar));
             //
-            this.GUIdirPath = parentRoot + "\\calvivelGUI";
-            this.autoUpdatePath = parentRoot + "\\auto";
+            this.GUIdirPath = parentRoot + "/calvivelGUI";
+            this.autoUpdatePath = parentRoot + "/auto";
 
 
 
 
-            Web01Standby = GUIdirPath + "\\web\\pageStandby01.html";
-            Web01Standby_NoRest = GUIdirPath + "\\web\\pageStandby01_NoRest.html";
-            Web01Standby_NoCoinMech = GUIdirPath + "\\web\\pageStandby01_NoCoinMech.html";
+            Web01Standby = GUIdirPath + "/web/pageStandby01.html";
+            Web01Standby_NoRest = GUIdirPath + "/web/pageStandby01_NoRest.html";
+            Web01Standby_NoCoinMech = GUIdirPath + "/web/pageStandby01_NoCoinMech.html";
 
-            Web02InsertCoin = GUIdirPath + "\\web\\pageInsertCoin01.html";
-            Web02InsertCoin_NoRest = GUIdirPath + "\\web\\pageInsertCoin01_NoRest.html";
-            Web02InsertCoin_NoCoinMech = GUIdirPath + "\\web\\pageInsertCoin01_NoCoinMech.html";
+            Web02InsertCoin = GUIdirPath + "/web/pageInsertCoin01.html";
+            Web02InsertCoin_NoRest = GUIdirPath + "/web/pageInsertCoin01_NoRest.html";
+            Web02InsertCoin_NoCoinMech = GUIdirPath + "/web/pageInsertCoin01_NoCoinMech.html";
 
-            Web03Credit = GUIdirPath + "\\web\\pageCredit01.html";
+            Web03Credit = GUIdirPath + "/web/pageCredit01.html";
             if (File.Exists(Web03Credit) == false)
                 Web03Credit = "";
 
-            Web20OutOfOrder = GUIdirPath + "\\web\\pageOutOfOrder01.html";
-            Web21SelNotAvailable = GUIdirPath + "\\web\\pageSelNotAvailable.html";
+            Web20OutOfOrder = GUIdirPath + "/web/pageOutOfOrder01.html";
+            Web21SelNotAvailable = GUIdirPath + "/web/pageSelNotAvailable.html";
             if (File.Exists(Web21SelNotAvailable) == false)
                 Web21SelNotAvailable = "";
-            Web25Ticket = GUIdirPath + "\\web\\pageSelTicket.html";
-            Web32ProgResetBB = GUIdirPath + "\\web\\pageProg02ResetBB.html";
+            Web25Ticket = GUIdirPath + "/web/pageSelTicket.html";
+            Web32ProgResetBB = GUIdirPath + "/web/pageProg02ResetBB.html";
 
             //20160630 Browser2
-            Browser2_Web01Standby = GUIdirPath + "\\web\\Web2_pageStandby01.html";
+            Browser2_Web01Standby = GUIdirPath + "/web/Web2_pageStandby01.html";
 
-            EWF_FilePhase1 = parentRoot + "\\EWF01.txt";
-            EWF_FilePhase1b = parentRoot + "\\EWF01b.txt";
-            EWF_FilePhase2 = parentRoot + "\\EWF02.txt";
+            EWF_FilePhase1 = parentRoot + "/EWF01.txt";
+            EWF_FilePhase1b = parentRoot + "/EWF01b.txt";
+            EWF_FilePhase2 = parentRoot + "/EWF02.txt";
 
-            dataFileDirectoryPath = parentRoot + "\\calvivelData";
-            msgFileDirectoryPath = this.parentRoot + "\\calvivelMessages";
-            FirmwareCPUDirectoryPath = parentRoot + "\\calvivelFirmwareCPU01";
-            dataAuditDirectoryPath = parentRoot + "\\calvivelDataAudit";
-            ManualDirPath = parentRoot + "\\calvivelManual";
-            WebUpdater_NetworkConfigDirectoryPath = this.parentRoot + "\\calvivelNetwork";
-            WebUpdater_NetworkConfigFileFullPath = this.WebUpdater_NetworkConfigDirectoryPath + "\\" + WebUpdater_NetworkConfigFileName;
+            dataFileDirectoryPath = parentRoot + "/calvivelData";
+            msgFileDirectoryPath = this.parentRoot + "/calvivelMessages";
+            FirmwareCPUDirectoryPath = parentRoot + "/calvivelFirmwareCPU01";
+            dataAuditDirectoryPath = parentRoot + "/calvivelDataAudit";
+            ManualDirPath = parentRoot + "/calvivelManual";
+            WebUpdater_NetworkConfigDirectoryPath = this.parentRoot + "/calvivelNetwork";
+            WebUpdater_NetworkConfigFileFullPath = this.WebUpdater_NetworkConfigDirectoryPath + "/" + WebUpdater_NetworkConfigFileName;
         }
 
         public string getOSResetLicenseStatusFileName()
         {
-            return this.parentRoot + "\\osresetLicense.txt";
+            return this.parentRoot + "/osresetLicense.txt";
         }
 
         #endregion costruttore
@@ -217,28 +217,28 @@ namespace galneTra
 
         public string GetSelWebPage(byte SelNum)
         {
-            if (File.Exists(GUIdirPath + "\\web\\pageSel" + SelNum.ToString().PadLeft(2, '0') + ".html") == false)
+            if (File.Exists(GUIdirPath + "/web/pageSel" + SelNum.ToString().PadLeft(2, '0') + ".html") == false)
                 SelNum = 1;
-            return GUIdirPath + "\\web\\pageSel" + SelNum.ToString().PadLeft(2, '0') + ".html";
+            return GUIdirPath + "/web/pageSel" + SelNum.ToString().PadLeft(2, '0') + ".html";
         }
 
         public string GetSelEndWebPage(byte SelNum)
         {
-            if (File.Exists(GUIdirPath + "\\web\\pageSelEnd" + SelNum.ToString().PadLeft(2, '0') + ".html") == false)
+            if (File.Exists(GUIdirPath + "/web/pageSelEnd" + SelNum.ToString().PadLeft(2, '0') + ".html") == false)
                 SelNum = 1;
-            return GUIdirPath + "\\web\\pageSelEnd" + SelNum.ToString().PadLeft(2, '0') + ".html";
+            return GUIdirPath + "/web/pageSelEnd" + SelNum.ToString().PadLeft(2, '0') + ".html";
         }
 
         public string GetSelFinalWebPage(byte SelNum)
         {
-            if (File.Exists(GUIdirPath + "\\web\\pageSelFinal" + SelNum.ToString().PadLeft(2, '0') + ".html") == false)
+            if (File.Exists(GUIdirPath + "/web/pageSelFinal" + SelNum.ToString().PadLeft(2, '0') + ".html") == false)
                 SelNum = 1;
-            return GUIdirPath + "\\web\\pageSelFinal" + SelNum.ToString().PadLeft(2, '0') + ".html";
+            return GUIdirPath + "/web/pageSelFinal" + SelNum.ToString().PadLeft(2, '0') + ".html";
         }
 
         public string GetSelInfo_WebPage(byte SelNum)
         {
-            string path = GUIdirPath + "\\web\\pageSel_Info_" + SelNum.ToString().PadLeft(2, '0') + ".html";
+            string path = GUIdirPath + "/web/pageSel_Info_" + SelNum.ToString().PadLeft(2, '0') + ".html";
             if (File.Exists(path) == false)
                 return "";
             else
@@ -248,15 +248,15 @@ namespace galneTra
         public string GetWinGameWebPage(ushort WinGameIndex)
         {
             string suffix = "";
-            if (File.Exists(GUIdirPath + "\\web\\pageSelWinGame" + (WinGameIndex + 1).ToString().PadLeft(2, '0') + ".html") == true)
+            if (File.Exists(GUIdirPath + "/web/pageSelWinGame" + (WinGameIndex + 1).ToString().PadLeft(2, '0') + ".html") == true)
                 suffix = (WinGameIndex + 1).ToString().PadLeft(2, '0');
             else
-                if (File.Exists(GUIdirPath + "\\web\\pageSelWinGame01.html") == true)
+                if (File.Exists(GUIdirPath + "/web/pageSelWinGame01.html") == true)
                     suffix = "01";
                 else
-                    if (File.Exists(GUIdirPath + "\\web\\pageSelWinGame.html") == true)
-                        return GUIdirPath + "\\web\\pageSelWinGame.html";
-            return GUIdirPath + "\\web\\pageSelWinGame" + suffix + ".html";
+                    if (File.Exists(GUIdirPath + "/web/pageSelWinGame.html") == true)
+                        return GUIdirPath + "/web/pageSelWinGame.html";
+            return GUIdirPath + "/web/pageSelWinGame" + suffix + ".html";
         }
 
 
@@ -268,7 +268,7 @@ namespace galneTra
                 string line = null;
                 StreamReader srHtmlPage;
                 string htmlPagePath;
-                htmlPagePath = GUIdirPath + "\\web\\pageSel" + SelNum.ToString().PadLeft(2, '0') + ".html";
+                htmlPagePath = GUIdirPath + "/web/pageSel" + SelNum.ToString().PadLeft(2, '0') + ".html";
                 if (File.Exists(htmlPagePath) == false)
                 {
                     return false;
@@ -360,7 +360,7 @@ namespace galneTra
                 else
                     partialHtmlPath = partialHtmlPath.Substring(2);
                 partialHtmlPath = reference + partialHtmlPath;
-                partialHtmlPath = partialHtmlPath.Replace("/", "\\");
+                partialHtmlPath = partialHtmlPath.Replace('/', Path.DirectorySeparatorChar);
                 if (File.Exists(partialHtmlPath))
                     b = true;
                 else
@@ -575,14 +575,14 @@ namespace galneTra
         }
 
 
-        public string AutoUpgradeCpuFileName() { return autoUpdatePath + "\\UpdateCPU.mhx"; }
-        public string AutoUpgradeGpuFileName() { return autoUpdatePath + "\\UpdateGPU.mh4"; }
-        public string AutoUpdateSettingsFileName() { return autoUpdatePath + "\\UpdateSettings.da2"; }
-        public string AutoUpgradeGuiFileName() { return autoUpdatePath + "\\UpdateGUI.zip"; }
+        public string AutoUpgradeCpuFileName() { return autoUpdatePath + "/UpdateCPU.mhx"; }
+        public string AutoUpgradeGpuFileName() { return autoUpdatePath + "/UpdateGPU.mh4"; }
+        public string AutoUpdateSettingsFileName() { return autoUpdatePath + "/UpdateSettings.da2"; }
+        public string AutoUpgradeGuiFileName() { return autoUpdatePath + "/UpdateGUI.zip"; }
 
         public string UpgraderFileNameWithPath() { return WorkingDir + UpgraderFileName(); }
 
-        public string UpgraderFileName() { return "\\driver\\GpuUpgrader.exe"; }
+        public string UpgraderFileName() { return "/driver/GpuUpgrader.exe"; }
 
 
 

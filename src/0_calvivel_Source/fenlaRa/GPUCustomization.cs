@@ -44,7 +44,7 @@ namespace galneTra
         {
             setDefault();
 
-            string path = calvivelFolderNoSlash + "\\calvivelCustomization\\customization.xml";
+            string path = calvivelFolderNoSlash + "/calvivelCustomization/customization.xml";
 
             System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
 

@@ -430,12 +430,12 @@ namespace galneTra
             Process process = new Process();
             if (VersionInfo.isWin10())
             {
-                process.StartInfo.FileName = "C:\\WINDOWS\\system32\\uwfmgr.exe";
+                process.StartInfo.FileName = "C:/WINDOWS/system32/uwfmgr.exe";
                 process.StartInfo.Arguments = " volume protect C:";
             }
             else
             {
-                process.StartInfo.FileName = "C:\\WINDOWS\\system32\\ewfmgr.exe";
+                process.StartInfo.FileName = "C:/WINDOWS/system32/ewfmgr.exe";
                 process.StartInfo.Arguments = " c: -enable";
             }
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
@@ -463,12 +463,12 @@ namespace galneTra
             Process process = new Process();
             if (VersionInfo.isWin10())
             {
-                process.StartInfo.FileName = "C:\\WINDOWS\\system32\\uwfmgr.exe";
+                process.StartInfo.FileName = "C:/WINDOWS/system32/uwfmgr.exe";
                 process.StartInfo.Arguments = " volume unprotect C:";
             }
             else
             {
-                process.StartInfo.FileName = "C:\\WINDOWS\\system32\\ewfmgr.exe";
+                process.StartInfo.FileName = "C:/WINDOWS/system32/ewfmgr.exe";
                 process.StartInfo.Arguments = " c: -commitanddisable";
             }
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
@@ -478,7 +478,7 @@ namespace galneTra
         static public void EWF_RestartOS_StartProcess()
         {
             Process process = new Process();
-            process.StartInfo.FileName = "C:\\WINDOWS\\system32\\shutdown.exe";
+            process.StartInfo.FileName = "C:/WINDOWS/system32/shutdown.exe";
             System.Windows.Forms.Application.DoEvents();
             System.GC.Collect();
             System.GC.WaitForPendingFinalizers();
@@ -1113,7 +1113,7 @@ namespace galneTra
 
         public static string BootProgramFileName()
         {
-            return getDirectories().parentRoot + "\\calvivelBoot\\calvivelPcVMCboot.exe";
+            return getDirectories().parentRoot + "/calvivelBoot/calvivelPcVMCboot.exe";
         }
 
         public static void RestartBoot()
@@ -1141,7 +1141,7 @@ namespace galneTra
 
 
             //se non esiste il file di boot uso il programma aggiornatore come boot
-            string filename = dirs.parentRoot + "\\calvivelBoot\\calvivelPcVMCboot.exe";
+            string filename = dirs.parentRoot + "/calvivelBoot/calvivelPcVMCboot.exe";
 
             if (!System.IO.File.Exists(filename))
             {

@@ -87,7 +87,7 @@ namespace galneTra
 
             try
             {
-                string fileName = "c:\\BoardVer.txt";
+                string fileName = "c:/BoardVer.txt";
                 if(! System.IO.File.Exists(fileName))
                 {
                     return OSversion;

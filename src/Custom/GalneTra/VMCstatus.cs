@@ -1332,7 +1332,7 @@ namespace galneTra
                         this.getVMCDataAudit().WriteEvent_Error(VMCdataAudit.ErrorDeviceCode.EspressoGroup, this.GroupEspressoCode, this.GroupEspressoType);
                         if ((this.GroupEspressoCode == 8) && (this.getVMCDataFile().VMCxxx.AutoRestart != 0))
                         {
-                            string path = Globals.getDirectories().dataAuditDirectoryPath + @"\OH.txt";
+                            string path = Globals.getDirectories().dataAuditDirectoryPath + @"/OH.txt";
                             if (!File.Exists(path))
                             {
                                 using (StreamWriter writer = File.CreateText(path))

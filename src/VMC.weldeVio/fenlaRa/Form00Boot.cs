@@ -15,14 +15,14 @@ namespace galneTra {
         //
         bool bUSBPenDriveHasNetworkFolder = false;
         public static string FolderPenDrive = "e:";
-        public static string FolderVMCSettingsPenDrive = FolderPenDrive + "\\rhea\\rheaData";
-        public static string FolderFirmwareCPUPenDrive = FolderPenDrive + "\\rhea\\rheaFirmwareCPU01";
-        public static string FolderGUIPenDrive = FolderPenDrive + "\\rhea\\rheaGUI";
-        public static string FolderNetworkSettingsPenDrive = FolderPenDrive + "\\rhea\\rheaNetwork";
-        public static string FolderGUIPenDriveAuto = FolderPenDrive + "\\rhea\\rheaGUIAuto";
-        public static String FolderMsgPenDrive = FolderPenDrive + "\\rhea\\rheaMessages";
-        public static String FolderDAPenDrive = FolderPenDrive + "\\rhea\\rheaDataAudit";
-        public static string FolderManualPenDrive = FolderPenDrive + "\\rhea\\rheaManual";
+        public static string FolderVMCSettingsPenDrive = FolderPenDrive + "/rhea/rheaData";
+        public static string FolderFirmwareCPUPenDrive = FolderPenDrive + "/rhea/rheaFirmwareCPU01";
+        public static string FolderGUIPenDrive = FolderPenDrive + "/rhea/rheaGUI";
+        public static string FolderNetworkSettingsPenDrive = FolderPenDrive + "/rhea/rheaNetwork";
+        public static string FolderGUIPenDriveAuto = FolderPenDrive + "/rhea/rheaGUIAuto";
+        public static String FolderMsgPenDrive = FolderPenDrive + "/rhea/rheaMessages";
+        public static String FolderDAPenDrive = FolderPenDrive + "/rhea/rheaDataAudit";
+        public static string FolderManualPenDrive = FolderPenDrive + "/rhea/rheaManual";
 
         private string _abortErrorMsg = String.Empty;
         private string _currentMsg = String.Empty;
@@ -99,7 +99,7 @@ namespace galneTra {
 
             this.ResumeLayout(true);
 
-            if (File.Exists(FolderDAPenDrive + "\\rheaFullResetDA.res")) {
+            if (File.Exists(FolderDAPenDrive + "/rheaFullResetDA.res")) {
                 this.buttonFullResetDA.Visible = true;
             }
 
@@ -144,7 +144,7 @@ namespace galneTra {
 
                 if (myList.Length != 0) {
                     foreach (String myStr in myList) {
-                        String shortName = myStr.Substring(1 + myStr.LastIndexOf("\\"));
+                        String shortName = myStr.Substring(1 + myStr.LastIndexOf(Path.DirectorySeparatorChar));
                         if (Path.GetExtension(shortName).ToLower() == ".da2") {
                             this.listBoxVMCSettingsfiles.Items.Add(shortName);
                         } else if (string.Compare(shortName, NOME_FILE_ID_A_B_C_D, true)==0 && idABCD.timer==null) { // verifico se presente file di personalizzazione IDs ABCD
@@ -164,7 +164,7 @@ namespace galneTra {
                 if (myList.Length != 0) {
                     foreach (String myStr in myList) {
                         if (Path.GetExtension(myStr).ToLower() == ".txt") {
-                            this.listBoxVMCSettingsfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf("\\")));
+                            this.listBoxVMCSettingsfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf(Path.DirectorySeparatorChar)));
                         }
                     }
                     if (this.listBoxVMCSettingsfiles.Items.Count > 0) {
@@ -181,7 +181,7 @@ namespace galneTra {
                 if (myList.Length != 0) {
                     foreach (String myStr in myList) {
                         if (Path.GetExtension(myStr).ToLower() == ".mhx" || Path.GetExtension(myStr).ToLower() == ".hex") {
-                            this.listBoxFirmwareCPUfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf("\\")));
+                            this.listBoxFirmwareCPUfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf(Path.DirectorySeparatorChar)));
                         }
                     }
                     if (this.listBoxFirmwareCPUfiles.Items.Count > 0) {
@@ -197,8 +197,8 @@ namespace galneTra {
 
                 if (myList.Length != 0) {
                     foreach (String myStr in myList) {
-                        if (Directory.Exists(myStr + "\\web")) {
-                            this.listBoxGUIfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf("\\")));
+                        if (Directory.Exists(myStr + "/web")) {
+                            this.listBoxGUIfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf(Path.DirectorySeparatorChar)));
                         }
                     }
                     if (this.listBoxGUIfiles.Items.Count > 0) {
@@ -214,7 +214,7 @@ namespace galneTra {
 
                 if (myList.Length != 0) {
                     foreach (String myStr in myList) {
-                        this.listBoxMsgfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf("\\")));
+                        this.listBoxMsgfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf(Path.DirectorySeparatorChar)));
                     }
                     if (this.listBoxMsgfiles.Items.Count > 0) {
                         this.listBoxMsgfiles.SelectedIndex = 0;
@@ -229,7 +229,7 @@ namespace galneTra {
 
                 if (myList.Length != 0) {
                     foreach (String myStr in myList) {
-                        this.listBoxManualfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf("\\")));
+                        this.listBoxManualfiles.Items.Add(myStr.Substring(1 + myStr.LastIndexOf(Path.DirectorySeparatorChar)));
                     }
                     if (this.listBoxManualfiles.Items.Count > 0) {
                         this.listBoxManualfiles.SelectedIndex = 0;
@@ -241,19 +241,19 @@ namespace galneTra {
             try { // labels with info on file currently in use
                 string currentDa2 = getVMCDataFile().getCurrentDa2FilePathAndName();
                 if (currentDa2 != "")
-                    labelSelectVMCSettings.Text += String.Format("  ({0}: {1})", this.TRANSLATE(eMsgProg.Boot_Current), currentDa2.Substring(currentDa2.LastIndexOf("\\") + 1));
+                    labelSelectVMCSettings.Text += String.Format("  ({0}: {1})", this.TRANSLATE(eMsgProg.Boot_Current), currentDa2.Substring(currentDa2.LastIndexOf(Path.DirectorySeparatorChar) + 1));
 
                 if (Directory.Exists(Globals.getDirectories().FirmwareCPUDirectoryPath)) {
                     string[] currentFirmware = Directory.GetFiles(Globals.getDirectories().FirmwareCPUDirectoryPath);
                     Array.Sort(currentFirmware, new System.Collections.CaseInsensitiveComparer());
                     if (currentFirmware.Length > 0) {
-                        labelSelectFirmwareCPU.Text += String.Format("  ({0}: {1})", this.TRANSLATE(eMsgProg.Boot_Current), currentFirmware[0].Substring(currentFirmware[0].LastIndexOf("\\") + 1));
+                        labelSelectFirmwareCPU.Text += String.Format("  ({0}: {1})", this.TRANSLATE(eMsgProg.Boot_Current), currentFirmware[0].Substring(currentFirmware[0].LastIndexOf(Path.DirectorySeparatorChar) + 1));
                     }
                 }
                 if (Utils.LocalMsgFilePath != string.Empty) {
                     labelSelectMsg.Text += String.Format("  ({0}: )", this.TRANSLATE(eMsgProg.Boot_Current));
                     if (!string.IsNullOrEmpty(Utils.LocalXmlFileName))
-                        labelSelectMsg.Text += Utils.LocalXmlFileName.Substring(Utils.LocalXmlFileName.LastIndexOf("\\") + 1);
+                        labelSelectMsg.Text += Utils.LocalXmlFileName.Substring(Utils.LocalXmlFileName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                 }
             } catch {
             }
@@ -439,9 +439,9 @@ namespace galneTra {
             string myFilename = this.listBoxVMCSettingsfiles.SelectedItem.ToString();
             string myFullFileName = "";
             if (this.showWebUpdaterStuff() && myFilename.ToLower().Contains(".txt")) { // is a network config file
-                myFullFileName = FolderNetworkSettingsPenDrive + "\\" + myFilename;
+                myFullFileName = FolderNetworkSettingsPenDrive + "/" + myFilename;
             } else // is a data file
-                myFullFileName = FolderVMCSettingsPenDrive + "\\" + myFilename;
+                myFullFileName = FolderVMCSettingsPenDrive + "/" + myFilename;
 
             if (!File.Exists(myFullFileName)) {
                 this.labelSettings.Text = "file not found: " + myFullFileName;
@@ -501,8 +501,8 @@ namespace galneTra {
             }
 
             // salvataggio nuovo file
-            String myShortFilename = fileName.Substring(fileName.LastIndexOf("\\"));
-            String myLocalDataFileFullPathAndFileName = Globals.getDirectories().dataFileDirectoryPath + "\\" + myShortFilename;
+            String myShortFilename = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar));
+            String myLocalDataFileFullPathAndFileName = Globals.getDirectories().dataFileDirectoryPath + "/" + myShortFilename;
             File.Copy(fileName, myLocalDataFileFullPathAndFileName);
 
             int myErrCode = 0;
@@ -568,13 +568,13 @@ namespace galneTra {
 
             try {
                 string myFullFilename = myFilename[0];
-                string myShortFilename = myFullFilename.Substring(1 + myFullFilename.LastIndexOf("\\"));
+                string myShortFilename = myFullFilename.Substring(1 + myFullFilename.LastIndexOf(Path.DirectorySeparatorChar));
                 myShortFilename = myShortFilename.Substring(0, myShortFilename.Length - 4);
                 string copyPath;
                 int myCounter = 0;
 
                 do {
-                    copyPath = FolderVMCSettingsPenDrive + "\\" + myShortFilename + "_Read" + myCounter.ToString() + ".da2";
+                    copyPath = FolderVMCSettingsPenDrive + "/" + myShortFilename + "_Read" + myCounter.ToString() + ".da2";
                     myCounter++;
                 } while (File.Exists(copyPath));
 
@@ -605,7 +605,7 @@ namespace galneTra {
                 return;
 
             string myFilename = this.listBoxFirmwareCPUfiles.SelectedItem.ToString();
-            string myFullFileName = FolderFirmwareCPUPenDrive + "\\" + myFilename;
+            string myFullFileName = FolderFirmwareCPUPenDrive + "/" + myFilename;
 
             if (!File.Exists(myFullFileName))
                 return;
@@ -637,9 +637,9 @@ namespace galneTra {
                 }
 
                 // salvataggio nuovo file
-                String myShortFilename = fullFileName.Substring(fullFileName.LastIndexOf("\\"));
-                File.Copy(fullFileName, Globals.getDirectories().FirmwareCPUDirectoryPath + "\\" + myShortFilename, true);
-                CPUFirmFile = Globals.getDirectories().FirmwareCPUDirectoryPath + "\\" + myShortFilename;
+                String myShortFilename = fullFileName.Substring(fullFileName.LastIndexOf(Path.DirectorySeparatorChar));
+                File.Copy(fullFileName, Globals.getDirectories().FirmwareCPUDirectoryPath + "/" + myShortFilename, true);
+                CPUFirmFile = Globals.getDirectories().FirmwareCPUDirectoryPath + "/" + myShortFilename;
 
                 flag_8bit = 0;
                 if (autoUpdateRunning) {
@@ -1261,7 +1261,7 @@ namespace galneTra {
                 TypeOfGUIupdate = 1; //complete
             else
                 TypeOfGUIupdate = 2; //incremental
-            if (!this.UpgradeGUI(FolderGUIPenDrive + "\\" + myFilename))
+            if (!this.UpgradeGUI(FolderGUIPenDrive + "/" + myFilename))
                 this.OperationActive = false;
         }
 
@@ -1294,7 +1294,7 @@ namespace galneTra {
             int myCounter = 0;
 
             do {
-                copyPath = FolderGUIPenDrive + "\\GUI_Read_" + myCounter.ToString();
+                copyPath = FolderGUIPenDrive + "/GUI_Read_" + myCounter.ToString();
                 myCounter++;
             } while (Directory.Exists(copyPath));
 
@@ -1355,7 +1355,7 @@ namespace galneTra {
                     String destName = "";
                     int i = 1;
                     do {
-                        destName = Globals.getDirectories().parentRoot + "\\rheaGUI_bad" + i.ToString();
+                        destName = Globals.getDirectories().parentRoot + "/rheaGUI_bad" + i.ToString();
                         i++;
                     } while (Directory.Exists(destName));
 
@@ -1367,7 +1367,7 @@ namespace galneTra {
                 TopMost = false;
                 this.labelUpdatingGUI.Text += " - launched chkntfs - please remove usb and click on 'restart'";
                 Process chkntfs = new Process();
-                chkntfs.StartInfo.FileName = "C:\\WINDOWS\\system32\\chkntfs.exe";
+                chkntfs.StartInfo.FileName = "C:/WINDOWS/system32/chkntfs.exe";
                 chkntfs.StartInfo.Arguments = "/x d:";
                 chkntfs.Start();
 #endregion
@@ -1457,7 +1457,7 @@ namespace galneTra {
                         //Now that the target DIRECTORY is there,
                         //build all sub-directories right away.
                         // If not exists, create the folder in the target
-                        String tempDestinationDir = directoryToCopy.FullName + @"\" + dir.FullName.Remove(0, directory.FullName.Length);
+                        String tempDestinationDir = directoryToCopy.FullName + @"/" + dir.FullName.Remove(0, directory.FullName.Length);
                         if (!Directory.Exists(tempDestinationDir)) { Directory.CreateDirectory(tempDestinationDir); }
                     }
                 }
@@ -1469,7 +1469,7 @@ namespace galneTra {
                         //Now that the target DIRECTORY is there,
                         //copy all files into their new directory.
                         //If not exists, or Overwrite is set to true, write file to new directory.
-                        string tempFilePath = directoryToCopy.FullName + @"\" + file.FullName.Remove(0, directory.FullName.Length);
+                        string tempFilePath = directoryToCopy.FullName + @"/" + file.FullName.Remove(0, directory.FullName.Length);
                         if (Overwrite) { file.CopyTo(tempFilePath, true); }
                         else { if (!File.Exists(tempFilePath)) { file.CopyTo(tempFilePath, true); } }
                         _elementsProcessed++;
@@ -1505,7 +1505,7 @@ namespace galneTra {
                 return;
             this.OperationActive = true;
             String myFilename = this.listBoxManualfiles.SelectedItem.ToString();
-            myFullDirName = FolderManualPenDrive + "\\" + myFilename;
+            myFullDirName = FolderManualPenDrive + "/" + myFilename;
 
             if (!Directory.Exists(myFullDirName)) {
                 this.OperationActive = false;
@@ -1630,13 +1630,13 @@ namespace galneTra {
             this.labelMsg.Visible = true;
 
             string myFullFilename = myFilename[0];
-            string myShortFilename = myFullFilename.Substring(1 + myFullFilename.LastIndexOf("\\"));
+            string myShortFilename = myFullFilename.Substring(1 + myFullFilename.LastIndexOf(Path.DirectorySeparatorChar));
             myShortFilename = myShortFilename.Substring(0, myShortFilename.IndexOf("."));
             string copyPath;
             int myCounter = 0;
 
             do {
-                copyPath = FolderMsgPenDrive + "\\" + myShortFilename + "_Read" + myCounter.ToString() + ".xml";
+                copyPath = FolderMsgPenDrive + "/" + myShortFilename + "_Read" + myCounter.ToString() + ".xml";
                 myCounter++;
             } while (File.Exists(copyPath));
 
@@ -1662,7 +1662,7 @@ namespace galneTra {
 
                 int i;
                 for (i = 1; i <= NumMaxDAperKey; i++) {
-                    myPath = FolderDAPenDrive + "\\" + i.ToString().PadLeft(3, '0');
+                    myPath = FolderDAPenDrive + "/" + i.ToString().PadLeft(3, '0');
                     if (!Directory.Exists(myPath)) {
                         break;
                     }
@@ -1731,7 +1731,7 @@ namespace galneTra {
                     string myOriginalFolder = Globals.getDirectories().dataAuditDirectoryPath;
                     if (XdirectoryCopy(myOriginalFolder, myDestinationFolder, "*", "*", true, 100) == true) {
                         string currentDa2 = getVMCDataFile().getCurrentDa2FilePathAndName();
-                        string myDaFileName = currentDa2.Substring(1 + currentDa2.LastIndexOf("\\"));
+                        string myDaFileName = currentDa2.Substring(1 + currentDa2.LastIndexOf(Path.DirectorySeparatorChar));
                         File.Copy(currentDa2, Path.Combine(myDestinationFolder, myDaFileName));
                         _elementsProcessed += 1; // aggiungo per copia file Data Analysis (giusto per non lasciare barra di progressione a 0% x troppo tempo)
                     }
@@ -2186,14 +2186,14 @@ namespace galneTra {
         public static void EWF_Prepare_StartProcess(int p_OS_ver) {
             if (p_OS_ver < VersionInfo.getWin10_min_os_version()) {
                 Process ewf_prepare = new Process();
-                ewf_prepare.StartInfo.FileName = "C:\\WINDOWS\\system32\\rundll32.exe";
+                ewf_prepare.StartInfo.FileName = "C:/WINDOWS/system32/rundll32.exe";
                 ewf_prepare.StartInfo.Arguments = " ewfdll.dll,ConfigureEwf";
                 ewf_prepare.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                 ewf_prepare.Start();
             }
             else {
                 Process ewf_prepare = new Process();
-                ewf_prepare.StartInfo.FileName = "C:\\WINDOWS\\system32\\uwfmgr.exe";
+                ewf_prepare.StartInfo.FileName = "C:/WINDOWS/system32/uwfmgr.exe";
                 ewf_prepare.StartInfo.Arguments = " filter enable";
                 ewf_prepare.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                 ewf_prepare.Start();
@@ -2237,17 +2237,17 @@ namespace galneTra {
         private void buttonVideoUtilities_Click(object sender, EventArgs e) {
             Globals.setTopMost(false);
             Process videoutilities = new Process();
-            string utilityPath = "C:\\VideoDriver_V2\\Utilities\\EMGDGUI.exe";
+            string utilityPath = "C:/VideoDriver_V2/Utilities/EMGDGUI.exe";
             if (Globals.getGPUBoardVer() == 0) { // V1
-                utilityPath = "C:\\VideoDriver_V1\\Utilities\\IEGDGUI.exe";
+                utilityPath = "C:/VideoDriver_V1/Utilities/IEGDGUI.exe";
             }
 #region controllo se windows10 per aprire la new UI
             if (VersionInfo.isWin10()) {
-                utilityPath = "C:\\Windows\\System32\\GfxUIEx.exe";
+                utilityPath = "C:/Windows/System32/GfxUIEx.exe";
             }
 #endregion
             if (!File.Exists(utilityPath)) {
-                utilityPath = "C:\\WINDOWS\\explorer.exe";
+                utilityPath = "C:/WINDOWS/explorer.exe";
             }
             videoutilities.StartInfo.FileName = utilityPath;
 
@@ -2257,12 +2257,12 @@ namespace galneTra {
 
         private void buttonVideoDriverInstall_Click(object sender, EventArgs e) {
             Process videoSetup = new Process();
-            string driverPath = "C:\\VideoDriver_V2\\Utilities\\Setup.exe";
+            string driverPath = "C:/VideoDriver_V2/Utilities/Setup.exe";
             if(sender == buttonVideoDriverInstall_V1) {
-                driverPath = "C:\\VideoDriver_V1\\Utilities\\Setup.exe";
+                driverPath = "C:/VideoDriver_V1/Utilities/Setup.exe";
             }
             if (!File.Exists(driverPath)) {
-                videoSetup.StartInfo.FileName = "C:\\WINDOWS\\explorer.exe";
+                videoSetup.StartInfo.FileName = "C:/WINDOWS/explorer.exe";
             }
             videoSetup.StartInfo.FileName = driverPath;
             videoSetup.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
@@ -2272,7 +2272,7 @@ namespace galneTra {
         private void buttonStartFileExplorer_Click(object sender, EventArgs e) {
             Globals.setTopMost(false);
             Process explorer = new Process();
-            string explorerPath = "C:\\WINDOWS\\explorer.exe";
+            string explorerPath = "C:/WINDOWS/explorer.exe";
             explorer.StartInfo.FileName = explorerPath;
 
             explorer.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
@@ -2381,7 +2381,7 @@ namespace galneTra {
 #region FreeVend: gestione chiavetta bianca
         static private bool FreeV_isUsbKey_FreevendEnable_X_hours_present() {
             //Cerco chiavetta con file
-            if (File.Exists(FolderPenDrive + "\\rhea\\rheaHappyHour.res")) {
+            if (File.Exists(FolderPenDrive + "/rhea/rheaHappyHour.res")) {
                 return true;
             }
             return false;
@@ -2475,7 +2475,7 @@ namespace galneTra {
             Process mtTest = new Process();
 
             String parentDir = Directory.GetParent(Globals.getDirectories().parentRoot).FullName;
-            String subfolder = "Touch_firmware\\MultiPointTEST";
+            String subfolder = "Touch_firmware/MultiPointTEST";
             String driverName = "MultiPointTest.exe";
             String driverFullPath = Path.Combine(parentDir, Path.Combine(subfolder, driverName));
 
@@ -2539,7 +2539,7 @@ namespace galneTra {
             bool bRet = false;
             try {
                 XmlDocument doc = new System.Xml.XmlDocument();
-                doc.Load(Form00Boot.FolderVMCSettingsPenDrive + "\\" + Form00Boot.NOME_FILE_ID_A_B_C_D);
+                doc.Load(Form00Boot.FolderVMCSettingsPenDrive + "/" + Form00Boot.NOME_FILE_ID_A_B_C_D);
                 int id_A = 0, id_B = 0, id_C = 0, id_D = 0;
                 //
                 if ((id_A = this.parseIDABCDFile_singleNode(doc, "/IDs/A")) >= 0) {

@@ -225,7 +225,7 @@ namespace galneTra
 				}
 			}
 
-			Utils.InstallCustomFontsFromGUI(Globals.getDirectories().GUIdirPath + "\\web\\Fonts");
+			Utils.InstallCustomFontsFromGUI(Globals.getDirectories().GUIdirPath + "/web/Fonts");
 
 			Globals.getVMCDataAudit().scanEventsForFreevendStart();
 

@@ -334,7 +334,7 @@ namespace galneTra
 		private void doResetOSLicense()
 		{
 			// open (asynchronous)
-			Program.executeBatch(Globals.getDirectories().parentRoot + "\\normeTo\\driver\\Software_Protection.bat");
+			Program.executeBatch(Globals.getDirectories().parentRoot + "/normeTo/driver/Software_Protection.bat");
 
 			Globals.doEnableReadOnly();
 			File.Delete(Globals.getDirectories().getOSResetLicenseStatusFileName());

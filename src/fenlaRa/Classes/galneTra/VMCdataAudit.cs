@@ -36,16 +36,16 @@ namespace galneTra
         {
             dataFolder = Globals.getDirectories().dataAuditDirectoryPath;
 
-            FileNameDASel1 = dataFolder + "\\eventS1.ds1";
-            FileNameDASel2 = dataFolder + "\\eventS2.ds1";
+            FileNameDASel1 = dataFolder + "/eventS1.ds1";
+            FileNameDASel2 = dataFolder + "/eventS2.ds1";
 
-            FileNameDACounter1 = dataFolder + "\\counter1.dc1";
-            FileNameDACounter2 = dataFolder + "\\counter2.dc1";
+            FileNameDACounter1 = dataFolder + "/counter1.dc1";
+            FileNameDACounter2 = dataFolder + "/counter2.dc1";
 
-            FileNameDAEventLog1 = dataFolder + "\\event1.de1";
-            FileNameDAEventLog2 = dataFolder + "\\event2.de1";
+            FileNameDAEventLog1 = dataFolder + "/event1.de1";
+            FileNameDAEventLog2 = dataFolder + "/event2.de1";
 
-            FileNameDA_EVA = dataFolder + "\\Eva.txt";
+            FileNameDA_EVA = dataFolder + "/Eva.txt";
 
             // se non esiste la cartella Data Audit allora la creo
             if (!System.IO.Directory.Exists(dataFolder))
@@ -60,7 +60,7 @@ namespace galneTra
 
             // controlla se devo registrare una o più seriali
             {
-                INIFileReader configurator = new INIFileReader(dataFolder + "\\sniffer.xml");
+                INIFileReader configurator = new INIFileReader(dataFolder + "/sniffer.xml");
                 if (configurator.fileExists())
                 {
                     {
@@ -174,19 +174,19 @@ namespace galneTra
             nextTimeBackupLogFilesAllowed = DateTime.Now;
             nextTimeBackupLogFilesAllowed = nextTimeBackupLogFilesAllowed.AddSeconds(60); //problema della scrittura dei file su disco
 
-            string ADDIONALdataFolderName = dataFolder + "\\backup";
+            string ADDIONALdataFolderName = dataFolder + "/backup";
             if (!System.IO.Directory.Exists(ADDIONALdataFolderName))
             {
                 System.IO.Directory.CreateDirectory(ADDIONALdataFolderName);
             }
 
-            ADDIONALdataFolderName = ADDIONALdataFolderName + "\\" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss");
+            ADDIONALdataFolderName = ADDIONALdataFolderName + "/" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss");
             if (!System.IO.Directory.Exists(ADDIONALdataFolderName))
             {
                 System.IO.Directory.CreateDirectory(ADDIONALdataFolderName);
             }
             if (errorMessage.Length > 0)
-                System.IO.File.WriteAllText(ADDIONALdataFolderName + "\\errorMsg.txt", errorMessage);
+                System.IO.File.WriteAllText(ADDIONALdataFolderName + "/errorMsg.txt", errorMessage);
 
 
             priv_copyFileToBackupFolder(System.IO.Path.GetFileName(FileNameDASel1), ADDIONALdataFolderName);
@@ -206,7 +206,7 @@ namespace galneTra
         {
             try
             {
-                System.IO.File.Copy(dataFolder + "\\" + filenameSRC, folderDST + "\\" + filenameSRC);
+                System.IO.File.Copy(dataFolder + "/" + filenameSRC, folderDST + "/" + filenameSRC);
             }
             catch (Exception)
             {}

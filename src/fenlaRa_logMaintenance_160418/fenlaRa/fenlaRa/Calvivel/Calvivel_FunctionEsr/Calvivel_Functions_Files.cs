@@ -360,7 +360,7 @@ namespace galneTra
                 Directories dirs = Globals.getDirectories();
 
                 // to start a new unpacking process, script folder will be delete at this point
-                string scriptPath = dirs.autoUpdatePath + "\\Temp";
+                string scriptPath = dirs.autoUpdatePath + "/Temp";
                 if (Directory.Exists(scriptPath))
                     Directory.Delete(scriptPath, true);
                 Directory.CreateDirectory(scriptPath);
@@ -377,7 +377,7 @@ namespace galneTra
                 if (unzip == true)
                 {
                     // if file driver_updater.exe exists then rename it
-                    rarContent = scriptPath + "\\driver" + dirs.UpgraderFileName();
+                    rarContent = scriptPath + "/driver" + dirs.UpgraderFileName();
                     if (File.Exists(rarContent))
                     {
                         string fn = rarContent;
