@@ -439,6 +439,7 @@ namespace galneTra
                 process.StartInfo.Arguments = " c: -enable";
             }
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            process.StartInfo.UseShellExecute = false;
             process.Start();
 
             if (!File.Exists(Globals.getDirectories().EWF_FilePhase2))
@@ -472,6 +473,7 @@ namespace galneTra
                 process.StartInfo.Arguments = " c: -commitanddisable";
             }
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            process.StartInfo.UseShellExecute = false;
             process.Start();
         }
 
@@ -496,6 +498,7 @@ namespace galneTra
             }
 
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            process.StartInfo.UseShellExecute = false;
             process.Start();
         }
 

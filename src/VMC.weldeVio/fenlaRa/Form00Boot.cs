@@ -1369,6 +1369,7 @@ namespace galneTra {
                 Process chkntfs = new Process();
                 chkntfs.StartInfo.FileName = "C:/WINDOWS/system32/chkntfs.exe";
                 chkntfs.StartInfo.Arguments = "/x d:";
+                chkntfs.StartInfo.UseShellExecute = false;
                 chkntfs.Start();
 #endregion
                 return;
@@ -2189,6 +2190,7 @@ namespace galneTra {
                 ewf_prepare.StartInfo.FileName = "C:/WINDOWS/system32/rundll32.exe";
                 ewf_prepare.StartInfo.Arguments = " ewfdll.dll,ConfigureEwf";
                 ewf_prepare.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+                ewf_prepare.StartInfo.UseShellExecute = false;
                 ewf_prepare.Start();
             }
             else {
@@ -2196,6 +2198,7 @@ namespace galneTra {
                 ewf_prepare.StartInfo.FileName = "C:/WINDOWS/system32/uwfmgr.exe";
                 ewf_prepare.StartInfo.Arguments = " filter enable";
                 ewf_prepare.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+                ewf_prepare.StartInfo.UseShellExecute = false;
                 ewf_prepare.Start();
             }
         }
@@ -2252,6 +2255,7 @@ namespace galneTra {
             videoutilities.StartInfo.FileName = utilityPath;
 
             videoutilities.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            videoutilities.StartInfo.UseShellExecute = false;
             videoutilities.Start();
         }
 
@@ -2266,6 +2270,7 @@ namespace galneTra {
             }
             videoSetup.StartInfo.FileName = driverPath;
             videoSetup.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            videoSetup.StartInfo.UseShellExecute = false;
             videoSetup.Start();
         }
 
@@ -2276,6 +2281,7 @@ namespace galneTra {
             explorer.StartInfo.FileName = explorerPath;
 
             explorer.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            explorer.StartInfo.UseShellExecute = false;
             explorer.Start();
         }
 
