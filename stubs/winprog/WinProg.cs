@@ -31,6 +31,11 @@ class WinProg
 		string restart = Environment.GetEnvironmentVariable(RESTART);
 		string pidFile = Environment.GetEnvironmentVariable(PIDFILE);
 		int caller = string.IsNullOrEmpty(pidFile) || !File.Exists(pidFile) ? ParentPid() : int.Parse(File.ReadAllText(pidFile));
+		if (string.IsNullOrEmpty(restart) && caller == 1)
+		{
+			Record(name + ": the caller has already exited, nothing to start again");
+			return 1;
+		}
 		if (string.IsNullOrEmpty(restart))
 			// started without a working folder of its own, a program shares its caller's
 			restart = Environment.CurrentDirectory + "\n" + File.ReadAllText("/proc/" + caller + "/cmdline").TrimEnd('\0').Replace('\0', '\n');

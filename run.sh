@@ -1,0 +1,67 @@
+#!/usr/bin/env bash
+# Builds the program and the stand-ins, lays out run/ as the machine's disk and starts the program as the machine does:
+#   run/                    <root>: filled from src/root/ (settings .da2, GUI web folder, ...); what the program writes stays
+#   run/galneTra/           the exe folder: build output + native stand-ins (libuser32.so, libkernel32.so); working folder
+#   run/galneTra/e:/        the USB key (present when it holds e:/rhea/...)
+#   run/galneTra/C:/...     Windows programs the code starts by absolute path (stand-in), run/winbin/cmd.exe on PATH
+#   run/rheaBoot, run/calvivelBoot, run/galneTra/driver   boot launchers / upgrader (stand-in: start the program again)
+# Starts Xvfb when there is no DISPLAY, the controller-board stand-in on COM1/COM2 with the control FIFO run/board.fifo,
+# then mono galneTra.exe; stops the stand-ins when the program (and any restart of it) has ended.
+# Usage: ./run.sh [--fresh]     (--fresh: start from the shipped files again, forgetting what the program saved)
+set -euo pipefail
+cd "$(dirname "$0")"
+here=$PWD root=$PWD/run exe=$PWD/run/galneTra
+[ "${1:-}" = --fresh ] && rm -rf "$root"
+
+bash stubs/build.sh
+dotnet build src/galneTra.csproj -v q -nologo
+
+mkdir -p "$exe/e:"
+[ -d src/root ] && cp -rn src/root/. "$root"/
+cp -rf src/bin/Debug/net48/. "$exe"/
+cp -f stubs/win32/bin/*.so "$exe"/
+for p in "$root"/rheaBoot/rheaPcVMCboot.exe "$root"/calvivelBoot/calvivelPcVMCboot.exe "$exe"/driver/GpuUpgrader.exe \
+	"$exe"/C:/WINDOWS/system32/{uwfmgr,ewfmgr,shutdown,rundll32,chkntfs}.exe "$exe"/C:/WINDOWS/explorer.exe \
+	"$exe"/C:/Windows/System32/GfxUIEx.exe "$exe"/C:/VideoDriver_V1/Utilities/{IEGDGUI,Setup}.exe \
+	"$exe"/C:/VideoDriver_V2/Utilities/{EMGDGUI,Setup}.exe "$root"/winbin/cmd.exe; do
+	mkdir -p "$(dirname "$p")"
+	cp -f stubs/winprog/bin/winprog.exe "$p"
+done
+
+pids=()
+stop() {
+	[ -n "${app:-}" ] && kill -- -"$app" 2>/dev/null || true
+	for p in "${pids[@]}"; do kill "$p" 2>/dev/null || true; done
+}
+trap stop EXIT
+trap 'exit 130' INT TERM
+
+if [ -z "${DISPLAY:-}" ]; then
+	: > "$root/xvfb.display"
+	Xvfb -displayfd 5 -screen 0 "${SCREEN:-1024x768x24}" -nolisten tcp 5>"$root/xvfb.display" 2>"$root/xvfb.log" &
+	pids+=($!)
+	for i in $(seq 50); do [ -s "$root/xvfb.display" ] && break; sleep 0.1; done
+	export DISPLAY=:$(cat "$root/xvfb.display")
+	echo "Xvfb on DISPLAY=$DISPLAY (screenshot: DISPLAY=$DISPLAY import -window root shot.png)"
+fi
+
+fifo=$root/board.fifo
+[ -p "$fifo" ] || mkfifo "$fifo"
+python3 stubs/board/board.py --dir "$exe" --cpu COM1 --touch COM2 --control "$fifo" >"$root/board.log" 2>&1 &
+pids+=($!)
+for i in $(seq 100); do grep -q '^ready' "$root/board.log" && break; sleep 0.1; done
+grep -q '^ready' "$root/board.log" || { echo "board stand-in did not start, see run/board.log"; exit 1; }
+echo "board stand-in ready: echo prog > run/board.fifo (see stubs/board for the other commands)"
+
+export MONO_PATH="$here/stubs/wmi/bin:$here/stubs/mono-webkit/bin${MONO_PATH:+:$MONO_PATH}"
+export MONO_BROWSER_ENGINE=webkit
+[ -f stubs/board/bin/libptyioctl.so ] && export LD_PRELOAD="$here/stubs/board/bin/libptyioctl.so"
+export PATH="$root/winbin:$PATH"
+export STANDIN_LOG=$root/standin.log STANDIN_APP_PIDFILE=$root/app.pid STANDIN_RESTART="$exe"$'\nmono\ngalneTra.exe'
+
+# the program in a process group of its own: the boot launchers and the programs they start again stay in it
+cd "$exe"
+setsid mono galneTra.exe &
+app=$!
+echo "$app" > "$STANDIN_APP_PIDFILE"
+while kill -0 -- -"$app" 2>/dev/null; do sleep 1; done
