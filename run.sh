@@ -2,7 +2,7 @@
 # Builds the program and the stand-ins, lays out run/ as the machine's disk and starts the program as the machine does:
 #   run/                    <root>: filled from src/root/ (settings .da2, GUI web folder, ...); what the program writes stays
 #   run/galneTra/           the exe folder: build output + native stand-ins (libuser32.so, libkernel32.so); working folder
-#   run/galneTra/e:/        the USB key (present when it holds e:/rhea/...)
+#   run/galneTra/e:/        the USB key: not there by default; mkdir it (with rhea/rheaData/... inside) to plug the key in
 #   run/galneTra/C:/...     Windows programs the code starts by absolute path (stand-in), run/winbin/cmd.exe on PATH
 #   run/rheaBoot, run/calvivelBoot, run/galneTra/driver   boot launchers / upgrader (stand-in: start the program again)
 # Starts Xvfb when there is no DISPLAY, the controller-board stand-in on COM1/COM2 with the control FIFO run/board.fifo,
@@ -16,7 +16,7 @@ here=$PWD root=$PWD/run exe=$PWD/run/galneTra
 bash stubs/build.sh
 dotnet build src/galneTra.csproj -v q -nologo
 
-mkdir -p "$exe/e:"
+mkdir -p "$exe"
 [ -d src/root ] && cp -rn src/root/. "$root"/
 cp -rf src/bin/Debug/net48/. "$exe"/
 cp -f stubs/win32/bin/*.so "$exe"/
@@ -57,6 +57,7 @@ export MONO_PATH="$here/stubs/wmi/bin:$here/stubs/mono-webkit/bin${MONO_PATH:+:$
 export MONO_BROWSER_ENGINE=webkit
 [ -f stubs/board/bin/libptyioctl.so ] && export LD_PRELOAD="$here/stubs/board/bin/libptyioctl.so"
 export PATH="$root/winbin:$PATH"
+export MONO_REGISTRY_PATH=$root/registry   # HKLM writes land in run/ (HKCU: Mono's ~/.mono/registry)
 export STANDIN_LOG=$root/standin.log STANDIN_APP_PIDFILE=$root/app.pid STANDIN_RESTART="$exe"$'\nmono\ngalneTra.exe'
 
 # the program in a process group of its own: the boot launchers and the programs they start again stay in it
