@@ -55,7 +55,9 @@ echo "board stand-in ready: echo prog > run/board.fifo (see stubs/board for the 
 
 export MONO_PATH="$here/stubs/wmi/bin:$here/stubs/mono-webkit/bin${MONO_PATH:+:$MONO_PATH}"
 export MONO_BROWSER_ENGINE=webkit
-[ -f stubs/board/bin/libptyioctl.so ] && export LD_PRELOAD="$here/stubs/board/bin/libptyioctl.so"
+# libptyioctl: serial ports on ptys; libkernel32: Mono's config sends kernel32.dll to __Internal, so it is preloaded
+export LD_PRELOAD="$here/stubs/win32/bin/libkernel32.so${LD_PRELOAD:+:$LD_PRELOAD}"
+[ -f stubs/board/bin/libptyioctl.so ] && export LD_PRELOAD="$here/stubs/board/bin/libptyioctl.so:$LD_PRELOAD"
 export PATH="$root/winbin:$PATH"
 export MONO_REGISTRY_PATH=$root/registry   # HKLM writes land in run/ (HKCU: Mono's ~/.mono/registry)
 export STANDIN_LOG=$root/standin.log STANDIN_APP_PIDFILE=$root/app.pid STANDIN_RESTART="$exe"$'\nmono\ngalneTra.exe'

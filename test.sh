@@ -10,7 +10,8 @@ out=tests/bin/Debug/net48
 cp -f stubs/win32/bin/*.so "$out"/ 2>/dev/null || true
 export MONO_PATH="$here/stubs/wmi/bin:$here/stubs/mono-webkit/bin${MONO_PATH:+:$MONO_PATH}"
 export MONO_BROWSER_ENGINE=webkit
-[ -f stubs/board/bin/libptyioctl.so ] && export LD_PRELOAD="$here/stubs/board/bin/libptyioctl.so"
+export LD_PRELOAD="$here/stubs/win32/bin/libkernel32.so"   # Mono's config sends kernel32.dll to __Internal
+[ -f stubs/board/bin/libptyioctl.so ] && export LD_PRELOAD="$here/stubs/board/bin/libptyioctl.so:$LD_PRELOAD"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 xvfb=""; [ -n "${DISPLAY:-}" ] || xvfb="xvfb-run -a"
 $xvfb mono "$runner" "$out/galneTra.Tests.dll" -noshadow -parallel none -xml tests/bin/results.xml "$@" || status=$?

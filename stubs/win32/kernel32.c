@@ -1,5 +1,6 @@
 /* Stand-in for the system clock and time-zone calls of kernel32.dll that DateChange reaches (SetLocalTime,
-   SetTimeZoneInformation): records what was asked and succeeds; this machine's clock and time zone are never changed. */
+   SetTimeZoneInformation): records what was asked and succeeds; this machine's clock and time zone are never changed.
+   Mono's own config maps kernel32.dll to __Internal (the process itself), so this library is loaded with LD_PRELOAD. */
 #include <stdint.h>
 #include "record.h"
 
