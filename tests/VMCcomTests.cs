@@ -27,7 +27,10 @@ namespace galneTra.Tests
             Environment.CurrentDirectory = dir;
             try
             {
-                SetGlobal("vmcDataFile", new VMCdataFile());
+                if (Globals.getVMCCom() != null) Globals.getVMCCom().CommCPUEnableFlag = 0;   // an earlier test's VMCcom stays quiet
+                VMCdataFile data = new VMCdataFile();
+                Assert.Equal(0, data.load(Path.Combine(root, "src/root/calvivelData/VMCSettings.da2"), VMCdataFile.eReadOption.full));
+                SetGlobal("vmcDataFile", data);
                 SetGlobal("vmcStatus", new VMCstatus());
                 com = new VMCcom();
                 SetGlobal("vmcCom", com);
@@ -57,12 +60,17 @@ namespace galneTra.Tests
             return until();
         }
 
+        // the board reports InitialCheck after power-up and after a reset U: VMCcom runs the init chain to the end each time
         [Fact]
-        public void InitChainRunsToTheEnd()
+        public void InitChain_RunsOnBoardInitialCheck_AgainAfterReset()
         {
-            Assert.True(Pump(() => com.getRequestInitialParameterStatus() == 7, 15000));
-            Assert.True(Pump(() => Globals.getVMCStatus().VMCstate == eVMCState.Disponibile, 5000));
-            Assert.StartsWith("CPU ", Globals.getVMCStatus().CPUVersionModules);
+            VMCstatus st = Globals.getVMCStatus();
+            Assert.True(Pump(() => com.getRequestInitialParameterStatus() == 7 && st.VMCstate == eVMCState.Disponibile, 15000));
+            Assert.StartsWith("CPU ", st.CPUVersionModules);
+
+            com.RequestReset = eResetRequest.ONLY_CPU;
+            Assert.True(Pump(() => st.VMCstate == eVMCState.InitialCheck, 5000));
+            Assert.True(Pump(() => com.getRequestInitialParameterStatus() == 7 && st.VMCstate == eVMCState.Disponibile, 15000));
         }
 
         [Fact]

@@ -75,7 +75,12 @@ class Counters:
         self.p_num += 1
 
     def eva(self):
+        """VA1-3, CA2 order: value, number (since init), value, number (since reset)."""
         return '%d*%d*%d*%d' % (self.f_val, self.f_num, self.p_val, self.p_num)
+
+    def eva_pa(self):
+        """PA2-4 order: number, value (since init), number, value (since reset)."""
+        return '%d*%d*%d*%d' % (self.f_num, self.f_val, self.p_num, self.p_val)
 
 
 class Board:
@@ -324,8 +329,8 @@ class Board:
         elif sale:
             sel, price = sale['sel'], sale['price']
             kind = 'test' if mode == 0x0C else 'free' if sale['free'] or mode == 0x0A else 'paid'
-        else:
-            sel, price = (p[1] if len(p) > 1 else 0), 0
+        else:                                   # free-vend / test-vend without V: S carries selection and price
+            sel, price = p[1], p[2] + 256 * p[3]
             kind = 'test' if mode == 0x0C else 'free'
         if self.state not in (READY, WARMUP):
             log('start refused in state %d' % self.state)
@@ -447,9 +452,9 @@ class Board:
                  'VA1*' + total['paid'].eva(), 'VA2*' + total['test'].eva(), 'VA3*' + total['free'].eva()]
         for s in sels:
             lines.append('PA1*%d*%d*%s' % (s, self.prices.get(s, 0), self.names.get(s, '')))
-            lines.append('PA2*' + self.paid.get(s, Counters()).eva())
-            lines.append('PA3*' + self.test.get(s, Counters()).eva())
-            lines.append('PA4*' + self.free.get(s, Counters()).eva())
+            lines.append('PA2*' + self.paid.get(s, Counters()).eva_pa())
+            lines.append('PA3*' + self.test.get(s, Counters()).eva_pa())
+            lines.append('PA4*' + self.free.get(s, Counters()).eva_pa())
         lines.append('CA2*' + self.cash_in.eva())
         lines.append('EA3*%d*%s*%s' % (self.readouts[0] + self.readouts[1], n.strftime('%y%m%d'), n.strftime('%H%M')))
         body = ''.join(l + '\r\n' for l in lines).encode('latin-1')
