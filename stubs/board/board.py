@@ -92,6 +92,8 @@ class Board:
         self.test = {}
         self.free = {}
         self.cash_in = Counters()       # CA2: cash sales
+        self.cash_pl = {}               # PA7: selection -> paid vends in cash at price list 1
+        self.coins_in = {'box': [0, 0], 'tubes': [0, 0]}    # CA3: coins in since reset, since init (value)
         self.readouts = [0, 0]          # EA3: readouts with reset (partial, total)
         self.tubes = [0] * 16
         self.credit = 0
@@ -161,6 +163,7 @@ class Board:
             table.setdefault(d['sel'], Counters()).add(d['price'])
             if d['kind'] == 'paid':
                 self.cash_in.add(d['price'])
+                self.cash_pl.setdefault(d['sel'], Counters()).add(d['price'])
             log('%s vend of selection %d (%d) counted' % (d['kind'], d['sel'], d['price']))
         self.set_state(self.idle_state(), SEL_MODES.get(d['mode'], 'selection') + ' ended')
 
@@ -190,8 +193,11 @@ class Board:
         for i in reversed(range(len(COINS))):
             while left >= COINS[i]:
                 left -= COINS[i]
-                if i < TUBES and self.tubes[i] < TUBE_FULL:
+                where = 'tubes' if i < TUBES and self.tubes[i] < TUBE_FULL else 'box'
+                if where == 'tubes':
                     self.tubes[i] += 1
+                self.coins_in[where][0] += COINS[i]
+                self.coins_in[where][1] += COINS[i]
 
     # ---- status R ----
     def status(self):
@@ -430,7 +436,11 @@ class Board:
 
     # ---- audit ----
     def reset_counters(self, which):
-        tables = [self.cash_in] + [c for t in (self.paid, self.test, self.free) for c in t.values()]
+        tables = [self.cash_in] + [c for t in (self.paid, self.test, self.free, self.cash_pl) for c in t.values()]
+        for c in self.coins_in.values():
+            c[0] = 0
+            if which == 2:
+                c[1] = 0
         for c in tables:
             c.p_val = c.p_num = 0
             if which == 2:
@@ -455,10 +465,15 @@ class Board:
             lines.append('PA2*' + self.paid.get(s, Counters()).eva_pa())
             lines.append('PA3*' + self.test.get(s, Counters()).eva_pa())
             lines.append('PA4*' + self.free.get(s, Counters()).eva_pa())
+            if s in self.cash_pl:
+                lines.append('PA7*%d*CA*1*%d*%s' % (s, self.prices.get(s, 0), self.cash_pl[s].eva_pa()))
         lines.append('CA2*' + self.cash_in.eva())
+        box, tubes = self.coins_in['box'], self.coins_in['tubes']
+        lines.append('CA3*%d*%d*%d*0*%d*%d*%d*0*0*0' % (box[0] + tubes[0], box[0], tubes[0], box[1] + tubes[1], box[1], tubes[1]))
+        lines.append('CA15*%d' % sum(self.tubes[i] * COINS[i] for i in range(TUBES)))
         lines.append('EA3*%d*%s*%s' % (self.readouts[0] + self.readouts[1], n.strftime('%y%m%d'), n.strftime('%H%M')))
         body = ''.join(l + '\r\n' for l in lines).encode('latin-1')
-        tail = 'G85*%04X\r\nSE*%d*0001\r\nDXE*1*1\r\n' % (crc16(body), len(lines))
+        tail = 'G85*%04X\r\nSE*%d*0001\r\nDXE*1*1\r\n' % (crc16(body), len(lines) + 1)    # SE: segments ST..SE
         return body + tail.encode()
 
     # ---- operator ----
