@@ -103,9 +103,8 @@ class Board:
         self.error = None               # (code, letter) while out of order
         self.printer = 0xA0
         self.printer_busy_until = 0
-        self.keys = []                  # pending key presses: [mask, pressed at, answers reported]
+        self.keys = []                  # pending key presses: [mask, pressed at]
         self.form = None
-        self.init_params = {}
         self.eva_text = b''
         self.eva_active = False
         self.boot()
@@ -206,11 +205,9 @@ class Board:
         flags_a = 0x01 | (0x10 if self.eva_active else 0)
         keypad = 0
         if self.keys:
-            k = self.keys[0]
-            keypad = k[0]
-            k[2] += 1
-            if time.time() - k[1] >= 0.6:
-                self.keys.pop(0)      # released: reported in a later R as 0
+            keypad, pressed = self.keys[0]
+            if time.time() - pressed >= 0.6:
+                self.keys.pop(0)      # released: the next R reports 0
         data = [self.state, err_code, err_letter, self.credit & 0xFF, (self.credit >> 8) & 0xFF, (self.credit >> 16) & 0xFF,
                 ct, flags_a, 0, 0, 100, 100, 0, 0,
                 0, 0, 0, 0x40 if self.freevend_key else 0,                    # sensors: cup, person, cover, free-vend key
@@ -241,7 +238,6 @@ class Board:
             self.form = p[0]
             return answer(0x59)
         if c in 'Ppa':
-            self.init_params[c] = bytes(p)
             log('initial parameters %s: %d bytes' % (c, len(p)))
             if c == 'a':
                 self.params_ok = True
@@ -483,7 +479,7 @@ class Board:
             return
         a = w[0].lower()
         if a in KEYS:
-            self.keys.append([KEYS[a], time.time(), 0])
+            self.keys.append((KEYS[a], time.time()))
         elif a == 'credit' and len(w) > 1:
             self.add_credit(int(w[1]))
         elif a == 'refund':
