@@ -67,4 +67,4 @@ cd "$exe"
 setsid mono galneTra.exe &
 app=$!
 echo "$app" > "$STANDIN_APP_PIDFILE"
-while kill -0 -- -"$app" 2>/dev/null; do sleep 1; done
+while kill -0 "$app" 2>/dev/null || kill -0 -- -"$app" 2>/dev/null; do sleep 1; done
