@@ -20,6 +20,8 @@ mkdir -p "$exe"
 [ -d src/root ] && cp -rn src/root/. "$root"/
 cp -rf src/bin/Debug/net48/. "$exe"/
 cp -f stubs/win32/bin/*.so "$exe"/
+# Mono's own config maps gdi32.dll to libgdiplus: galneTra.exe's AddFontResource goes to the stand-in instead
+sed -i 's|</configuration>|  <dllmap dll="gdi32.dll" target="libgdi32.so" />\n</configuration>|' "$exe/galneTra.exe.config"
 for p in "$root"/rheaBoot/rheaPcVMCboot.exe "$root"/calvivelBoot/calvivelPcVMCboot.exe "$exe"/driver/GpuUpgrader.exe \
 	"$exe"/C:/WINDOWS/system32/{uwfmgr,ewfmgr,shutdown,rundll32,chkntfs}.exe "$exe"/C:/WINDOWS/explorer.exe \
 	"$exe"/C:/Windows/System32/GfxUIEx.exe "$exe"/C:/VideoDriver_V1/Utilities/{IEGDGUI,Setup}.exe \
