@@ -20,7 +20,8 @@ namespace galneTra.Tests
             string cwd = Environment.CurrentDirectory;
             Environment.CurrentDirectory = exeDir;   // Mono opens "COM1" as ./COM1
             var board = Process.Start(new ProcessStartInfo("python3", repo + "/stubs/board/board.py --dir . --cpu COM1 --touch COM2")
-                { UseShellExecute = false, RedirectStandardOutput = true });
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            board.BeginErrorReadLine();   // its exchange log
             try
             {
                 Assert.Equal("ready", board.StandardOutput.ReadLine());
