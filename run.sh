@@ -17,7 +17,7 @@ bash stubs/build.sh
 dotnet build src/galneTra.csproj -v q -nologo
 
 mkdir -p "$exe"
-[ -d src/root ] && cp -rn src/root/. "$root"/
+[ -d src/root ] && { cp -rn src/root/. "$root"/ || true; }   # (cp -n of coreutils 9.2+ fails on a skipped file)
 cp -rf src/bin/Debug/net48/. "$exe"/
 cp -f stubs/win32/bin/*.so "$exe"/
 # Mono's own config maps gdi32.dll to libgdiplus: galneTra.exe's AddFontResource goes to the stand-in instead
