@@ -159,7 +159,8 @@ namespace Mono.WebKit
 			refreshTimer.Stop();
 		}
 
-		// Refresh reads the shown page again; like the program's own browser (IE) it raises no navigation events
+		// Refresh reads the shown page again; like the program's own browser (IE) it raises no Navigating or
+		// Navigated, only the LoadFinished that gives Mono's control its Document back
 		public void Reload()
 		{
 			if (document == null)
@@ -167,6 +168,8 @@ namespace Mono.WebKit
 			document = new Document(document.Url);
 			if (view != null)
 				view.Show(document);
+			if (LoadFinished != null)
+				LoadFinished(this, new LoadFinishedEventArgs(document.Url));
 		}
 
 		public void Reload(ReloadOption option)
