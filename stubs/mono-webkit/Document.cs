@@ -86,13 +86,13 @@ namespace Mono.WebKit
 				if (c.Success)
 				{
 					RefreshSeconds = int.Parse(c.Groups[1].Value);
-					RefreshTarget = c.Groups[2].Success ? c.Groups[2].Value : url;
+					RefreshTarget = c.Groups[2].Success ? c.Groups[2].Value.Trim('\'', '"') : url;
 				}
 			}
 
 			string body = Regex.Replace(html, @"<head\b.*?</head\s*>|<script\b.*?</script\s*>|<style\b.*?</style\s*>", "", RX);
 			int pos = 0;
-			foreach (Match a in Regex.Matches(body, @"<(\w+)([^>]*\b(?:href|onclick)\s*=[^>]*)>", RX))
+			foreach (Match a in Regex.Matches(body, @"<(?!link\b|base\b)(\w+)([^>]*\b(?:href|onclick)\s*=[^>]*)>", RX))
 			{
 				if (a.Index < pos)
 					continue;	// inside the previous link
@@ -109,7 +109,7 @@ namespace Mono.WebKit
 					label = Text(inner);
 					if (label == "")
 						label = Attr(inner, "alt") ?? Attr(inner, "title") ?? "";
-					pos = body.IndexOf('>', end) + 1;
+					pos = body.IndexOf('>', end) < 0 ? body.Length : body.IndexOf('>', end) + 1;
 				}
 				string target = Target(Attr(attrs, "href"), false) ?? Target(Attr(attrs, "onclick"), true);
 				if (target == null)
