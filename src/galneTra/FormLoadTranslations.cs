@@ -47,7 +47,6 @@ namespace galneTra
 				string[] xmlFiles = Directory.GetFiles(Utils.LocalMsgFilePath, "*.xml");
 				if (xmlFiles.Length > 0)
 				{
-					Utils.LocalXmlFileName = xmlFiles.OrderBy(f => File.GetLastWriteTime(f)).Last();
 					Translator.Instance.InitCustomMessages(Utils.LoadRheaMessagesXML(Utils.LocalXmlFileName));
 				}
 			}
