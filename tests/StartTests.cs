@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -39,6 +40,13 @@ namespace galneTra.Tests
             }
             finally
             {
+                VMCcom com = Globals.getVMCCom();
+                if (com != null)
+                {   // later tests replace the globals its timer reads
+                    ((System.Windows.Forms.Timer)typeof(VMCcom).GetField("myInterruptTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(com)).Enabled = false;
+                    com.DisableCommCPU();
+                    com.serialTouch.Close();
+                }
                 board.Kill();
                 Environment.CurrentDirectory = cwd;
             }
