@@ -6,7 +6,7 @@
 #   run/galneTra/C:/...     Windows programs the code starts by absolute path (stand-in), run/winbin/cmd.exe on PATH
 #   run/rheaBoot, run/calvivelBoot, run/galneTra/driver   boot launchers / upgrader (stand-in: start the program again)
 # Starts Xvfb when there is no DISPLAY, the controller-board stand-in on COM1/COM2 with the control FIFO run/board.fifo,
-# then mono galneTra.exe; stops the stand-ins when the program (and any restart of it) has ended.
+# the web updater's FTP server on 127.0.0.1:2121 (run/ftp), then mono galneTra.exe; stops the stand-ins when the program (and any restart of it) has ended.
 # Usage: ./run.sh [--fresh]     (--fresh: start from the shipped files again, forgetting what the program saved)
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -54,6 +54,11 @@ pids+=($!)
 for i in $(seq 100); do grep -q '^ready' "$root/board.log" && break; sleep 0.1; done
 grep -q '^ready' "$root/board.log" || { echo "board stand-in did not start, see run/board.log"; exit 1; }
 echo "board stand-in ready: echo prog > run/board.fifo (see stubs/board for the other commands)"
+
+# the web updater's FTP server (calvivelNetwork/NetworkSettings.txt points at it): put GUI.ver/GUI.zip, Settings.ver/Settings.da2 in run/ftp
+mkdir -p "$root/ftp"
+/usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -d "$root/ftp" -u vmc -P vmc -w >"$root/ftp.log" 2>&1 &
+pids+=($!)
 
 export MONO_PATH="$here/stubs/wmi/bin:$here/stubs/mono-webkit/bin${MONO_PATH:+:$MONO_PATH}"
 export MONO_BROWSER_ENGINE=webkit
