@@ -40,7 +40,7 @@ trap 'exit 130' INT TERM
 
 if [ -z "${DISPLAY:-}" ]; then
 	: > "$root/xvfb.display"
-	Xvfb -displayfd 5 -screen 0 "${SCREEN:-1024x768x24}" -nolisten tcp 5>"$root/xvfb.display" 2>"$root/xvfb.log" &
+	Xvfb -displayfd 5 -screen 0 "${SCREEN:-1280x1024x24}" -nolisten tcp 5>"$root/xvfb.display" 2>"$root/xvfb.log" &
 	pids+=($!)
 	for i in $(seq 50); do [ -s "$root/xvfb.display" ] && break; sleep 0.1; done
 	export DISPLAY=:$(cat "$root/xvfb.display")
