@@ -440,15 +440,16 @@ namespace galneTra
             Process process = new Process();
             if (VersionInfo.isWin10())
             {
-                process.StartInfo.FileName = "C:\\WINDOWS\\system32\\uwfmgr.exe";
+                process.StartInfo.FileName = "C:/WINDOWS/system32/uwfmgr.exe";
                 process.StartInfo.Arguments = " volume protect C:";
             }
             else
             {
-                process.StartInfo.FileName = "C:\\WINDOWS\\system32\\ewfmgr.exe";
+                process.StartInfo.FileName = "C:/WINDOWS/system32/ewfmgr.exe";
                 process.StartInfo.Arguments = " c: -enable";
             }
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            process.StartInfo.UseShellExecute = false;
             process.Start();
 
             if (!File.Exists(Globals.getDirectories().EWF_FilePhase2))
@@ -473,22 +474,23 @@ namespace galneTra
             Process process = new Process();
             if (VersionInfo.isWin10())
             {
-                process.StartInfo.FileName = "C:\\WINDOWS\\system32\\uwfmgr.exe";
+                process.StartInfo.FileName = "C:/WINDOWS/system32/uwfmgr.exe";
                 process.StartInfo.Arguments = " volume unprotect C:";
             }
             else
             {
-                process.StartInfo.FileName = "C:\\WINDOWS\\system32\\ewfmgr.exe";
+                process.StartInfo.FileName = "C:/WINDOWS/system32/ewfmgr.exe";
                 process.StartInfo.Arguments = " c: -commitanddisable";
             }
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            process.StartInfo.UseShellExecute = false;
             process.Start();
         }
 
         static public void EWF_RestartOS_StartProcess()
         {
             Process process = new Process();
-            process.StartInfo.FileName = "C:\\WINDOWS\\system32\\shutdown.exe";
+            process.StartInfo.FileName = "C:/WINDOWS/system32/shutdown.exe";
             System.Windows.Forms.Application.DoEvents();
             System.GC.Collect();
             System.GC.WaitForPendingFinalizers();
@@ -506,6 +508,7 @@ namespace galneTra
             }
 
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+            process.StartInfo.UseShellExecute = false;
             process.Start();
         }
 
@@ -1123,7 +1126,7 @@ namespace galneTra
 
         public static string BootProgramFileName()
         {
-            return getDirectories().parentRoot + "\\calvivelBoot\\calvivelPcVMCboot.exe";
+            return getDirectories().parentRoot + "/calvivelBoot/calvivelPcVMCboot.exe";
         }
 
         public static void RestartBoot()
@@ -1136,7 +1139,7 @@ namespace galneTra
 
             if (com.serialTouch != null)
             {
-                com.serialTouch.ReadExisting();
+                if (com.serialTouch.BytesToRead > 0) com.serialTouch.ReadExisting();
                 com.serialTouch.Close();
             }
 
@@ -1151,7 +1154,7 @@ namespace galneTra
 
 
             //se non esiste il file di boot uso il programma aggiornatore come boot
-            string filename = dirs.parentRoot + "\\calvivelBoot\\calvivelPcVMCboot.exe";
+            string filename = dirs.parentRoot + "/calvivelBoot/calvivelPcVMCboot.exe";
 
             if (!System.IO.File.Exists(filename))
             {
