@@ -17,9 +17,11 @@ bash stubs/build.sh
 dotnet build src/galneTra.csproj -v q -nologo
 
 mkdir -p "$exe"
-[ -d src/root ] && cp -rn src/root/. "$root"/
+[ -d src/root ] && { cp -rn src/root/. "$root"/ || true; }   # (cp -n of coreutils 9.2+ fails on a skipped file)
 cp -rf src/bin/Debug/net48/. "$exe"/
 cp -f stubs/win32/bin/*.so "$exe"/
+# Mono's own config maps gdi32.dll to libgdiplus: galneTra.exe's AddFontResource goes to the stand-in instead
+sed -i 's|</configuration>|  <dllmap dll="gdi32.dll" target="libgdi32.so" />\n</configuration>|' "$exe/galneTra.exe.config"
 for p in "$root"/rheaBoot/rheaPcVMCboot.exe "$root"/calvivelBoot/calvivelPcVMCboot.exe "$exe"/driver/GpuUpgrader.exe \
 	"$exe"/C:/WINDOWS/system32/{uwfmgr,ewfmgr,shutdown,rundll32,chkntfs}.exe "$exe"/C:/WINDOWS/explorer.exe \
 	"$exe"/C:/Windows/System32/GfxUIEx.exe "$exe"/C:/VideoDriver_V1/Utilities/{IEGDGUI,Setup}.exe \
@@ -67,4 +69,4 @@ cd "$exe"
 setsid mono galneTra.exe &
 app=$!
 echo "$app" > "$STANDIN_APP_PIDFILE"
-while kill -0 -- -"$app" 2>/dev/null; do sleep 1; done
+while kill -0 "$app" 2>/dev/null || kill -0 -- -"$app" 2>/dev/null; do sleep 1; done

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -20,7 +21,8 @@ namespace galneTra.Tests
             string cwd = Environment.CurrentDirectory;
             Environment.CurrentDirectory = exeDir;   // Mono opens "COM1" as ./COM1
             var board = Process.Start(new ProcessStartInfo("python3", repo + "/stubs/board/board.py --dir . --cpu COM1 --touch COM2")
-                { UseShellExecute = false, RedirectStandardOutput = true });
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            board.BeginErrorReadLine();   // its exchange log
             try
             {
                 Assert.Equal("ready", board.StandardOutput.ReadLine());
@@ -38,6 +40,13 @@ namespace galneTra.Tests
             }
             finally
             {
+                VMCcom com = Globals.getVMCCom();
+                if (com != null)
+                {   // later tests replace the globals its timer reads
+                    ((System.Windows.Forms.Timer)typeof(VMCcom).GetField("myInterruptTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(com)).Enabled = false;
+                    com.DisableCommCPU();
+                    com.serialTouch.Close();
+                }
                 board.Kill();
                 Environment.CurrentDirectory = cwd;
             }
