@@ -84,7 +84,9 @@ namespace galneTra.Tests
             Assert.Equal(150, data.GetSelectionPrice(2, 1));
             Assert.Equal(120, data.GetSelectionPrice(2, 3));
             Assert.Equal(150, data.GetSelectionPrice(2, 0));          // "not used" => price list 1
-            Assert.Equal(0xFF, data.GetPriceListInUse());             // no payment device, no happy hour
+            Assert.Equal(1, data.GetPriceListInUse());                // no payment device, no happy hour: the cash list
+            data.VMCPay.PriceListCashExecToken = 0;
+            Assert.Equal(0xFF, data.GetPriceListInUse());             // none
             Assert.Equal("1.50", data.GetMoneyWithDecimalString(150));
             Assert.Equal("0.05", data.GetMoneyWithDecimalString(5));
             data.VMCPay.NumCifreDecimali = 0;

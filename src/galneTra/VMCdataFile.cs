@@ -357,7 +357,7 @@ namespace galneTra
         }
 
         // ================================================================ prezzi
-        // listino (1..4) del mezzo di pagamento presente ora; 0xFF = nessuno in particolare (si usa PriceListCashExecToken)
+        // listino (1..4) del mezzo di pagamento presente ora (contanti: PriceListCashExecToken); 0xFF = nessun listino
         public byte GetPriceListInUse()
         {
             if (isNowHappyHour && VMCPay.PriceListHappyHour != 0) return VMCPay.PriceListHappyHour;
@@ -371,6 +371,7 @@ namespace galneTra
                     if (VMCPay.PriceListCashless1 != 0) return VMCPay.PriceListCashless1;
                 }
             }
+            if (VMCPay.PriceListCashExecToken != 0) return VMCPay.PriceListCashExecToken;
             return 0xFF;
         }
 
