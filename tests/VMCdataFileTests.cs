@@ -110,7 +110,7 @@ namespace galneTra.Tests
             data.VMCPwr.Happy_OnHour[1] = (byte)from.Hour; data.VMCPwr.Happy_OnMinute[1] = (byte)from.Minute;
             data.VMCPwr.Happy_OffHour[1] = (byte)to.Hour; data.VMCPwr.Happy_OffMinute[1] = (byte)to.Minute;
             Assert.False(data.isNowWithinHappyHourFunction());
-            Assert.Equal(0xFF, data.GetPriceListInUse());
+            Assert.Equal(data.VMCPay.PriceListCashExecToken, data.GetPriceListInUse());
         }
 
         [Fact]
