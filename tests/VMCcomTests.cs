@@ -2,9 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Threading;
-using System.Windows.Forms;
 using Xunit;
+using static galneTra.Tests.TestMachine;
 
 namespace galneTra.Tests
 {
@@ -19,17 +18,13 @@ namespace galneTra.Tests
         public VMCcomTests()
         {
             Directory.CreateDirectory(dir);
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "stubs/board/board.py"))) root = Path.GetDirectoryName(root);
-            board = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs/board/board.py") + "\" --dir \"" + dir + "\"")
-                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true });
-            Assert.Equal("ready", board.StandardOutput.ReadLine());
+            board = StartBoard(dir);
             Environment.CurrentDirectory = dir;
             try
             {
                 if (Globals.getVMCCom() != null) Globals.getVMCCom().CommCPUEnableFlag = 0;   // an earlier test's VMCcom stays quiet
                 VMCdataFile data = new VMCdataFile();
-                Assert.Equal(0, data.load(Path.Combine(root, "src/root/calvivelData/VMCSettings.da2"), VMCdataFile.eReadOption.full));
+                Assert.Equal(0, data.load(Path.Combine(Repo, "src/root/calvivelData/VMCSettings.da2"), VMCdataFile.eReadOption.full));
                 SetGlobal("vmcDataFile", data);
                 SetGlobal("vmcStatus", new VMCstatus());
                 com = new VMCcom();
@@ -40,7 +35,7 @@ namespace galneTra.Tests
 
         public void Dispose()
         {
-            if (com != null) { com.DisableCommCPU(); com.serialTouch.Close(); }
+            Stop(com);
             board.Kill();
             board.WaitForExit();
             Environment.CurrentDirectory = oldDir;
@@ -50,14 +45,6 @@ namespace galneTra.Tests
         static void SetGlobal(string name, object value)
         {
             typeof(Globals).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
-        }
-
-        // runs the UI message loop (VMCcom works on a WinForms timer) until the condition holds or the time is up
-        static bool Pump(Func<bool> until, int msec)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!until() && sw.ElapsedMilliseconds < msec) { Application.DoEvents(); Thread.Sleep(10); }
-            return until();
         }
 
         // the board reports InitialCheck after power-up and after a reset U: VMCcom runs the init chain to the end each time
@@ -78,8 +65,7 @@ namespace galneTra.Tests
         {
             VMCstatus st = Globals.getVMCStatus();
             Assert.True(Pump(() => com.getRequestInitialParameterStatus() == 7 && st.VMCstate == eVMCState.Disponibile, 20000));
-            board.StandardInput.WriteLine("credit 500");
-            board.StandardInput.Flush();
+            Tell(board, "credit 500");
 
             st.InitializeSel(1);
             st.SetSelectionRequestToCPU();
