@@ -14,6 +14,7 @@ namespace galneTra
         public void closeWithRetCode(eFormRetCode c)
         {
             formBase_ReturnCode = c;
+            Enabled = true;     // Mono's Form ignores WM_CLOSE while disabled (.NET closes it): the forms disable themselves before they close
             Close();
         }
 
