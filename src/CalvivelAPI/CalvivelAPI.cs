@@ -142,6 +142,7 @@ namespace galneTra
             {
                 int iPortNum = 0;
                 string[] serialPortAvaliable = SerialPort.GetPortNames();
+                if (Environment.OSVersion.Platform == PlatformID.Unix) serialPortAvaliable = Array.ConvertAll(System.IO.Directory.GetFiles(".", "COM*"), System.IO.Path.GetFileName); // Mono opens "COMn" as ./COMn
 
                 for (int i = 0; iPortNum == 0 && i < serialPortAvaliable.Length; i++)
                 {
