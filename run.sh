@@ -55,6 +55,12 @@ for i in $(seq 100); do grep -q '^ready' "$root/board.log" && break; sleep 0.1; 
 grep -q '^ready' "$root/board.log" || { echo "board stand-in did not start, see run/board.log"; exit 1; }
 echo "board stand-in ready: echo prog > run/board.fifo (see stubs/board for the other commands)"
 
+# the API's peer (stubs/apipeer: the outside device on CalvivelAPI's port COM3): echo A2 > run/api.fifo, answers in run/api.log
+[ -p "$root/api.fifo" ] || mkfifo "$root/api.fifo"
+python3 stubs/apipeer/apipeer.py --dir "$exe" --port COM3 --control "$root/api.fifo" >"$root/api.log" 2>&1 &
+pids+=($!)
+for i in $(seq 100); do grep -q '^ready' "$root/api.log" && break; sleep 0.1; done
+
 # the web updater's FTP server (calvivelNetwork/NetworkSettings.txt points at it): put GUI.ver/GUI.zip, Settings.ver/Settings.da2 in run/ftp
 mkdir -p "$root/ftp"
 /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -d "$root/ftp" -u vmc -P vmc -w >"$root/ftp.log" 2>&1 &
