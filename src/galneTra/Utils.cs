@@ -227,7 +227,7 @@ namespace galneTra
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.Load(xmlFile);
+                doc.Load(Path.GetFullPath(xmlFile));
                 Dictionary<string, string> messages = new Dictionary<string, string>();
                 foreach (XmlNode node in doc.DocumentElement.ChildNodes)
                 {

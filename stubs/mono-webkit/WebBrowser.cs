@@ -43,11 +43,11 @@ namespace Mono.WebKit
 			return true;
 		}
 
+		// called by the control's Dispose, also from its finalizer: the page view, a child of the control, is
+		// disposed with it (Dispose(true)) and must not be touched from the finalizer thread
 		public void Shutdown()
 		{
 			refreshTimer.Stop();
-			if (view != null)
-				view.Dispose();
 			view = null;
 		}
 

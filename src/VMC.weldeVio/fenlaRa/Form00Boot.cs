@@ -1542,6 +1542,7 @@ namespace galneTra {
                 return;
             else
                 frm.ShowDialog();
+            frm.Dispose();
         }
 
         private void listBoxMsgFiles_SelectedValueChanged(object sender, EventArgs e) {
@@ -2545,7 +2546,7 @@ namespace galneTra {
             bool bRet = false;
             try {
                 XmlDocument doc = new System.Xml.XmlDocument();
-                doc.Load(Form00Boot.FolderVMCSettingsPenDrive + "/" + Form00Boot.NOME_FILE_ID_A_B_C_D);
+                doc.Load(Path.GetFullPath(Form00Boot.FolderVMCSettingsPenDrive + "/" + Form00Boot.NOME_FILE_ID_A_B_C_D));
                 int id_A = 0, id_B = 0, id_C = 0, id_D = 0;
                 //
                 if ((id_A = this.parseIDABCDFile_singleNode(doc, "/IDs/A")) >= 0) {
