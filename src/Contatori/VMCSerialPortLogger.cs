@@ -1,6 +1,7 @@
 using System;
 using System.IO.Ports;
 using System.IO;
+using System.Threading;
 
 namespace galneTra
 {
@@ -26,8 +27,9 @@ namespace galneTra
             filenamePostfix = filenameIN;
             maxNumFileToKeep = numFilesToKeepIN;
             port = new SerialPort(comPortIN, 38400, Parity.None, 8, StopBits.One);
-            port.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
+            port.ReadTimeout = 500;
             port.Open();
+            new Thread(readPort) { IsBackground = true }.Start(); // Mono never raises DataReceived: a thread reads the port
         }
 
         ~VMCSerialPortLogger()
@@ -46,6 +48,14 @@ namespace galneTra
             if (numBytes > 0) {
                 writeToFile(numBytes);
             }
+        }
+
+        private void readPort() {
+            try {
+                while (port.IsOpen) {
+                    try { port_DataReceived(port, null); } catch (TimeoutException) { }
+                }
+            } catch { } // port closed
         }
 
         private void closeFile() {
