@@ -2528,7 +2528,7 @@ namespace galneTra
 						return;
 					}
 
-					getVMCStatus().DeltaSug = this.SugarBar.Value - 3;
+					getVMCStatus().DeltaSug = this.GetSugarBarVal() - 3;
 					if (this.mySugarBarCustomGUIPresent == true)
 					{
 						getVMCStatus().DeltaSug = this.GetUrlParameterValue(sUrl, "Sugar");
