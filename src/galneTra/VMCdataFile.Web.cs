@@ -182,9 +182,12 @@ namespace galneTra
 			switch (WebUpdaterStatus)
 			{
 				case 0:
-				case 20:
 					if (FormStatus == 1 && DateTime.Now >= WebUpdater_NextCheckDateTime)
 						WebUpdaterStatus = 1;
+					break;
+
+				case 20:	// fine controllo, mostrata una volta sulla riga di stato: di nuovo in attesa
+					WebUpdaterStatus = 0;
 					break;
 
 				case 1:
