@@ -19,11 +19,11 @@ namespace galneTra
 
     public static class DataAudit
     {
-        // ricarica bag-in-box: device di test prodotto 1 e 2
+        // ricarica bag-in-box: device di test bag-in-box 1 e 2 (VMCdataFile DEVICE_ID_BAG_BOX_1/2)
         public enum eType
         {
-            BagBox1_refill = 1,
-            BagBox2_refill = 2,
+            BagBox1_refill = 91,
+            BagBox2_refill = 92,
         }
     }
 
