@@ -40,10 +40,17 @@ trap 'exit 130' INT TERM
 
 if [ -z "${DISPLAY:-}" ]; then
 	: > "$root/xvfb.display"
-	Xvfb -displayfd 5 -screen 0 "${SCREEN:-1280x1024x24}" -nolisten tcp 5>"$root/xvfb.display" 2>"$root/xvfb.log" &
+	Xvfb -displayfd 5 -screen 0 "${SCREEN:-1280x1024x24}" -nolisten tcp -noreset 5>"$root/xvfb.display" 2>"$root/xvfb.log" &
 	pids+=($!)
 	for i in $(seq 50); do [ -s "$root/xvfb.display" ] && break; sleep 0.1; done
 	export DISPLAY=:$(cat "$root/xvfb.display")
+	# the server's keymap switches VTs on Ctrl+Alt+F1..F12 itself: without those actions the hot keys (Ctrl+Alt held:
+	# F2 F2 F3 F3 then P/T/Q/B) reach the program (-noreset: the server keeps the keymap when its last client leaves)
+	if command -v xkbcomp >/dev/null; then
+		xkbcomp "$DISPLAY" - 2>/dev/null | sed 's/SwitchScreen([^)]*)/NoAction()/' | xkbcomp - "$DISPLAY" 2>/dev/null || true
+	else
+		echo "xkbcomp not found (Debian x11-xkb-utils): Ctrl+Alt+F2/F3 stay VT switches, the hot keys do not reach the program"
+	fi
 	echo "Xvfb on DISPLAY=$DISPLAY (screenshot: DISPLAY=$DISPLAY import -window root shot.png)"
 fi
 
