@@ -2,6 +2,8 @@
 # Builds the program and the stand-ins, lays out run/ as the machine's disk and starts the program as the machine does:
 #   run/                    <root>: filled from src/root/ (settings .da2, GUI web folder, ...); what the program writes stays
 #   run/galneTra/           the exe folder: build output + native stand-ins (libuser32.so, libkernel32.so); working folder
+#                           (shipped data, src/root/ and the build's *.json, go in only when run/ is new; later starts
+#                           refresh the program's binaries only)
 #   run/galneTra/e:/        the USB key: not there by default; mkdir it (with rhea/rheaData/... inside) to plug the key in
 #   run/galneTra/C:/...     Windows programs the code starts by absolute path (stand-in), run/winbin/cmd.exe on PATH
 #   run/rheaBoot, run/calvivelBoot, run/galneTra/driver   boot launchers / upgrader (stand-in: start the program again)
@@ -12,13 +14,19 @@ set -euo pipefail
 cd "$(dirname "$0")"
 here=$PWD root=$PWD/run exe=$PWD/run/galneTra
 [ "${1:-}" = --fresh ] && rm -rf "$root"
+new=; [ -d "$root" ] || new=1   # the machine's disk is laid out once: shipped data go only into a new run/
 
 bash stubs/build.sh
 dotnet build src/galneTra.csproj -v q -nologo
 
 mkdir -p "$exe"
-[ -d src/root ] && { cp -rn src/root/. "$root"/ || true; }   # (cp -n of coreutils 9.2+ fails on a skipped file)
-cp -rf src/bin/Debug/net48/. "$exe"/
+if [ -n "$new" ]; then
+	[ -d src/root ] && cp -r src/root/. "$root"/
+	cp -rf src/bin/Debug/net48/. "$exe"/
+else	# later starts refresh only the program's binaries: what the program saved (settings, imported messages) stays
+	find src/bin/Debug/net48 -maxdepth 1 -type f ! -name Translations.json ! -name ResetTranslations.json \
+		! -name Currencies.json -exec cp -f {} "$exe"/ \;
+fi
 cp -f stubs/win32/bin/*.so "$exe"/
 # Mono's own config maps gdi32.dll to libgdiplus: galneTra.exe's AddFontResource goes to the stand-in instead
 sed -i 's|</configuration>|  <dllmap dll="gdi32.dll" target="libgdi32.so" />\n</configuration>|' "$exe/galneTra.exe.config"
