@@ -1,6 +1,7 @@
 // Stand-in for the browser engine's rendering (the "mono-webkit" engine, see WebBrowser.cs): the page shown plainly in
 // a child control of the WebBrowser: its title, what the program last handed to its functions (credit, messages...),
-// its text, and its links and buttons as buttons; a click on one navigates to its target.
+// its text, and its links and buttons as buttons; a click on one navigates to its target. A touch on the page gives it
+// the focus, which the engine hands to the WebBrowser control (WebBrowser.PageFocused): keys typed in the page go there.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -25,6 +26,8 @@ namespace Mono.WebKit
 			flow.AutoSize = true;
 			flow.Padding = new Padding(20);
 			Controls.Add(flow);
+			MouseDown += Touched;	// a touch anywhere in the page gives the page the focus
+			flow.MouseDown += Touched;
 		}
 
 		internal void Show(Document doc)
@@ -67,14 +70,21 @@ namespace Mono.WebKit
 				b.MinimumSize = new Size(240, 50);
 				Document.Item target = item;
 				b.Click += delegate { engine.Go(document.TargetOf(target), LoadFlags.AsLinkClick); };
+				b.GotFocus += delegate { engine.PageFocused(); };	// as a touch on the page does
 				flow.Controls.Add(b);
 			}
 			flow.ResumeLayout();
 		}
 
+		void Touched(object sender, MouseEventArgs e)
+		{
+			engine.PageFocused();
+		}
+
 		void AddLabel(string text, Font font, Color color)
 		{
 			Label l = new Label();
+			l.MouseDown += Touched;
 			l.Text = text;
 			l.Font = font;
 			l.ForeColor = color;

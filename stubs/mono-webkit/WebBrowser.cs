@@ -81,7 +81,6 @@ namespace Mono.WebKit
 		public event NodeEventHandler MouseLeave;
 		public event NodeEventHandler MouseMove;
 		public event NodeEventHandler MouseUp;
-		public event EventHandler Focus;
 		public event CreateNewWindowEventHandler CreateNewWindow;
 		public event AlertEventHandler Alert;
 		public event ProgressChangedEventHandler ProgressChanged;
@@ -90,6 +89,7 @@ namespace Mono.WebKit
 		public event ContextMenuEventHandler ContextMenuShown;
 		public event NavigationRequestedEventHandler NavigationRequested;
 #pragma warning restore 67
+		public event EventHandler Focus;
 		public event LoadStartedEventHandler LoadStarted;
 		public event LoadCommitedEventHandler LoadCommited;
 		public event LoadFinishedEventHandler LoadFinished;
@@ -146,6 +146,14 @@ namespace Mono.WebKit
 				refreshTimer.Interval = System.Math.Max(1, document.RefreshSeconds * 1000);
 				refreshTimer.Start();
 			}
+		}
+
+		// the page took the focus (a touch, the form's first focus): as a real engine does, the control is told and takes
+		// it, so that keys typed in the page come to the control (its PreviewKeyDown, KeyDown...)
+		internal void PageFocused()
+		{
+			if (Focus != null)
+				Focus(this, EventArgs.Empty);
 		}
 
 		void HostNavigating(object sender, WebBrowserNavigatingEventArgs e)
