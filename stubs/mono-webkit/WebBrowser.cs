@@ -4,6 +4,7 @@
 // Navigating / Navigated / DocumentCompleted, and shows each page plainly (PageView.cs) without a script engine.
 // Only what Mono's WebBrowser control and the program call is implemented; the rest says it is not supported.
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using Mono.WebBrowser;
 using Mono.WebBrowser.DOM;
@@ -21,6 +22,13 @@ namespace Mono.WebKit
 		readonly Timer refreshTimer = new Timer();
 		string refreshTarget;
 		bool offline;
+
+		// Mono's control forgets its Document while a navigation starts (until LoadFinished); a real engine keeps the
+		// shown page's document until the new page replaces it: the Navigating handlers may still call its scripts
+		const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+		static readonly FieldInfo hostNavigating = typeof(System.Windows.Forms.WebBrowser).GetField("Navigating", Hidden);
+		static readonly FieldInfo hostDocument = typeof(System.Windows.Forms.WebBrowser).GetField("document", Hidden);
+		static readonly FieldInfo hostDocumentReady = typeof(WebBrowserBase).GetField("documentReady", Hidden);
 
 		public WebBrowser()
 		{
@@ -119,6 +127,9 @@ namespace Mono.WebKit
 				// handler of our own, placed last so that it runs after the program's handlers
 				wb.Navigating -= HostNavigating;
 				wb.Navigating += HostNavigating;
+				// and one placed first, that gives the control the shown page's document for the program's handlers
+				WebBrowserNavigatingEventHandler first = HostNavigatingFirst;
+				hostNavigating.SetValue(wb, Delegate.Combine(first, Delegate.Remove((Delegate)hostNavigating.GetValue(wb), first)));
 			}
 			if (LoadStarted != null)
 				LoadStarted(this, started);
@@ -131,6 +142,11 @@ namespace Mono.WebKit
 				return;
 			}
 
+			if (wb != null)
+			{
+				hostDocument.SetValue(wb, null);	// the new page comes: the control's Document is the shown page no more
+				hostDocumentReady.SetValue(wb, false);
+			}
 			document = new Document(uri);
 			loads++;
 			if (LoadCommited != null)
@@ -154,6 +170,12 @@ namespace Mono.WebKit
 		{
 			if (Focus != null)
 				Focus(this, EventArgs.Empty);
+		}
+
+		void HostNavigatingFirst(object sender, WebBrowserNavigatingEventArgs e)
+		{
+			if (document != null)
+				hostDocumentReady.SetValue(host, true);
 		}
 
 		void HostNavigating(object sender, WebBrowserNavigatingEventArgs e)
