@@ -29,6 +29,7 @@ SEL_MODES = {0x00: 'normal', 0x0A: 'free-vend', 0x0B: 'device test', 0x0C: 'test
 COINS = [5, 10, 20, 50, 100, 200]          # coin values in cents; the first four go to the change tubes
 TUBES = 4
 TUBE_FULL = 60
+LOADER_SILENCE = 3                         # seconds without a byte after which the erased flash loader starts again
 BOOT_SECONDS = 2.0                         # InitialCheck after power-up / reset, until the program has sent P/p/a
 VERSION = 'CPU 1.0.7 stand-in board'
 # descaling program: (message index DESCALINGnnn, seconds it runs (0 = waits for a button), left btn, right btn)
@@ -36,6 +37,7 @@ VERSION = 'CPU 1.0.7 stand-in board'
 DESCALING_STEPS = [(1, 0, 0xFF, 1), (2, 20, 0xFF, 0xFF), (3, 0, 0xFF, 1), (4, 10, 0xFF, 0xFF), (5, 0, 3, 2)]
 
 log_file = sys.stderr
+save_dir = '.'                             # the --dir folder: what the board receives (TMON XML) is saved there
 
 
 def log(msg):
@@ -99,6 +101,12 @@ class Board:
         self.credit = 0
         self.credit_type = 0
         self.freevend_key = False       # the machine's free-vend key switch (R [8] bit 5)
+        self.free_bands = []            # free vend for X hours: (start, end) from the 'a' parameters
+        self.in_band = False
+        self.group = 0                  # espresso-group error code (R [14])
+        self.xtra = 0                   # Xtra (snack) module state (R [26])
+        self.card = None                # card just read by the card reader: sent once in R as message 'E'
+        self.tmon = None                # TMON request (R [29], [30]) while its transfer runs: dict(req, sel, what[, data])
         self.gpu_freevend = False       # R command byte A bit 2
         self.error = None               # (code, letter) while out of order
         self.printer = 0xA0
@@ -107,6 +115,7 @@ class Board:
         self.form = None
         self.eva_text = b''
         self.eva_active = False
+        self.tmon_rx = bytearray()
         self.boot()
 
     # ---- machine model ----
@@ -145,6 +154,13 @@ class Board:
             self.eva_active = False                 # the program gave up the audit download
         if self.printer == 0xB0 and t >= self.printer_busy_until:
             self.printer = 0xA0
+        if self.free_band() != self.in_band:
+            self.in_band = not self.in_band
+            log('free vend for X hours: %s' % ('inside a band' if self.in_band else 'outside the bands'))
+
+    def free_band(self):
+        n = self.now()
+        return any(start <= n < end for start, end in self.free_bands)
 
     def set_state(self, s, why):
         if s != self.state:
@@ -201,7 +217,7 @@ class Board:
     # ---- status R ----
     def status(self):
         err_code, err_letter = self.error if self.error and self.state == ERROR else (0, 0)
-        ct = self.credit_type | (0x20 if self.freevend_key else 0)
+        ct = self.credit_type | (0x20 if self.freevend_key or self.in_band else 0)
         flags_a = 0x01 | (0x10 if self.eva_active else 0)
         keypad = 0
         if self.keys:
@@ -209,10 +225,14 @@ class Board:
             if time.time() - pressed >= 0.6:
                 self.keys.pop(0)      # released: the next R reports 0
         data = [self.state, err_code, err_letter, self.credit & 0xFF, (self.credit >> 8) & 0xFF, (self.credit >> 16) & 0xFF,
-                ct, flags_a, 0, 0, 100, 100, 0, 0,
+                ct, flags_a, 0, 0, 100, 100, self.group, 0,
                 0, 0, 0, 0x40 if self.freevend_key else 0,                    # sensors: cup, person, cover, free-vend key
-                0, keypad, 92, 30, 85, 5, 0, 0, self.printer, 0, 0, 0]
-        if self.state == DESCALING:
+                0, keypad, 92, 30, 85, 5, self.xtra, 0, self.printer,
+                self.tmon['req'] if self.tmon else 0, self.tmon['sel'] if self.tmon else 0, 0]
+        if self.card:
+            data += [ord('E'), 10] + list(self.card[0].to_bytes(8, 'little')) + list(self.card[1].to_bytes(2, 'little'))
+            self.card = None
+        elif self.state == DESCALING:
             data += [ord('S'), 3] + self.descaling_data()
         elif self.wash:
             data += [ord('S'), 1, self.wash[0], 0]
@@ -241,6 +261,14 @@ class Board:
             log('initial parameters %s: %d bytes' % (c, len(p)))
             if c == 'a':
                 self.params_ok = True
+                self.free_bands = []
+                for i in range(min(p[46], 4) if len(p) > 86 else 0):        # [46] bands, then start and end as yy MM dd HH mm
+                    try:
+                        b = [datetime.datetime(2000 + q[0], *q[1:5]) for q in (p[47 + 10 * i:52 + 10 * i], p[52 + 10 * i:57 + 10 * i])]
+                        self.free_bands.append(tuple(b))
+                        log('free vend band %s .. %s' % tuple(b))
+                    except ValueError:
+                        pass
             if c == 'P':
                 n = self.now()
                 return answer(0x59, n.year - 2000, n.month, n.day, n.hour, n.minute, n.second, 0, 0, 0, 0,
@@ -301,7 +329,7 @@ class Board:
     def cmd_sell(self, c, p):
         sel, price = p[0], p[1] + 256 * p[2]
         self.prices[sel] = price
-        free = self.gpu_freevend or self.freevend_key or price == 0
+        free = self.gpu_freevend or self.freevend_key or self.in_band or price == 0
         if self.state != READY or self.eva_active:
             r = 0x4E
             self.sale = None
@@ -398,7 +426,32 @@ class Board:
             log('print data audit: %r' % bytes(p[4:]).decode('cp1252', 'replace'))
             return answer(0x59, 5)
         if t == 12:
-            return answer(0x59, 12, 0)
+            return answer(0x59, 12, 1 if self.xtra else 0)         # Xtra modules connected (bit mask)
+        if t == 11:
+            log('Xtra command %d' % p[2])
+            return answer(0x59, 11, 0)
+        if t == 16 and self.tmon and self.tmon['req'] == 1:     # the GPU reads the board's XML, 249 bytes a packet
+            chunk = self.tmon['data'][param * 249:(param + 1) * 249]
+            last = (param + 1) * 249 >= len(self.tmon['data'])
+            if last:
+                log('TMON: XML written to the GPU (%d bytes)' % len(self.tmon['data']))
+                self.tmon = None
+            return answer(0x59, 16, 1 if last else 0, *chunk)
+        if t == 17:
+            log('TMON: result code %d from the GPU' % p[2])
+            self.tmon = None
+            return answer(0x59, 17, 0)
+        if t == 18:                                             # the GPU sends its XML: seq, last flag, data
+            if param == 0:
+                self.tmon_rx = bytearray()
+            self.tmon_rx += bytes(p[5:])
+            if p[4]:
+                name = os.path.join(save_dir, 'board-tmon-%s.xml' % (self.tmon['what'] if self.tmon else 'answer'))
+                with open(name, 'wb') as out:
+                    out.write(self.tmon_rx)
+                log('TMON: XML received from the GPU (%d bytes), saved as %s' % (len(self.tmon_rx), name))
+                self.tmon = None
+            return answer(0x59, 18, 0)
         log('G type %d (param %d)' % (t, param))
         return answer(0x59, t, 0)
 
@@ -502,6 +555,20 @@ class Board:
                 self.error = (code, letter)
                 self.drink = self.sale = self.descaling = self.wash = None
                 self.set_state(ERROR, 'out of order, error %d%s' % (code, chr(letter)))
+        elif a == 'rfid' and len(w) > 1:
+            self.card = (int(w[2]) if len(w) > 2 else 1234, int(w[1]))
+            log('card reader: card %d, code %d' % self.card)
+        elif a == 'xtra' and len(w) > 1:
+            self.xtra = int(w[1])
+        elif a == 'group' and len(w) > 1:
+            self.group = int(w[1])
+        elif a == 'tmon' and w[1:3] == ['read', 'config']:
+            self.tmon = dict(req=3, sel=0, what='config')
+        elif a == 'tmon' and w[1:3] == ['read', 'sel'] and len(w) > 3:
+            self.tmon = dict(req=2, sel=int(w[3]), what='sel' + w[3])
+        elif a == 'tmon' and len(w) > 2 and w[1] == 'write' and os.path.isfile(w[2]):
+            with open(w[2], 'rb') as inp:
+                self.tmon = dict(req=1, sel=0, what='write', data=inp.read())
         elif a == 'printer' and len(w) > 1:
             self.printer = {'on': 0xA0, 'off': 0xFF, 'nopaper': 0xA4}.get(w[1], self.printer)
         elif a == 'status':
@@ -510,7 +577,9 @@ class Board:
                 {s: c.eva() for s, c in self.paid.items()}))
         else:
             log('actions: prog | freevend | totcount | key12 | credit CENTS | refund | freevendkey on|off | '
-                'descaling | error on [CODE [LETTER]] | error off | printer on|off|nopaper | status')
+                'descaling | error on [CODE [LETTER]] | error off | group CODE (espresso group error, 0 = none) | '
+                'rfid CODE [CARD] (card read, default 1234) | xtra N (Xtra state) | '
+                'tmon read config | tmon read sel N | tmon write FILE | printer on|off|nopaper | status')
             return
         log('> action: %s' % line.strip())
 
@@ -518,10 +587,13 @@ class Board:
 class Bootloader:
     """The CPU's flash loader (Form00Boot CPU update). After a reset it says 'k'; 'kM' -> 'M', erase, 'h'; then the
     S-record stream ([count][address+data], count-1 bytes) in 400-byte blocks, each answered with its 8-bit sum,
-    up to the end marker 3 (S1) / 4 (S2) that closes the last, shorter block. Without 'kM' the program runs."""
+    up to the end marker 3 (S1) / 4 (S2) that closes the last, shorter block. Without 'kM' the program runs.
+    Once erased, it goes back to its start on the reset frame or after LOADER_SILENCE seconds without a byte."""
     def __init__(self):
         self.stage = 'reboot'
         self.until = time.time() + 0.2
+        self.last_rx = time.time()
+        self.tail = b''
         self.buf = bytearray()
         self.block = bytearray()
         self.need = 0                   # bytes left of the current record (0: next byte is a count or the end)
@@ -529,6 +601,9 @@ class Bootloader:
 
     def timer(self, cpu):
         """Returns False once the loader has handed over to the program."""
+        if self.stage == 'data' and time.time() - self.last_rx > LOADER_SILENCE:
+            log('flash loader: no data for %d s, back to its start' % LOADER_SILENCE)
+            self.__init__()
         if time.time() < self.until:
             return True
         if self.stage == 'reboot':
@@ -554,6 +629,13 @@ class Bootloader:
             elif b'#' in self.buf:
                 self.stage = 'gone'
                 return bytes(self.buf)
+            return b''
+        self.last_rx = time.time()
+        self.tail = (self.tail + data)[-len(data) - 3:]
+        if b'\x23\x55\x04\x7c' in self.tail:
+            log('flash loader: reset frame, back to its start')
+            board.boot()
+            self.__init__()
             return b''
         if self.stage != 'data':
             return b''
@@ -598,6 +680,8 @@ def main():
     ap.add_argument('--touch', default='COM2')
     ap.add_argument('--control')
     args = ap.parse_args()
+    global save_dir
+    save_dir = args.dir
 
     cpu = Port(args.cpu, args.dir)
     touch = Port(args.touch, args.dir) if args.touch != args.cpu else None
