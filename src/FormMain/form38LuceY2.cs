@@ -862,6 +862,7 @@ namespace galneTra
 									DateTime Temp;
 									if (getVMCDataFile().VMCxxx.DisplayDebug == 1) Temp = System.DateTime.Now.AddMinutes(5);
 									else Temp = System.DateTime.Now.AddHours(1);
+									vmcStatus.ForceRestartDT = Temp;
 									SW.WriteLine(original);
 									SW.WriteLine(Temp.ToString());
 									SW.Flush();

@@ -817,8 +817,9 @@ namespace galneTra
 
         // a (initial param C), orari e tarature: [3..30]risparmio energetico lun..dom (ora on, minuto on, ora off, minuto off)
         // [31]VMC_TempE_Standby [32]VMC_TempH_Standby [33..36]lavaggio 1 e 2 (ora, minuto) [37..48]fasce happy hour (ora on, minuto on, ora off, minuto off)
-        // [49..58]CalibP [59..64]CalibVH [65..68]CalibVC (% con segno) [69]CalibEspressoPump [70]DB1_CalibrationTime [71]DB2_CalibrationTime
-        // [72]enableFastDispensing [73..74]Varigrind_Rotation_Grinder_A [75..76]Varigrind_Rotation_Grinder_B
+        // [49]YearDiscountBandNum [50..89]fasce freevend per X ore: inizio e fine (aa MM gg HH mm, 0 se vuote)
+        // [90..99]CalibP [100..105]CalibVH [106..109]CalibVC (% con segno) [110]CalibEspressoPump [111]DB1_CalibrationTime [112]DB2_CalibrationTime
+        // [113]enableFastDispensing [114..115]Varigrind_Rotation_Grinder_A [116..117]Varigrind_Rotation_Grinder_B
         public byte PrepareInitialParameters_a(byte[] buf)
         {
             byte n = 3;
@@ -842,6 +843,9 @@ namespace galneTra
                 priv_put(buf, ref n, VMCPwr.Happy_OffHour[b]);
                 priv_put(buf, ref n, VMCPwr.Happy_OffMinute[b]);
             }
+            priv_put(buf, ref n, VMCPwr.YearDiscountBandNum);
+            foreach (string s in VMCPwr.YearDiscountStrings)
+                for (int i = 0; i < 10; i += 2) priv_put(buf, ref n, s.Length == 10 ? int.Parse(s.Substring(i, 2)) : 0);
             for (int i = 0; i < VMCxxx.CalibP.Length; i++) priv_put(buf, ref n, VMCxxx.CalibP[i]);
             for (int i = 0; i < VMCxxx.CalibVH.Length; i++) priv_put(buf, ref n, VMCxxx.CalibVH[i]);
             for (int i = 0; i < VMCxxx.CalibVC.Length; i++) priv_put(buf, ref n, VMCxxx.CalibVC[i]);
