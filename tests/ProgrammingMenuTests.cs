@@ -120,8 +120,10 @@ namespace galneTra.Tests
             return menu;
         }
 
+        // the program stops the menu's timer before it closes it (a disposed menu's timer would go on reading the keys)
         public static void CloseMenu(FormProg01 menu)
         {
+            Field<System.Windows.Forms.Timer>(menu, "myTimer").Enabled = false;
             Globals.popCurrentFormID();
             menu.Dispose();
         }

@@ -34,7 +34,7 @@ BOOT_SECONDS = 2.0                         # InitialCheck after power-up / reset
 VERSION = 'CPU 1.0.7 stand-in board'
 # descaling program: (message index DESCALINGnnn, seconds it runs (0 = waits for a button), left btn, right btn)
 # button labels: 0 DONE, 1 CONTINUE, 2 FINISH, 3 REPEAT, 0xFF none
-DESCALING_STEPS = [(1, 0, 0xFF, 1), (2, 20, 0xFF, 0xFF), (3, 0, 0xFF, 1), (4, 10, 0xFF, 0xFF), (5, 0, 3, 2)]
+DESCALING_STEPS = [(1, 0, 0xFF, 1), (2, 6, 0xFF, 0xFF), (3, 0, 0xFF, 1), (4, 3, 0xFF, 0xFF), (5, 0, 3, 2)]
 
 log_file = sys.stderr
 save_dir = '.'                             # the --dir folder: what the board receives (TMON XML) is saved there
