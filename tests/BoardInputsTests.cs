@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using static galneTra.Tests.TestMachine;
@@ -13,43 +11,20 @@ namespace galneTra.Tests
     // unlock) and the espresso-group error code (auto-restart), as Form00Main runs it with the shipped files as <root>
     public class BoardInputsTests : IDisposable
     {
-        readonly string cwd = Environment.CurrentDirectory;
-        readonly Process board;
+        readonly Machine m = new Machine();
         readonly Form38LuceY2 form;
 
         public BoardInputsTests()
         {
-            string exeDir = Path.GetDirectoryName(typeof(Globals).Assembly.Location);
-            CopyTree(Path.Combine(Repo, "src/root"), Path.GetDirectoryName(exeDir));
-            Environment.CurrentDirectory = exeDir;
-            board = StartBoard(".");
-            try
-            {
-                Assert.Equal(0, Globals.init());
-                Assert.True(Pump(() => { Globals.getVMCCom().requestInitialParameter(); return Globals.getVMCCom().getRequestInitialParameterStatus() >= 7; }));
-                form = new Form38LuceY2();
-                Globals.pushForm(form, eFormID.user);
-                form.Show();
-                Assert.True(Pump(() => Globals.getVMCStatus().VMCstate == eVMCState.Disponibile));
-            }
-            catch (Exception) { Dispose(); throw; }
+            try { form = ShowUserScreen(); }
+            catch (Exception) { m.Dispose(); throw; }
         }
 
         public void Dispose()
         {
-            if (form != null)
-            {
-                Globals.popCurrentFormID();
-                form.Dispose();
-            }
-            Stop(Globals.getVMCCom());
-            board.Kill();
-            board.WaitForExit();
-            File.Delete(Globals.getDirectories().dataAuditDirectoryPath + "/OH.txt");
-            Environment.CurrentDirectory = cwd;
+            if (form != null) Close(form);
+            m.Dispose();
         }
-
-        T Field<T>(string name) { return (T)typeof(Form38LuceY2).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form); }
 
         int UnlockDoorEvents()
         {
@@ -61,12 +36,12 @@ namespace galneTra.Tests
         // card 1234 at the reader: its PIN is 1234 (the card number's last four digits, 0 read as 1)
         bool ReadCardAndEnter(string code, string pin)
         {
-            Tell(board, "rfid " + code + " 1234");
-            if (!Pump(() => Field<Panel>("panelPinCode").Visible, 5000)) return false;
+            m.Tell("rfid " + code + " 1234");
+            if (!Pump(() => Field<Panel>(form, "panelPinCode").Visible, 5000)) return false;
             foreach (char digit in pin)
             {
                 Pump(() => false, 800);     // the pad takes one key each 600 ms
-                Field<Button>("btn_pincode_" + digit).PerformClick();
+                Field<Button>(form, "btn_pincode_" + digit).PerformClick();
             }
             return true;
         }
@@ -74,13 +49,13 @@ namespace galneTra.Tests
         [Fact]
         public void CardWithIdA_RightPinUnlocksTheDoor_WrongPinOrUnknownCodeDoNot()
         {
-            Label message = Field<Label>("labBigMessage");
+            Label message = Field<Label>(form, "labBigMessage");
             int unlocks = UnlockDoorEvents();
 
             Assert.True(ReadCardAndEnter("1", "1234"));
             Assert.True(Pump(() => message.Text == "PIN OK", 5000), message.Text);
             Assert.Equal(unlocks + 1, UnlockDoorEvents());
-            Assert.True(Pump(() => !Field<Panel>("panelPinCode").Visible && message.Text == "", 10000));
+            Assert.True(Pump(() => !Field<Panel>(form, "panelPinCode").Visible && message.Text == "", 10000));
 
             Assert.True(ReadCardAndEnter("1", "1243"));
             Assert.True(Pump(() => message.Text == "Wrong PIN", 5000), message.Text);
@@ -100,7 +75,7 @@ namespace galneTra.Tests
             Globals.getVMCDataFile().VMCxxx.AutoRestart = 1;
             VMCstatus st = Globals.getVMCStatus();
 
-            Tell(board, "group 8");
+            m.Tell("group 8");
             Assert.True(Pump(() => st.ForceRestartF, 5000));
             Pump(() => false, 3000);
 

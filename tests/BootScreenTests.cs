@@ -1,106 +1,21 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using static galneTra.Tests.TestMachine;
 
 namespace galneTra.Tests
 {
-    // The machine the boot screen runs on, as run.sh lays it out: a temporary <root> with the shipped files, the exe folder
-    // <root>/galneTra as working folder (the USB key is its folder e:), the board stand-in on its COM1/COM2, the
-    // translations imported and Globals.init() run as Form00Main does. One for all the boot screen tests: the init chain
-    // with the board takes seconds.
-    public class BootMachine : IDisposable
+    // Form00Boot's jobs, through its own handlers, with a USB key (the exe folder's e:), on one machine for all the boot
+    // screen tests: the init chain with the board takes seconds
+    public class BootScreenTests : IClassFixture<Machine>, IDisposable
     {
-        public readonly string Root = Path.Combine(Path.GetTempPath(), "boot_" + Guid.NewGuid().ToString("N"));
-        public readonly string Exe;
-        public readonly Process Board;
-        public readonly List<string> BoardLog = new List<string>();
-        readonly string oldDir = Environment.CurrentDirectory, oldLog = Environment.GetEnvironmentVariable("STANDIN_LOG");
-        readonly Dictionary<FieldInfo, object> oldStatics = new Dictionary<FieldInfo, object>();
-
-        public BootMachine()
-        {
-            Exe = Path.Combine(Root, "galneTra");
-            foreach (Type t in new[] { typeof(Globals), typeof(VMCConfig), typeof(Utils) })
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Where(f => !f.IsLiteral && !f.IsInitOnly))
-                    oldStatics[f] = f.GetValue(null);
-            CopyTree(Path.Combine(Repo, "src/root"), Root);
-            Directory.CreateDirectory(Exe);
-            string bin = Path.GetDirectoryName(typeof(Form00Boot).Assembly.Location);
-            foreach (string name in new[] { "Translations.json", "ResetTranslations.json", "Currencies.json" })
-                File.Copy(Path.Combine(bin, name), Path.Combine(Exe, name));
-            // the Windows programs the boot screen starts (run.sh's stand-ins), and what they are asked
-            Directory.CreateDirectory(Path.Combine(Exe, "C:/WINDOWS/system32"));
-            foreach (string p in new[] { "ewfmgr", "shutdown", "rundll32" })
-                File.Copy(Path.Combine(Repo, "stubs/winprog/bin/winprog.exe"), Path.Combine(Exe, "C:/WINDOWS/system32", p + ".exe"));
-            Environment.SetEnvironmentVariable("STANDIN_LOG", Path.Combine(Root, "standin.log"));
-            Board = StartBoard(Exe);
-            Board.ErrorDataReceived += (s, e) => { lock (BoardLog) BoardLog.Add(e.Data); };
-            Environment.CurrentDirectory = Exe;
-            try
-            {
-                Utils.TranslationsFileName = Path.Combine(Exe, "Translations.json");
-                Utils.ResetTranslationsFileName = Path.Combine(Exe, "ResetTranslations.json");
-                Utils.CurrenciesFileName = Path.Combine(Exe, "Currencies.json");
-                Utils.LocalMsgFilePath = Path.Combine(Root, "bridaLor");
-                using (FormLoadTranslations f = new FormLoadTranslations())
-                    Assert.Equal(DialogResult.OK, f.ShowDialog());
-                // the folders the program takes from its exe folder, here the temporary one
-                Directories d = new Directories();
-                string oldExe = d.WorkingDir, oldRoot = d.parentRoot;
-                foreach (FieldInfo f in typeof(Directories).GetFields().Where(f => f.FieldType == typeof(string) && !f.IsStatic))
-                {
-                    string v = (string)f.GetValue(d);
-                    if (v != null && v.StartsWith(oldExe)) f.SetValue(d, Exe + v.Substring(oldExe.Length));
-                    else if (v != null && v.StartsWith(oldRoot)) f.SetValue(d, Root + v.Substring(oldRoot.Length));
-                }
-                typeof(Globals).GetField("directories", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, d);
-                VMCConfig.hasWebUpdater(true);          // a new process knows nothing yet
-                Assert.Equal(0, Globals.init());
-                Assert.True(Pump(() => Globals.getVMCStatus().isVMCReady()));
-            }
-            catch (Exception) { Dispose(); throw; }
-        }
-
-        public string StandInLog()
-        {
-            string log = Path.Combine(Root, "standin.log");
-            return File.Exists(log) ? File.ReadAllText(log) : "";
-        }
-
-        public bool BoardSaid(string text)
-        {
-            lock (BoardLog) return BoardLog.Any(l => l != null && l.Contains(text));
-        }
-
-        public void Dispose()
-        {
-            try { Stop(Globals.getVMCCom()); }
-            finally
-            {
-                if (!Board.HasExited) Board.Kill();
-                Board.WaitForExit();
-                Environment.CurrentDirectory = oldDir;
-                Environment.SetEnvironmentVariable("STANDIN_LOG", oldLog);
-                foreach (var kv in oldStatics) kv.Key.SetValue(null, kv.Value);
-                Directory.Delete(Root, true);
-            }
-        }
-    }
-
-    // Form00Boot's jobs, through its own handlers, on the boot machine with a USB key (the exe folder's e:)
-    public class BootScreenTests : IClassFixture<BootMachine>, IDisposable
-    {
-        readonly BootMachine m;
+        readonly Machine m;
         Form00Boot form;
         Timer answering;
 
-        public BootScreenTests(BootMachine machine) { m = machine; }
+        public BootScreenTests(Machine machine) { m = machine; }
 
         public void Dispose()
         {
@@ -110,24 +25,17 @@ namespace galneTra.Tests
             if (Directory.Exists(Globals.getDirectories().autoUpdatePath)) Directory.Delete(Globals.getDirectories().autoUpdatePath, true);
         }
 
-        // as Form00Main.showFormBoot (shown modeless, the test runs the message loop)
-        Form00Boot ShowBoot()
+        // as Form00Main.showFormBoot
+        void ShowBoot()
         {
             Globals.getVMCCom().requestInitialParameter();
-            form = new Form00Boot();
-            Globals.pushForm(form, eFormID.boot);
-            form.Show();
+            form = Show(new Form00Boot(), eFormID.boot);
             Application.DoEvents();
-            return form;
         }
 
         void CloseForm()
         {
-            // its timers are not the form's components: they would tick on after it is gone
-            foreach (FieldInfo f in typeof(Form00Boot).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(Timer)))
-                if (f.GetValue(form) != null) ((Timer)f.GetValue(form)).Enabled = false;
-            form.Dispose();
-            Globals.popCurrentFormID();
+            Close(form);
             form = null;
         }
 
@@ -160,8 +68,6 @@ namespace galneTra.Tests
         }
 
         string Text(string label) { return Find<Label>(label).Text; }
-
-        static string Msg(eMsgProg m) { return Globals.getLocale().msg(m); }
 
         // answers every message box the form shows, as a person would
         void Answer(DialogResult r)

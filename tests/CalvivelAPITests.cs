@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -56,9 +55,7 @@ namespace galneTra.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "api-" + Guid.NewGuid().ToString("N"));
             string oldDir = Environment.CurrentDirectory;
-            FieldInfo dataField = typeof(Globals).GetField("vmcDataFile", BindingFlags.NonPublic | BindingFlags.Static);
-            FieldInfo statusField = typeof(Globals).GetField("vmcStatus", BindingFlags.NonPublic | BindingFlags.Static);
-            object oldData = dataField.GetValue(null), oldStatus = statusField.GetValue(null);
+            object oldData = Global<object>("vmcDataFile"), oldStatus = Global<object>("vmcStatus");
             Directory.CreateDirectory(dir);
             int master = posix_openpt(0x902);   // O_RDWR | O_NOCTTY | O_NONBLOCK
             CalvivelAPI api = new CalvivelAPI();
@@ -71,8 +68,8 @@ namespace galneTra.Tests
                 File.WriteAllText(da2, File.ReadAllText(Path.Combine(Repo, "src/root/calvivelData/VMCSettings.da2")).Replace("<VMCPay>", "<VMCPay>EVADTS_Param=4711;"));
                 VMCdataFile data = new VMCdataFile();
                 Assert.Equal(0, data.load(da2, VMCdataFile.eReadOption.full));
-                dataField.SetValue(null, data);
-                statusField.SetValue(null, new VMCstatus());
+                SetGlobal("vmcDataFile", data);
+                SetGlobal("vmcStatus", new VMCstatus());
                 Environment.CurrentDirectory = dir;
 
                 started = api.ThreadStart();
@@ -86,11 +83,11 @@ namespace galneTra.Tests
             finally
             {
                 if (started && SpinWait.SpinUntil(api.ThreadStop, 5000))   // its loop ends within one read timeout and closes the port
-                    ((Thread)typeof(CalvivelAPI).GetField("threadProcedure", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(api)).Join(5000);
+                    Field<Thread>(api, "threadProcedure").Join(5000);
                 if (master >= 0) close(master);
                 Environment.CurrentDirectory = oldDir;
-                dataField.SetValue(null, oldData);
-                statusField.SetValue(null, oldStatus);
+                SetGlobal("vmcDataFile", oldData);
+                SetGlobal("vmcStatus", oldStatus);
                 Directory.Delete(dir, true);
             }
         }

@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using static galneTra.Tests.TestMachine;
@@ -8,17 +7,14 @@ namespace galneTra.Tests
     // The debug window (FormDebugCOM) that the settings' DisplayDebug=192 opens over the current form, here the user screen
     public class DebugWindowTests
     {
-        static FormDebugCOM DebugWindow()
-        {
-            return (FormDebugCOM)typeof(Globals).GetField("formDebugCOM", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        }
+        static FormDebugCOM DebugWindow() { return Global<FormDebugCOM>("formDebugCOM"); }
 
         [Fact]
         public void DebugWindow_ShowsTheFrames_ItsFreeVendAndProgButtonsActAsTheMachinesKeys()
         {
-            using (StartedMachine m = new StartedMachine())
+            using (Machine m = new Machine(networkSettings: false))
             {
-                Form38LuceY2 form = m.ShowUserScreen();
+                Form38LuceY2 form = ShowUserScreen();
                 try
                 {
                     Globals.getVMCDataFile().VMCxxx.DisplayDebug = 192;
@@ -45,9 +41,7 @@ namespace galneTra.Tests
                 {
                     Globals.getVMCDataFile().VMCxxx.DisplayDebug = 0;
                     DebugWindow()?.Dispose();
-                    WebUpdaterTests.SetGlobal("formDebugCOM", null);
-                    WebUpdaterTests.SetGlobal("parentOfFormDebugCOM", null);
-                    StartedMachine.Close(form);
+                    Close(form);
                 }
             }
         }

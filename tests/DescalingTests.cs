@@ -16,21 +16,20 @@ namespace galneTra.Tests
                 FormProg01 menu = m.OpenMenu();
                 try
                 {
-                    Tell(m.Board, "descaling");
+                    m.Tell("descaling");
                     Assert.True(Pump(() => menu.IsDisposed), "the menu did not close");
                     Assert.Equal(eFormRetCode.FORCE_SHOW_DESCALING_FROM_PROG, menu.getRetCode());
                 }
-                finally { ProgMachine.CloseMenu(menu); }
+                finally { Close(menu); }
 
                 // as Form00Main.showFormDescaling
                 FormProg03Descaling dialog = Globals.formDescaling = new FormProg03Descaling();
                 dialog.Enable();
-                Globals.pushForm(dialog, eFormID.descaling);
-                dialog.Show();
+                Show(dialog, eFormID.descaling);
                 try
                 {
-                    Label title = ProgMachine.Field<Label>(dialog, "TitleText");
-                    Button left = ProgMachine.Field<Button>(dialog, "ButtonLeft"), right = ProgMachine.Field<Button>(dialog, "ButtonRight");
+                    Label title = Field<Label>(dialog, "TitleText");
+                    Button left = Field<Button>(dialog, "ButtonLeft"), right = Field<Button>(dialog, "ButtonRight");
                     // the board's steps: 1 waits for Continue, 2 runs, 3 waits for Continue, 4 runs, 5 offers Repeat or Finish
                     foreach (int step in new[] { 1, 3, 5 })
                     {
@@ -42,12 +41,7 @@ namespace galneTra.Tests
                     Assert.Equal(eVMCState.Disponibile, Globals.getVMCStatus().VMCstate);
                     m.AssertLogged("descaling finished");
                 }
-                finally
-                {
-                    Globals.popCurrentFormID();
-                    dialog.Dispose();
-                    Globals.formDescaling = null;
-                }
+                finally { Close(dialog); }
             }
         }
     }

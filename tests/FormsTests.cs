@@ -1,23 +1,22 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using galneTra.CustomControls;
 using galneTra.Prog;
 using Xunit;
+using static galneTra.Tests.TestMachine;
 
 namespace galneTra.Tests
 {
     public class FormsTests : IDisposable
     {
         static readonly string exeDir = Path.GetDirectoryName(typeof(FormLoadTranslations).Assembly.Location);
-        static readonly FieldInfo vmcDataFile = typeof(Globals).GetField("vmcDataFile", BindingFlags.NonPublic | BindingFlags.Static);
         string dir;
 
         public void Dispose()
         {
-            vmcDataFile.SetValue(null, null);
+            SetGlobal("vmcDataFile", null);
             if (dir != null)
                 Directory.Delete(dir, true);
         }
@@ -69,7 +68,7 @@ namespace galneTra.Tests
             VMCdataFile df = new VMCdataFile();
             df.VMCAdv = new VMCdataFile.VMCAdvType();
             df.VMCAdv.PinCode = pinCode;
-            vmcDataFile.SetValue(null, df);
+            SetGlobal("vmcDataFile", df);
             FormProg00PinCode f = new FormProg00PinCode();
             f.Show();
             return f;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using static galneTra.Tests.TestMachine;
@@ -14,10 +13,7 @@ namespace galneTra.Tests
     // src/root; the message boxes the screen shows are answered "Yes" (or OK) and their texts kept.
     public class KeyFilesTests : IDisposable
     {
-        static readonly string[] globals = { "directories", "vmcDataFile", "vmcLocale", "vmcStatus" };
-        readonly object[] oldGlobals = new object[globals.Length];
-        readonly string root = Path.Combine(Path.GetTempPath(), "keyfiles_" + Guid.NewGuid().ToString("N"));
-        readonly string oldDir = Environment.CurrentDirectory;
+        readonly Machine m = new Machine(board: false);
         readonly string key;
         readonly List<string> boxes = new List<string>();
         readonly Timer answer = new Timer();
@@ -25,19 +21,12 @@ namespace galneTra.Tests
 
         public KeyFilesTests()
         {
-            for (int i = 0; i < globals.Length; i++)
-                oldGlobals[i] = typeof(Globals).GetField(globals[i], BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            CopyTree(Path.Combine(Repo, "src/root"), root);
-            Directory.CreateDirectory(Path.Combine(root, "galneTra"));
-            Environment.CurrentDirectory = Path.Combine(root, "galneTra");
-            key = Path.Combine(root, "galneTra", "e:", "rhea");
-            Utils.LocalMsgFilePath = Path.Combine(root, "bridaLor");
-            WebUpdaterTests.SetGlobal("directories", WebUpdaterTests.TempDirectories(root));
+            key = Path.Combine(m.Exe, "e:", "rhea");
             VMCdataFile df = new VMCdataFile();
             Assert.Equal(0, df.loadFirstDA2FromCalvivelDataFolder(VMCdataFile.eReadOption.full));
-            WebUpdaterTests.SetGlobal("vmcDataFile", df);
-            WebUpdaterTests.SetGlobal("vmcLocale", new VMClocale(df));
-            WebUpdaterTests.SetGlobal("vmcStatus", new VMCstatus());
+            SetGlobal("vmcDataFile", df);
+            SetGlobal("vmcLocale", new VMClocale(df));
+            SetGlobal("vmcStatus", new VMCstatus());
 
             answer.Interval = 100;
             answer.Tick += delegate
@@ -45,7 +34,7 @@ namespace galneTra.Tests
                 foreach (Form f in new List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
                     if (f.GetType().Name == "MessageBoxForm")
                     {
-                        boxes.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
+                        boxes.Add(Field<string>(f, "msgbox_text"));
                         f.DialogResult = DialogResult.Yes;
                     }
             };
@@ -56,33 +45,23 @@ namespace galneTra.Tests
         {
             CloseBoot();
             answer.Dispose();
-            Translator.Instance.DeleteCustomMessages();
-            Utils.LocalMsgFilePath = string.Empty;
-            for (int i = 0; i < globals.Length; i++)
-                WebUpdaterTests.SetGlobal(globals[i], oldGlobals[i]);
-            Environment.CurrentDirectory = oldDir;
-            Directory.Delete(root, true);
+            m.Dispose();
         }
 
         void OpenBoot()
         {
             CloseBoot();
-            boot = new Form00Boot();
-            boot.Show();
+            boot = Show(new Form00Boot(), eFormID.boot);
         }
 
         void CloseBoot()
         {
             if (boot == null) return;
-            Get<Timer>("vmcReadyTimer").Enabled = false;
-            boot.Dispose();
+            Close(boot);
             boot = null;
         }
 
-        T Get<T>(string field)
-        {
-            return (T)typeof(Form00Boot).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(boot);
-        }
+        T Get<T>(string field) { return Field<T>(boot, field); }
 
         string WriteMessages(string file)
         {

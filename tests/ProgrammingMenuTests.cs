@@ -1,10 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using galneTra.Prog;
 using Xunit;
@@ -12,125 +7,24 @@ using static galneTra.Tests.TestMachine;
 
 namespace galneTra.Tests
 {
-    // The machine as the program has it when the programming menu opens: the shipped <root> (src/root) in a temporary
-    // folder that Directories points to, the languages imported by FormLoadTranslations, Globals.init with the board
-    // stand-in on ./COM1 and ./COM2 of the working folder (<root>/galneTra), and the init chain run to the end.
-    sealed class ProgMachine : IDisposable
+    // The machine with the programming menu as the program opens it
+    sealed class ProgMachine : Machine
     {
-        public readonly string Root = Path.Combine(Path.GetTempPath(), "progmenu_" + Guid.NewGuid().ToString("N"));
-        public readonly string Cwd;
-        public readonly Process Board;
-        readonly List<string> boardLog = new List<string>();
-        readonly string oldCwd = Environment.CurrentDirectory;
-        bool started;
-
-        public ProgMachine()
-        {
-            Cwd = Path.Combine(Root, "galneTra");
-            Directory.CreateDirectory(Cwd);
-            Stopwatch boardUp = Stopwatch.StartNew();
-            Board = StartBoard(Cwd);
-            Board.ErrorDataReceived += (o, e) => { lock (boardLog) boardLog.Add(e.Data); };
-            try
-            {
-                CopyTree(Path.Combine(Repo, "src/root"), Root);
-                string exeDir = Path.GetDirectoryName(typeof(Globals).Assembly.Location);
-                foreach (string name in new[] { "Translations.json", "ResetTranslations.json", "Currencies.json" })
-                    File.Copy(Path.Combine(exeDir, name), Path.Combine(Cwd, name));
-                Utils.TranslationsFileName = Path.Combine(Cwd, "Translations.json");
-                Utils.ResetTranslationsFileName = Path.Combine(Cwd, "ResetTranslations.json");
-                Utils.CurrenciesFileName = Path.Combine(Cwd, "Currencies.json");
-                Utils.LocalMsgFilePath = Path.Combine(Root, "bridaLor");
-                using (FormLoadTranslations f = new FormLoadTranslations())
-                    Assert.Equal(DialogResult.OK, f.ShowDialog());
-
-                Directories dirs = new Directories();
-                string shipped = dirs.parentRoot;
-                foreach (FieldInfo f in typeof(Directories).GetFields())
-                    if (f.GetValue(dirs) is string s && s.StartsWith(shipped))
-                        f.SetValue(dirs, Root + s.Substring(shipped.Length));
-                SetGlobal("directories", dirs);
-
-                // as on the machine, the program starts when the board is past its power-up check (2 s), then Form01Start asks for the init chain
-                Thread.Sleep((int)Math.Max(0, 2500 - boardUp.ElapsedMilliseconds));
-                Environment.CurrentDirectory = Cwd;
-                started = true;
-                Assert.Equal(0, Globals.init());
-                Assert.True(Pump(() => { Globals.getVMCCom().requestInitialParameter(); return Globals.getVMCCom().getRequestInitialParameterStatus() == 7 && Globals.getVMCStatus().isVMCReady(); }));
-            }
-            catch (Exception) { Dispose(); throw; }
-        }
-
-        public void Dispose()
-        {
-            if (started)
-                Stop(Globals.getVMCCom());
-            Board.Kill();
-            Board.WaitForExit();
-            Environment.CurrentDirectory = oldCwd;
-            Translator.Instance.SetLanguage((int)eLangCode.English);
-            SetGlobal("directories", null);
-            Globals.form38LuceY2 = null;
-            Directory.Delete(Root, true);
-        }
-
-        static void SetGlobal(string name, object value)
-        {
-            typeof(Globals).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
-        }
-
-        public int LogCount { get { lock (boardLog) return boardLog.Count; } }
-
-        // what the board did, from its exchange log
-        public void AssertLogged(string text)
-        {
-            lock (boardLog)
-                Assert.True(boardLog.Any(l => l != null && l.Contains(text)), "board log without \"" + text + "\":\n" + string.Join("\n", boardLog.Skip(boardLog.Count - 20)));
-        }
-
-        // the frames the board received with this command, from the board's exchange log
-        public List<byte[]> Frames(char cmd, int from = 0)
-        {
-            lock (boardLog)
-                return boardLog.Skip(from).Where(l => l != null && l.Contains("board: <- 23 " + ((byte)cmd).ToString("X2")))
-                    .Select(l => l.Substring(l.IndexOf("<- ") + 3).Split(' ').Select(h => Convert.ToByte(h, 16)).ToArray()).ToList();
-        }
+        public ProgMachine() : base(boardPastPowerUp: true) { }
 
         // the user screen, then the PROG key: the full menu as Form00Main.showFormProg(true) opens it
         public FormProg01 OpenMenu(Action onUserScreen = null)
         {
-            Form38LuceY2 user = new Form38LuceY2();
-            Globals.pushForm(user, eFormID.user);
-            user.Show();
+            Form38LuceY2 user = Show(new Form38LuceY2(), eFormID.user);
             try
             {
                 onUserScreen?.Invoke();
-                Tell(Board, "prog");
+                Tell("prog");
                 Assert.True(Pump(() => user.IsDisposed), "the user screen did not close");
                 Assert.Equal(eFormRetCode.FORCE_SHOW_FORM_PROG, user.getRetCode());
             }
-            finally
-            {
-                Globals.popCurrentFormID();
-                user.Dispose();
-            }
-            FormProg01 menu = new FormProg01(FormProg01.PROG_MENU_FULL);
-            Globals.pushForm(menu, eFormID.prog);
-            menu.Show();
-            return menu;
-        }
-
-        // the program stops the menu's timer before it closes it (a disposed menu's timer would go on reading the keys)
-        public static void CloseMenu(FormProg01 menu)
-        {
-            Field<System.Windows.Forms.Timer>(menu, "myTimer").Enabled = false;
-            Globals.popCurrentFormID();
-            menu.Dispose();
-        }
-
-        public static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            finally { Close(user); }
+            return Show(new FormProg01(FormProg01.PROG_MENU_FULL), eFormID.prog);
         }
 
         public static ProgEl Element(FormProg01 menu, string key, int arrayIndex = 0, int selNum = 0)
@@ -165,8 +59,6 @@ namespace galneTra.Tests
     // The programming menu (FormProg01, full menu) as the program opens it, on the board stand-in
     public class ProgrammingMenuTests
     {
-        static string Msg(eMsgProg m) { return Globals.getLocale().msg(m); }
-
         // PROG key in the full menu: a changed value is saved, the board reset, the menu closes with FORCE_RESTART; the
         // program started again reads the value from the .da2 and sends it to the board in the init chain
         [Fact]
@@ -179,12 +71,12 @@ namespace galneTra.Tests
                 try
                 {
                     ProgMachine.SetValue(menu, "VMCAdv_TemperatureSoluble", temperature);
-                    Tell(m.Board, "prog");
+                    m.Tell("prog");
                     Assert.True(Pump(() => menu.IsDisposed), "the menu did not close");
                     Assert.Equal(eFormRetCode.FORCE_RESTART, menu.getRetCode());
                     m.AssertLogged("reset requested");
                 }
-                finally { ProgMachine.CloseMenu(menu); }
+                finally { Close(menu); }
 
                 // the program started again (Form00Main: Globals.RestartBoot), then Form01Start asks for the init chain
                 Stop(Globals.getVMCCom());
@@ -207,9 +99,9 @@ namespace galneTra.Tests
                 FormProg01 menu = m.OpenMenu(() =>
                 {
                     int errors = 0;
-                    Tell(m.Board, "error on 12 A");
+                    m.Tell("error on 12 A");
                     Assert.True(Pump(() => { audit.readLastEvents_Errors(1, ref errors); return errors > 0; }));
-                    Tell(m.Board, "error off");
+                    m.Tell("error off");
                     Assert.True(Pump(() => st.isVMCReady()));
                 });
                 try
@@ -234,8 +126,8 @@ namespace galneTra.Tests
                     Assert.Equal(0u, saved.decounters[d]);
 
                     // data audit node: totals from the board's EVA-DTS (the test vend above)
-                    TreeNode auditNode = ProgMachine.Field<TreeNode>(menu, "nodeDataAudit");
-                    ProgMachine.Field<TreeView>(menu, "treeViewProg").SelectedNode = auditNode;
+                    TreeNode auditNode = Field<TreeNode>(menu, "nodeDataAudit");
+                    Field<TreeView>(menu, "treeViewProg").SelectedNode = auditNode;
                     Func<TreeNode> testVends = () => auditNode.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text.StartsWith("TOTAL Test Vend"));
                     Assert.True(Pump(() => testVends() != null), "no audit totals");
                     Assert.Equal("1", testVends().Text.Substring(20, 10).Trim());
@@ -247,10 +139,9 @@ namespace galneTra.Tests
                         ProgMachine.SetValue(menu, keys[i], when[i]);
                     ProgMachine.Select(menu, "DateTime_Save");
                     Assert.True(Pump(() => !menu.OperationActive));
-                    Assert.StartsWith(Msg(eMsgProg.DateTimeFinished), ProgMachine.Field<Label>(menu, "labelParamDesc").Text);
+                    Assert.StartsWith(Msg(eMsgProg.DateTimeFinished), Field<Label>(menu, "labelParamDesc").Text);
                     m.AssertLogged("date set to ");
-                    string standin = Environment.GetEnvironmentVariable("STANDIN_LOG");
-                    Assert.Contains("SetLocalTime(2031-02-03 04:05:06", File.ReadAllText(string.IsNullOrEmpty(standin) ? Path.Combine(m.Cwd, "standin.log") : standin));
+                    Assert.Contains("SetLocalTime(2031-02-03 04:05:06", m.StandInLog());
 
                     // printer test: a ticket printed by the board's printer
                     Assert.Equal(Msg(eMsgProg.PrinterFinished), ProgMachine.Run(menu, "Printer_Test"));
@@ -264,13 +155,13 @@ namespace galneTra.Tests
 
                     // language: Italian chosen and refreshed, the menu is rebuilt in Italian
                     ProgMachine.Select(menu, "VMCAdv_LanguageCode");
-                    ComboBox combo = ProgMachine.Field<ComboBox>(menu, "paramCombo");
+                    ComboBox combo = Field<ComboBox>(menu, "paramCombo");
                     combo.SelectedIndex = Array.IndexOf(ProgMachine.Element(menu, "VMCAdv_LanguageCode").ComboValues, (decimal)eLangCode.Italian);
                     Assert.Equal("Lingua dei messaggi", ProgMachine.Run(menu, "VMCAdv_LanguageCode"));
                     Assert.Equal(eLangCode.Italian, Globals.getVMCDataFile().VMCAdv.langCode);
-                    Assert.Equal("Programmazione", ProgMachine.Field<TreeView>(menu, "treeViewProg").Nodes[0].Text);
+                    Assert.Equal("Programmazione", Field<TreeView>(menu, "treeViewProg").Nodes[0].Text);
                 }
-                finally { ProgMachine.CloseMenu(menu); }
+                finally { Close(menu); }
             }
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
-using System.Reflection;
 using Xunit;
 using static galneTra.Tests.TestMachine;
 
@@ -25,16 +24,13 @@ namespace galneTra.Tests
                 "os.symlink(os.ttyname(s), sys.argv[1]); print('ready', flush=True); [os.write(m, bytes.fromhex(l)) for l in sys.stdin]\" \"" + tty + "\"")
                 { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             Assert.Equal("ready", pty.StandardOutput.ReadLine());
-            FieldInfo dirs = typeof(Globals).GetField("directories", BindingFlags.NonPublic | BindingFlags.Static);
-            object oldDirs = dirs.GetValue(null);
-            Directories d = WebUpdaterTests.TempDirectories(root);
+            Directories oldDirs = Global<Directories>("directories"), d = TempDirectories(root);
             d.dataAuditDirectoryPath = audit;
-            dirs.SetValue(null, d);
+            SetGlobal("directories", d);
             SerialPort port = null;
             try
             {
-                object logger = typeof(VMCdataAudit).GetField("cpuBusSniffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(new VMCdataAudit());
-                port = (SerialPort)logger.GetType().GetField("port", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logger);
+                port = Field<SerialPort>(Field<object>(new VMCdataAudit(), "cpuBusSniffer"), "port");
                 pty.StandardInput.WriteLine("23 01 00 ff 0d 0a 41");
                 pty.StandardInput.Flush();
                 Assert.True(Pump(() => Sniffed(audit).Length == 7));
@@ -44,7 +40,7 @@ namespace galneTra.Tests
             {
                 if (port != null) port.Close();   // the logger's thread ends with its port
                 pty.Kill();
-                dirs.SetValue(null, oldDirs);
+                SetGlobal("directories", oldDirs);
                 Directory.Delete(root, true);
             }
         }

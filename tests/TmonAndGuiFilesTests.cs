@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Text;
 using Xunit;
+using static galneTra.Tests.TestMachine;
 
 namespace galneTra.Tests
 {
@@ -17,26 +18,24 @@ namespace galneTra.Tests
 
         public TmonAndGuiFilesTests()
         {
-            string src = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(src, "src/root/calvivelData/VMCSettings.da2"))) src = Path.GetDirectoryName(src);
             Directory.CreateDirectory(Path.Combine(root, "calvivelGUI", "web"));
             Directory.CreateDirectory(Path.Combine(root, "calvivelData"));
             da2 = Path.Combine(root, "calvivelData", "VMCSettings.da2");
-            File.Copy(Path.Combine(src, "src/root/calvivelData/VMCSettings.da2"), da2);
-            WebUpdaterTests.SetGlobal("directories", WebUpdaterTests.TempDirectories(root));
+            File.Copy(Path.Combine(Repo, "src/root/calvivelData/VMCSettings.da2"), da2);
+            SetGlobal("directories", TempDirectories(root));
 
             // VMCcom without its serial ports: only its TMON buffer is used here
             com = (VMCcom)FormatterServices.GetUninitializedObject(typeof(VMCcom));
             com.TMON_File_Buffer = new byte[VMCcom.TMON_File_Buffer_MAXSIZE];
-            WebUpdaterTests.SetGlobal("vmcCom", com);
+            SetGlobal("vmcCom", com);
             Assert.Equal(0, df.load(da2, VMCdataFile.eReadOption.full));
         }
 
         public void Dispose()
         {
-            WebUpdaterTests.SetGlobal("directories", null);
-            WebUpdaterTests.SetGlobal("vmcCom", null);
-            WebUpdaterTests.SetGlobal("vmcStatus", null);
+            SetGlobal("directories", null);
+            SetGlobal("vmcCom", null);
+            SetGlobal("vmcStatus", null);
             Directory.Delete(root, true);
         }
 
@@ -100,7 +99,7 @@ namespace galneTra.Tests
         {
             VMCstatus status = (VMCstatus)FormatterServices.GetUninitializedObject(typeof(VMCstatus));
             status.SelectionsAvailabilityFlags = new bool[] { true, false, true, true, true };
-            WebUpdaterTests.SetGlobal("vmcStatus", status);
+            SetGlobal("vmcStatus", status);
 
             df.GenerateJsFileWithSelInfo();
             df.GenerateJsFileWithSelAvailability();

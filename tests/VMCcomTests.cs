@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using Xunit;
 using static galneTra.Tests.TestMachine;
 
@@ -40,11 +39,6 @@ namespace galneTra.Tests
             board.WaitForExit();
             Environment.CurrentDirectory = oldDir;
             Directory.Delete(dir, true);
-        }
-
-        static void SetGlobal(string name, object value)
-        {
-            typeof(Globals).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
         }
 
         // the board reports InitialCheck after power-up and after a reset U: VMCcom runs the init chain to the end each time

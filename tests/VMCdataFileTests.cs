@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Xunit;
+using static galneTra.Tests.TestMachine;
 
 namespace galneTra.Tests
 {
@@ -200,7 +201,7 @@ namespace galneTra.Tests
             VMCstatus status = (VMCstatus)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(VMCstatus));
             status.selectionMode = eSelectionMode.Normal;
             status.DeltaSug = 0;
-            typeof(Globals).GetField("vmcStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, status);
+            SetGlobal("vmcStatus", status);
             try
             {
                 data.VMCxxx.CalibVH[0] = 10;                                  // hot valve 1 gives 10 % more
@@ -213,7 +214,7 @@ namespace galneTra.Tests
             }
             finally
             {
-                typeof(Globals).GetField("vmcStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                SetGlobal("vmcStatus", null);
             }
         }
     }
