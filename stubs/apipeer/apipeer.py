@@ -11,13 +11,14 @@ logged decoded on stderr. `send TYPE FILE` transfers a file with X0 and X1 chunk
 """
 import argparse
 import datetime
-import errno
 import os
 import select
 import signal
 import sys
 import time
-import tty
+
+sys.path.insert(0, os.path.join(os.path.dirname(os.path.abspath(__file__)), '..', 'board'))
+from board import Control, Port, hexs   # the board stand-in's pty port, control FIFO and hex dump
 
 # payload bytes of each request (CalvivelAPI.rcvPacketArray: PacketLen less the label)
 REQUEST = {'A1': 0, 'A2': 0, 'A3': 0, 'A4': 0, 'A5b': 0, 'A5': 0, 'S1': 1, 'S2': 0, 'S3': 3, 'S4': 1, 'S5': 1,
@@ -43,10 +44,6 @@ log_file = sys.stderr
 def log(msg):
     log_file.write('%s api peer: %s\n' % (datetime.datetime.now().strftime('%H:%M:%S.%f')[:-3], msg))
     log_file.flush()
-
-
-def hexs(b):
-    return ' '.join('%02X' % x for x in b)
 
 
 def checksum(b):
@@ -271,16 +268,6 @@ class Peer:
         self.chunk()
 
 
-class Port:
-    def __init__(self, name, directory):
-        self.master, self.slave = os.openpty()
-        tty.setraw(self.slave)
-        self.link = os.path.join(directory, name)
-        if os.path.islink(self.link) or os.path.exists(self.link):
-            os.unlink(self.link)
-        os.symlink(os.ttyname(self.slave), self.link)
-
-
 def main():
     ap = argparse.ArgumentParser(description=__doc__.split('\n')[0])
     ap.add_argument('--dir', required=True)
@@ -295,36 +282,18 @@ def main():
     signal.signal(signal.SIGTERM, stop)
     signal.signal(signal.SIGINT, stop)
 
-    inputs = [sys.stdin.fileno()]
-    if args.control:
-        if not os.path.exists(args.control):
-            os.mkfifo(args.control)
-        inputs.append(os.open(args.control, os.O_RDWR | os.O_NONBLOCK))
-    lines = {fd: b'' for fd in inputs}
-
     peer = Peer(port)
+    control = Control(args.control, peer.command)
     print('ready', flush=True)
     log('API port %s -> %s' % (port.link, os.ttyname(port.slave)))
     try:
         while True:
-            r, _, _ = select.select([port.master] + inputs, [], [], 0.2)
+            r, _, _ = select.select([port.master] + control.fds, [], [], 0.2)
             for fd in r:
                 if fd == port.master:
                     peer.received(os.read(fd, 4096))
-                    continue
-                try:
-                    data = os.read(fd, 1024)
-                except OSError as e:
-                    if e.errno == errno.EAGAIN:
-                        continue
-                    raise
-                if not data:
-                    inputs.remove(fd)
-                    continue
-                lines[fd] += data
-                while b'\n' in lines[fd]:
-                    line, lines[fd] = lines[fd].split(b'\n', 1)
-                    peer.command(line.decode(errors='replace'))
+                else:
+                    control.read(fd)
             if peer.waiting and time.time() > peer.waiting[1]:
                 log('no answer to %s' % peer.waiting[0])
                 peer.waiting = None

@@ -673,6 +673,33 @@ class Port:
         os.write(self.master, data)
 
 
+class Control:
+    """The typed actions: stdin and the control FIFO (made when missing), each whole line handed to handle()."""
+    def __init__(self, fifo, handle):
+        self.fds = [sys.stdin.fileno()]
+        if fifo:
+            if not os.path.exists(fifo):
+                os.mkfifo(fifo)
+            self.fds.append(os.open(fifo, os.O_RDWR | os.O_NONBLOCK))
+        self.lines = {fd: b'' for fd in self.fds}
+        self.handle = handle
+
+    def read(self, fd):
+        try:
+            data = os.read(fd, 1024)
+        except OSError as e:
+            if e.errno == errno.EAGAIN:
+                return
+            raise
+        if not data:
+            self.fds.remove(fd)
+            return
+        self.lines[fd] += data
+        while b'\n' in self.lines[fd]:
+            line, self.lines[fd] = self.lines[fd].split(b'\n', 1)
+            self.handle(line.decode(errors='replace'))
+
+
 def main():
     ap = argparse.ArgumentParser(description=__doc__.split('\n')[0])
     ap.add_argument('--dir', required=True)
@@ -692,38 +719,24 @@ def main():
     signal.signal(signal.SIGTERM, stop)
     signal.signal(signal.SIGINT, stop)
 
-    inputs = [sys.stdin.fileno()]
-    if args.control:
-        if not os.path.exists(args.control):
-            os.mkfifo(args.control)
-        inputs.append(os.open(args.control, os.O_RDWR | os.O_NONBLOCK))
-    lines = {fd: b'' for fd in inputs}
-
     board = Board()
     boot = None
     cio = None
     last_r = None
+
+    def act(line):
+        nonlocal last_r
+        board.action(line)
+        last_r = None
+    control = Control(args.control, act)
     print('ready', flush=True)
     log('CPU on %s -> %s, touch on %s' % (cpu.link, os.ttyname(cpu.slave), touch.link if touch else '-'))
     try:
         while True:
-            r, _, _ = select.select([p.master for p in ports] + inputs, [], [], 0.05)
+            r, _, _ = select.select([p.master for p in ports] + control.fds, [], [], 0.05)
             for fd in r:
-                if fd in inputs:
-                    try:
-                        data = os.read(fd, 1024)
-                    except OSError as e:
-                        if e.errno == errno.EAGAIN:
-                            continue
-                        raise
-                    if not data:
-                        inputs.remove(fd)
-                        continue
-                    lines[fd] += data
-                    while b'\n' in lines[fd]:
-                        line, lines[fd] = lines[fd].split(b'\n', 1)
-                        board.action(line.decode(errors='replace'))
-                        last_r = None
+                if fd in control.fds:
+                    control.read(fd)
                     continue
                 port = cpu if fd == cpu.master else touch
                 data = os.read(fd, 4096)
