@@ -8,7 +8,7 @@ using static galneTra.Tests.TestMachine;
 namespace galneTra.Tests
 {
     // The user screen (Form38LuceY2) on what the machine's board sends besides drinks: a card at the card reader (door
-    // unlock) and the espresso-group error code (auto-restart), as Form00Main runs it with the shipped files as <root>
+    // unlock), the espresso-group error code (auto-restart) and the Xtra module's state, as Form00Main runs it with the shipped files as <root>
     public class BoardInputsTests : IDisposable
     {
         readonly Machine m = new Machine();
@@ -71,11 +71,11 @@ namespace galneTra.Tests
         public void EspressoGroupError8_RestartsOncePerAllowedTime()
         {
             string oh = Globals.getDirectories().dataAuditDirectoryPath + "/OH.txt";
+            VMCstatus st = Globals.getVMCStatus();
+            m.Tell("group 8");      // the board: group init and coffee cycle failed (110), error 8
+            Assert.True(Pump(() => st.GroupEspressoCode == 8 && st.stato_gruppo_iniz == 110, 5000));
             File.WriteAllLines(oh, new[] { "0", DateTime.Now.AddMinutes(-1).ToString() });
             Globals.getVMCDataFile().VMCxxx.AutoRestart = 1;
-            VMCstatus st = Globals.getVMCStatus();
-
-            m.Tell("group 8");
             Assert.True(Pump(() => st.ForceRestartF, 5000));
             Pump(() => false, 3000);
 
@@ -83,6 +83,27 @@ namespace galneTra.Tests
             Assert.Equal("1", lines[0]);
             Assert.Equal(1, st.ForceRestartC);
             Assert.True(Convert.ToDateTime(lines[1]) > DateTime.Now.AddMinutes(50));
+
+            // the group fine again (init and coffee cycle done): the counter starts over
+            m.Tell("group 0");
+            Assert.True(Pump(() => !File.Exists(oh), 5000));
+        }
+
+        // the Xtra (snack) module in state 3 shows "1-Start"; each click starts it on the board (G 11), each time it comes back
+        [Fact]
+        public void XtraState3_ShowsOneStart_EachTimeAClickSendsItToTheBoard()
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                m.Tell("xtra 3");
+                Assert.True(Pump(() => form.buttonXtra.Visible, 5000));
+                int from = m.LogCount;
+                form.buttonXtra.PerformClick();
+                Assert.True(Pump(() => m.Frames('G', from).Any(f => f[3] == 11), 5000), "no G 11 in cycle " + (i + 1));
+                Assert.False(form.buttonXtra.Visible);
+                m.Tell("xtra 1");
+                Assert.True(Pump(() => Globals.getVMCStatus().XtraStatus_old == 1, 5000));
+            }
         }
     }
 

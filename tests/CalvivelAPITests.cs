@@ -64,6 +64,7 @@ namespace galneTra.Tests
             {
                 Assert.True(master >= 0 && grantpt(master) == 0 && unlockpt(master) == 0);
                 Assert.Equal(0, symlink(Marshal.PtrToStringAnsi(ptsname(master)), Path.Combine(dir, "COM3")));
+                foreach (int n in Enumerable.Range(4, 12)) File.WriteAllText(Path.Combine(dir, "COM" + n), "");   // other ports: COM3 comes first by number
                 string da2 = Path.Combine(dir, "VMCSettings.da2");
                 File.WriteAllText(da2, File.ReadAllText(Path.Combine(Repo, "src/root/calvivelData/VMCSettings.da2")).Replace("<VMCPay>", "<VMCPay>EVADTS_Param=4711;"));
                 VMCdataFile data = new VMCdataFile();

@@ -72,26 +72,34 @@ namespace galneTra.Tests
         }
 
         [Fact]
-        public void MessagesXml_GoodOneCopiedAndInUse_MalformedRefused_EmptyOneDeletesThem()
+        public void MessagesXml_GoodOneCopiedAndInUse_ASecondTakesOverAfterTheReload_MalformedRefused_EmptyOneDeletesThem()
         {
             string bridaLor = Utils.LocalMsgFilePath;
             Directory.CreateDirectory(Path.Combine(key, "rheaMessages"));
             File.WriteAllText(Path.Combine(key, "rheaMessages", "a.xml"), "<rheaMessages><msg key=\"eMsgProg.Boot_Title\">Our machine</msg></rheaMessages>");
             File.WriteAllText(Path.Combine(key, "rheaMessages", "b.xml"), "<rheaMessages><msg key=");
             File.WriteAllText(Path.Combine(key, "rheaMessages", "c.xml"), "<rheaMessages></rheaMessages>");
+            File.WriteAllText(Path.Combine(key, "rheaMessages", "d.xml"), "<rheaMessages><msg key=\"eMsgProg.Boot_Title\">Second machine</msg></rheaMessages>");
             OpenBoot();
 
             Assert.Equal(Translator.Instance.Translate(eMsgProg.Boot_MSG_WriteOK), WriteMessages("a.xml"));
             Assert.True(File.Exists(Path.Combine(bridaLor, "a.xml")));
             Assert.Equal("Our machine", Translator.Instance.Translate(eMsgProg.Boot_Title));
 
+            // the file written last is the one the next start loads
+            Assert.Equal(Translator.Instance.Translate(eMsgProg.Boot_MSG_WriteOK), WriteMessages("d.xml"));
+            Assert.Equal(new[] { Path.Combine(bridaLor, "d.xml") }, Directory.GetFiles(bridaLor, "*.xml"));
+            using (FormLoadTranslations f = new FormLoadTranslations())
+                Assert.Equal(DialogResult.OK, f.ShowDialog());
+            Assert.Equal("Second machine", Translator.Instance.Translate(eMsgProg.Boot_Title));
+
             Assert.Equal(Translator.Instance.Translate(eMsgProg.Boot_MSG_Failed), WriteMessages("b.xml"));
-            Assert.Equal(new[] { Path.Combine(bridaLor, "a.xml") }, Directory.GetFiles(bridaLor, "*.xml"));
-            Assert.Equal("Our machine", Translator.Instance.Translate(eMsgProg.Boot_Title));
+            Assert.Equal(new[] { Path.Combine(bridaLor, "d.xml") }, Directory.GetFiles(bridaLor, "*.xml"));
+            Assert.Equal("Second machine", Translator.Instance.Translate(eMsgProg.Boot_Title));
 
             Assert.Equal(Translator.Instance.Translate(eMsgProg.Boot_MSG_WriteOK), WriteMessages("c.xml"));
             Assert.Empty(Directory.GetFiles(bridaLor, "*.xml"));
-            Assert.NotEqual("Our machine", Translator.Instance.Translate(eMsgProg.Boot_Title));
+            Assert.NotEqual("Second machine", Translator.Instance.Translate(eMsgProg.Boot_Title));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.IO.Ports;
 using System.Text;
@@ -113,7 +114,7 @@ namespace galneTra
         {
             if (!threadRun && InitCom())
             {
-                threadProcedure = new Thread(this.Process);
+                threadProcedure = new Thread(this.Process) { IsBackground = true };
                 threadProcedure.Start();
 
                 return true;
@@ -142,7 +143,7 @@ namespace galneTra
             {
                 int iPortNum = 0;
                 string[] serialPortAvaliable = SerialPort.GetPortNames();
-                if (Environment.OSVersion.Platform == PlatformID.Unix) serialPortAvaliable = Array.ConvertAll(System.IO.Directory.GetFiles(".", "COM*"), System.IO.Path.GetFileName); // Mono opens "COMn" as ./COMn
+                if (Environment.OSVersion.Platform == PlatformID.Unix) serialPortAvaliable = System.IO.Directory.GetFiles(".", "COM*").Select(System.IO.Path.GetFileName).OrderBy(n => int.TryParse(n.Substring(3), out int k) ? k : int.MaxValue).ToArray(); // Mono opens "COMn" as ./COMn; by port number
 
                 for (int i = 0; iPortNum == 0 && i < serialPortAvaliable.Length; i++)
                 {

@@ -236,8 +236,8 @@ class Board:
             data += [ord('S'), 3] + self.descaling_data()
         elif self.wash:
             data += [ord('S'), 1, self.wash[0], 0]
-        else:
-            data += [0]
+        else:   # the espresso group: init and coffee cycle done (100), or failed (110) while its error is set
+            data += [ord('S'), 0, 110 if self.group else 100, 110 if self.group else 100, 0]
         return answer(*data)
 
     # ---- command frames ----

@@ -1728,6 +1728,7 @@ namespace galneTra
         if ((this.XtraStatus != this.XtraStatus_old) && (this.XtraStatus == 3))
         {
             myUserForm.buttonXtra.Location = new Point(myUserForm.Width / 3, myUserForm.Height - 300);
+            myUserForm.buttonXtra.Enabled = true;
             myUserForm.buttonXtra.Visible = true;
             myUserForm.buttonXtra.BringToFront();
         }

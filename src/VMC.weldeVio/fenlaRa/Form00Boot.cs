@@ -1584,6 +1584,7 @@ namespace galneTra {
                     if (customMessages != null) {
                         if (customMessages.Count > 0) {
                             string myDestFile = Path.Combine(Utils.LocalMsgFilePath, myFilename);
+                            foreach (string s in Directory.GetFiles(Utils.LocalMsgFilePath, "*.xml")) File.Delete(s); // the file written last is the one in use
                             File.Copy(myFullFileName, myDestFile, true);
                             Translator.Instance.InitCustomMessages(customMessages);
                         }
