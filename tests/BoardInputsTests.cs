@@ -8,7 +8,8 @@ using static galneTra.Tests.TestMachine;
 namespace galneTra.Tests
 {
     // The user screen (Form38LuceY2) on what the machine's board sends besides drinks: a card at the card reader (door
-    // unlock), the espresso-group error code (auto-restart) and the Xtra module's state, as Form00Main runs it with the shipped files as <root>
+    // unlock), the espresso-group error code (auto-restart) and the Xtra module's state, as Form00Main runs it with the
+    // shipped files as <root>
     public class BoardInputsTests : IDisposable
     {
         readonly Machine m = new Machine();
