@@ -235,6 +235,7 @@ namespace galneTra
                 if (bytesToRemove < bufferIndex)
                 {
                     bool rcPacketOK = false;
+                    bool rcPacketPending = false;
                     int i = 0;
 
                     if (bytesToRemove > 0)
@@ -282,6 +283,12 @@ namespace galneTra
                                         rcPacketOK = true;
                                 }
                             }
+                        }
+                        else
+                        {
+                            int availLen = Math.Min(rcvPacketArray[i].Label.Length, bufferIndex - 1);
+                            if (Encoding.ASCII.GetString(buffer, 1, availLen) == rcvPacketArray[i].Label.Substring(0, availLen))
+                                rcPacketPending = true;
                         }
                         i++;
                     }
@@ -341,6 +348,12 @@ namespace galneTra
                                 bufferIndex = localBuffer.Length;
                             }
                         }
+                    }
+                    else if (!rcPacketPending)
+                    {
+                        Array.Copy(buffer, 1, buffer, 0, bufferIndex - 1);
+                        bufferIndex--;
+                        buffer[bufferIndex] = 0;
                     }
                 }
             }
