@@ -353,7 +353,7 @@ namespace galneTra
                                     // Inizio, qualora non siano pieno
                                     if (ctLav == riempimentoBuffer || -1 == riempimentoBuffer)
                                     {
-                                        riempimentoBuffer = ctLav;
+                                        riempimentoBuffer = (-1 == riempimentoBuffer) ? ctLav : (ctLav + 1) % buf.Length;
                                     }
                                     ctLav++;
                                     if (ctLav == buf.Length)
@@ -381,7 +381,7 @@ namespace galneTra
                                         // Inizio, qualora non siano pieno
                                         if (ctLav == riempimentoBuffer || -1 == riempimentoBuffer)
                                         {
-                                            riempimentoBuffer = ctLav;
+                                            riempimentoBuffer = (-1 == riempimentoBuffer) ? ctLav : (ctLav + 1) % buf.Length;
                                         }
                                         ctLav++;
                                         if (ctLav == buf.Length)
