@@ -634,6 +634,10 @@ namespace galneTra
                         break;
                     }
                 }
+                if (slot >= NumMaxPreselActive)
+                {
+                    return;
+                }
                 this.PreselActive[slot] = SelNum;
                 this.PreselTouchTime = DateTime.Now;
                 Globals.form38LuceY2.EnablePresel(SelNum, slot);
