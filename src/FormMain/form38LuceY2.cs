@@ -2355,16 +2355,6 @@ namespace galneTra
 				}
 				File.Delete(VMCdataFile.WebUpdater_tempGUI_zip_FilePath);
 
-				if (getVMCDataFile().WebUpdater_TypeOfGUIupdate == VMCdataFile.WebUpdater_TypeOfGUIupdate_Full)
-				{
-					if (Directory.Exists(Globals.getDirectories().GUIdirPath)) Directory.Delete(Globals.getDirectories().GUIdirPath, true);
-					Directory.CreateDirectory(Globals.getDirectories().GUIdirPath);
-				}
-				else
-				{
-					if (Directory.Exists(Globals.getDirectories().GUIdirPath) == false) Directory.CreateDirectory(Globals.getDirectories().GUIdirPath);
-				}
-				
 				double Size = Form00Boot.GetFolderSize(getVMCDataFile().WebUpdater_destFolderGUI);
 
 				// GUI maxsize circa 1GB
@@ -2374,12 +2364,30 @@ namespace galneTra
 					return;
 				}
 
+				string backupGUIdirPath = Globals.getDirectories().GUIdirPath + "_bak";
+				if (Directory.Exists(backupGUIdirPath)) Directory.Delete(backupGUIdirPath, true);
+				if (getVMCDataFile().WebUpdater_TypeOfGUIupdate == VMCdataFile.WebUpdater_TypeOfGUIupdate_Full)
+				{
+					if (Directory.Exists(Globals.getDirectories().GUIdirPath)) Directory.Move(Globals.getDirectories().GUIdirPath, backupGUIdirPath);
+					Directory.CreateDirectory(Globals.getDirectories().GUIdirPath);
+				}
+				else
+				{
+					if (Directory.Exists(Globals.getDirectories().GUIdirPath) == false) Directory.CreateDirectory(Globals.getDirectories().GUIdirPath);
+				}
+
 				if (Form00Boot.XdirectoryCopy(getVMCDataFile().WebUpdater_destFolderGUI, Globals.getDirectories().GUIdirPath, "*", "*", true/*recursive*/, 100) == false)
 				{
+					if (Directory.Exists(backupGUIdirPath))
+					{
+						if (Directory.Exists(Globals.getDirectories().GUIdirPath)) Directory.Delete(Globals.getDirectories().GUIdirPath, true);
+						Directory.Move(backupGUIdirPath, Globals.getDirectories().GUIdirPath);
+					}
 					getVMCDataFile().WebUpdaterRes_GUI = 107;
 					return;
 				}
 
+				if (Directory.Exists(backupGUIdirPath)) Directory.Delete(backupGUIdirPath, true);
 				if (File.Exists(getVMCDataFile().WebUpdater_currentGUI_ver_FilePath)) File.Delete(getVMCDataFile().WebUpdater_currentGUI_ver_FilePath);
 				File.Move(VMCdataFile.WebUpdater_tempGUI_ver_FilePath, getVMCDataFile().WebUpdater_currentGUI_ver_FilePath);
 				Directory.Delete(getVMCDataFile().WebUpdater_destFolderGUI, true);
