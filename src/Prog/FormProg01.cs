@@ -19,7 +19,7 @@ namespace galneTra.Prog {
                             case 1000:
                                 buildDataAuditSubtree(nodeDataAudit, false);
                                 havetoreadDataAudit = 10000;
-                                break;
+                                return;
                             case 10000:
                                 if (treeViewProg.Size.Width != VMCConfig.getScreenW()) {
                                     treeViewProg.BeginUpdate();
