@@ -383,7 +383,10 @@ namespace galneTra {
                 sp.Open();
                 RxBuf[0] = 100;
                 sp.Write(RxBuf, 0, 1);
-                sp.Read(TxBuf, 0, 11);
+                int rxCount = 0;
+                while (rxCount < 11) {
+                    rxCount += sp.Read(TxBuf, rxCount, 11 - rxCount);
+                }
                 RxBuf[0] = 0;
                 for (int i = 4; i <= 9; i++) {
                     RxBuf[0] += TxBuf[i];
@@ -501,7 +504,7 @@ namespace galneTra {
             }
 
             // salvataggio nuovo file
-            String myShortFilename = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar));
+            String myShortFilename = Path.GetFileName(fileName);
             String myLocalDataFileFullPathAndFileName = Globals.getDirectories().dataFileDirectoryPath + "/" + myShortFilename;
             File.Copy(fileName, myLocalDataFileFullPathAndFileName);
 
@@ -637,7 +640,7 @@ namespace galneTra {
                 }
 
                 // salvataggio nuovo file
-                String myShortFilename = fullFileName.Substring(fullFileName.LastIndexOf(Path.DirectorySeparatorChar));
+                String myShortFilename = Path.GetFileName(fullFileName);
                 File.Copy(fullFileName, Globals.getDirectories().FirmwareCPUDirectoryPath + "/" + myShortFilename, true);
                 CPUFirmFile = Globals.getDirectories().FirmwareCPUDirectoryPath + "/" + myShortFilename;
 
