@@ -64,15 +64,16 @@ namespace galneTra
                     processstartinfo.UseShellExecute = false;
                     processstartinfo.RedirectStandardError = true;
                     processstartinfo.RedirectStandardOutput = true;
-                    processstartinfo.WorkingDirectory = pathDir;
+                    processstartinfo.WorkingDirectory = Path.GetDirectoryName(file);
                     Process p = Process.Start(processstartinfo);
                     string strOutput = "";
                     string strError = "";
-                    while (!p.HasExited)
-                    {
-                        strOutput += p.StandardOutput.ReadToEnd();
-                        strError += p.StandardError.ReadToEnd();
-                    }
+                    System.Text.StringBuilder sbError = new System.Text.StringBuilder();
+                    p.ErrorDataReceived += (s, ev) => { if (ev.Data != null) sbError.AppendLine(ev.Data); };
+                    p.BeginErrorReadLine();
+                    strOutput = p.StandardOutput.ReadToEnd();
+                    p.WaitForExit();
+                    strError = sbError.ToString();
                     p.Close();
                     this.Enabled = true;
 
@@ -84,9 +85,10 @@ namespace galneTra
                 else
                     MessageBox.Show("File not found: " + file);
             }
-            catch
+            catch (Exception ex)
             {
-                MessageBox.Show("File not found: " + file);
+                this.Enabled = true;
+                MessageBox.Show(ex.Message);
             }
         }
 
