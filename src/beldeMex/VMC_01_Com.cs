@@ -2167,7 +2167,7 @@ namespace galneTra
             PrinterString += Globals.getLocale().msg(eMsgExt.m01);
             PrinterString += GetPellarelID() + "\r";
             PrinterString += "Boisson " + selNum.ToString() + " : " + getVMCDataFile().GetMoneyWithDecimalString(prezzo) + "€\r";
-            PrinterString += "Dont TVA : " + getVMCDataFile().GetMoneyWithDecimalString((uint)(prezzo * 10 / 100)) + "€\r";
+            PrinterString += "Dont TVA : " + getVMCDataFile().GetMoneyWithDecimalString((uint)(prezzo * 10 / 110)) + "€\r";
             if (getVMCStatus().paymentTypeUsed == eVMCPaymentTypeUsed.Coin)
             {
                 PrinterString += "Payes:" + getVMCDataFile().GetMoneyWithDecimalString(getVMCStatus().SelPriceIntroduced) + "€ - ";
