@@ -596,9 +596,10 @@ namespace galneTra
         {
             bool bRet = false;
             ZipFile zf = null;
+            FileStream fs = null;
             try
             {
-                FileStream fs = File.OpenRead(FileZipPath);
+                fs = File.OpenRead(FileZipPath);
                 zf = new ZipFile(fs);
                 if (!String.IsNullOrEmpty(password))
                 {
@@ -645,6 +646,8 @@ namespace galneTra
                     zf.IsStreamOwner = true; // Makes close also shut the underlying stream
                     zf.Close(); // Ensure we release resources
                 }
+                else if (fs != null)
+                    fs.Close(); // not a zip file
             }
             return bRet;
         }
@@ -663,12 +666,14 @@ namespace galneTra
             try
             {
 
-                Stream inStream = File.OpenRead(compressedFile);
-                Stream gzipStream = new ICSharpCode.SharpZipLib.GZip.GZipInputStream(inStream);
+                using (Stream inStream = File.OpenRead(compressedFile))
+                using (Stream gzipStream = new ICSharpCode.SharpZipLib.GZip.GZipInputStream(inStream))
+                {
+                    ICSharpCode.SharpZipLib.Tar.TarArchive tarArchive = ICSharpCode.SharpZipLib.Tar.TarArchive.CreateInputTarArchive(gzipStream);
 
-                ICSharpCode.SharpZipLib.Tar.TarArchive tarArchive = ICSharpCode.SharpZipLib.Tar.TarArchive.CreateInputTarArchive(gzipStream);
-
-                tarArchive.ExtractContents(destination);
+                    tarArchive.ExtractContents(destination);
+                    tarArchive.Close();
+                }
                 bRet = true;
             }
             catch
