@@ -158,11 +158,8 @@ namespace galneTra
         {
             TextBox ctb = source as TextBox;
             int value = 0;
-            if (int.TryParse(ctb.Text, out value))
-            {
-                if (value < 10)
-                    ctb.Text = "0" + value.ToString();
-            }
+            if (int.TryParse(ctb.Text, out value) && value < 10 && ctb.Text != "0" + value.ToString())
+                ctb.Text = "0" + value.ToString();  // the change this makes comes back here and goes on to the base
             else
                 base.OnTextBoxTextChanged(source, e);
         }
