@@ -155,6 +155,8 @@ namespace galneTra
                     try
                     {
                         string fn = DataFileName(fileType) + FILENAMETEMPEXT;
+                        if (fd != null)
+                            fd.Close();
                         fd = File.Open(fn, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
                         totalPayloadLen = BytesToLsbMsb(ref buffer, start + 1, 4);
                         packetCurr = 0;
@@ -307,7 +309,7 @@ namespace galneTra
                     {
                         string updaterProg = dirs.UpgraderFileNameWithPath();
 
-                        string cmdLine = "-l -w 5 -e " + Globals.BootProgramFileName() + " -wd " + dirs.autoUpdatePath;
+                        string cmdLine = "-l -w 5 -e \"" + Globals.BootProgramFileName() + "\" -wd \"" + dirs.autoUpdatePath + "\"";
                         if (separateData.Length > 0)
                             cmdLine += separateData;
 
@@ -388,7 +390,7 @@ namespace galneTra
                     }
 
                     // driver_updater exe needs -rS switch, -m for script file folder and the working dir
-                    retCmdLine = " -rS -m " + scriptPath + " " + dirs.WorkingDir;
+                    retCmdLine = " -rS -m \"" + scriptPath + "\" \"" + dirs.WorkingDir + "\"";
                     unzip = true;
                 }
                 File.Delete(fileName);
