@@ -212,7 +212,7 @@ void keybd_event(unsigned char bVk, unsigned char bScan, unsigned int dwFlags, i
 #define MOUSEEVENTF_MOVE 0x1
 #define MOUSEEVENTF_ABSOLUTE 0x8000
 
-void mouse_event(int64_t dwFlags, int64_t dx, int64_t dy, int64_t cButtons, int64_t dwExtraInfo)
+void mouse_event(int dwFlags, int dx, int dy, int cButtons, int dwExtraInfo)
 {
 	static const struct { int flag, button, press; } buttons[] = {
 		{ 0x02, 1, 1 }, { 0x04, 1, 0 }, { 0x08, 3, 1 }, { 0x10, 3, 0 }, { 0x20, 2, 1 }, { 0x40, 2, 0 },
