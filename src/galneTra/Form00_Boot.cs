@@ -28,7 +28,7 @@ namespace galneTra
 			timeRefresh = Globals.getTimeNowMSec();
 			timeForWarmBoot = Globals.getTimeNowMSec() + WarmBootAtStartInSec * 1000;
 			lbDateTime.Text = lbExtMessage.Text = lbFirmwareVers.Text = lbEspid.Text = "";
-			ShowConnectionStatus(VMCConfig.getInternetConnectionStatus());
+			ShowConnectionStatus(VMCConfig.getInternetConnectionStatus(), true);
 		}
 
 		public FormBoot() {
