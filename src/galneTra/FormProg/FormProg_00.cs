@@ -96,7 +96,8 @@ namespace galneTra.Prog
                                 }
                             }
 
-                            getVMCStatus().DeltaSug = getVMCStatus().DeltaSugDefault;
+                            if (myProgEl[IndexSelected].ParamKey != "FreeVend_AccLess")
+                                getVMCStatus().DeltaSug = getVMCStatus().DeltaSugDefault;
                             getVMCStatus().InitializeSel(sel_num);
                             getVMCStatus().SelPriceGPU = 0;
                             getVMCStatus().selectionMode = eSelectionMode.TestVend;
@@ -709,10 +710,13 @@ namespace galneTra.Prog
 					showPleaseWait(1);
 					this.Refresh();
 				}
+				else
+					OperationActive = false;
 			}
 			else if ("VMCAdv_SelEvHotWarmupTest" == myProgEl[IndexSelected].ParamKey)
 			{
 				byte duration = (byte)myProgEl[IndexSelected - 1].value;
+				OperationActive = false;
 				if ((duration > 0) && (myProgEl[IndexSelected].value > 0M))
 				{
 					byte evHotMask = 2;
