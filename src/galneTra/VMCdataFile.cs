@@ -118,7 +118,7 @@ namespace galneTra
             }
             else readFromDA2(p);
 
-            currentDa2FilePathAndName = fileName;
+            if (readOption != eReadOption.partial) currentDa2FilePathAndName = fileName;
             lastLoadErrorCode = ERR_LOAD_NONE;
             return lastLoadErrorCode;
         }
