@@ -203,7 +203,7 @@ namespace galneTra {
                                 }
 
                                 Section newSubSection = addSubsection(sectionName, idxToAssign);
-                                newSubSection.parseXML(xmlReader);
+                                result += newSubSection.parseXML(xmlReader);
                                 break;
 
                             case XmlNodeType.EndElement:
@@ -508,7 +508,7 @@ namespace galneTra {
             out_value = "";
             while (i < n) {
                 char ch = sXML[i];
-                if (ch < '0' || ch > '9') break;
+                if ((ch < '0' || ch > '9') && ch != '-' && ch != '+' && ch != '.') break;
                 out_value += ch.ToString();
                 i++;
             }
@@ -524,8 +524,13 @@ namespace galneTra {
             while (i < n) {
                 ch = sXML[i];
                 if (ch == '"') {
-                    i++;
-                    return true;
+                    int j = i + 1;
+                    while (j < n && sXML[j] == ' ') j++;
+                    if (j >= n || sXML[j] == ';') {
+                        i++;
+                        return true;
+                    }
+                    out_value += ch.ToString();
                 }
                 else {
                     out_value += ch.ToString();
@@ -581,7 +586,7 @@ namespace galneTra {
 
                 using (XmlTextReader xmlReader = new XmlTextReader(filename)) {
                     xmlReader.XmlResolver = null;
-                    priv_doParseXML(xmlReader);
+                    result = priv_doParseXML(xmlReader);
                     xmlReader.Close();
                 }
             }
@@ -619,7 +624,7 @@ namespace galneTra {
                     }
                 
                     using (XmlReader xmlReader = XmlReader.Create(sr)) {
-                        priv_doParseXML(xmlReader);
+                        result = priv_doParseXML(xmlReader);
                         xmlReader.Close();
                     }
                 }
