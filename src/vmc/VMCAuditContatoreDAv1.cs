@@ -128,8 +128,28 @@ namespace galneTra
             uint fileVersion = BufferUtils.readUINT(fs);
             if (fileVersion == 1 || fileVersion == 2)
                 return deserializeV1(fs, fileVersion);
+            if (fileVersion != VERSIONE || !checksumValido(fs, checksum))
+                return false;
 
             return deserializeV3(fs);
+        }
+
+        private static bool checksumValido(BinaryReader fs, uint checksum)
+        {
+            Stream st = fs.BaseStream;
+            long pos = st.Position;
+            byte[] buf = new byte[st.Length];
+            st.Position = 0;
+            int letti = 0;
+            while (letti < buf.Length)
+            {
+                int n = st.Read(buf, letti, buf.Length - letti);
+                if (n <= 0) return false;
+                letti += n;
+            }
+            st.Position = pos;
+            buf[0] = buf[1] = buf[2] = buf[3] = 0;
+            return BufferUtils.calcChecksumAsUInt(buf, buf.Length) == checksum;
         }
 
         private bool deserializeV3(BinaryReader fs)
