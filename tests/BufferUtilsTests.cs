@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static galneTra.Tests.TestMachine;
 
 namespace galneTra.Tests
 {
@@ -14,7 +15,7 @@ namespace galneTra.Tests
         public void Dispose() { Directory.Delete(dir, true); }
 
         [Fact]
-        public void CounterFile_WrittenTwiceWithChecksum_ReadBack_TruncatedCopyFallsBackToSecond()
+        public void CounterFile_WrittenTwiceWithChecksum_ReadBack_TruncatedOrChangedCopyFallsBackToSecond()
         {
             string f1 = Path.Combine(dir, "counter1.dc1"), f2 = Path.Combine(dir, "counter2.dc1");
             var c = new VMCAuditContatoreDAv1();
@@ -39,6 +40,10 @@ namespace galneTra.Tests
             Assert.Equal(300u, r.selezioniNormali.dettaglioPerSelezione[2].parziale);
             Assert.Equal(0x01020304u, r.numEspressoWashings);
             Assert.Equal(99u, r.decounters[63]);
+
+            b[100] ^= 1;                                                                    // a changed byte: the checksum no longer matches
+            File.WriteAllBytes(f1, b);
+            Assert.False(r.readFromFile(f1));
         }
 
         [Fact]
@@ -63,6 +68,37 @@ namespace galneTra.Tests
             File.AppendAllText(f1, "xyz");                                                  // half-written record in the first copy
             Assert.Equal(3, VMCAuditEvent.checkIntegrityFile(f1, f2));
             Assert.Equal(File.ReadAllBytes(f2), File.ReadAllBytes(f1));
+        }
+
+        [Fact]
+        public void EventLog_WashList_NewestFirst_OnlyTheMaximumWhenThereAreMore()
+        {
+            string f1 = Path.Combine(dir, "event1.de1"), f2 = Path.Combine(dir, "event2.de1");
+            foreach (byte type in new byte[] { 0, 1, 3 })   // automatic, mixer, group
+            {
+                var ev = new VMCAuditEvent(VMCAuditEvent.EventCode.WashingStart);
+                ev.addByte(type);
+                BufferUtils.writeToFileTwice(ev.end(), ev.getBufferSize(), f1, f2, FileMode.Append);
+                BufferUtils.writeToFileTwice(new VMCAuditEvent(VMCAuditEvent.EventCode.WashingEnd).end(), ev.getBufferSize(), f1, f2, FileMode.Append);
+            }
+            object oldData = Global<object>("vmcDataFile"), oldLocale = Global<object>("vmcLocale");
+            try
+            {
+                VMCdataFile df = new VMCdataFile();
+                Assert.Equal(0, df.load(Path.Combine(Repo, "src/root/calvivelData/VMCSettings.da2"), VMCdataFile.eReadOption.full));
+                SetGlobal("vmcDataFile", df);
+                SetGlobal("vmcLocale", new VMClocale(df));
+                int n = 0;
+                string[] list = VMCAuditEvent.readLavaggiFromFiles(f1, 2, ref n);
+                Assert.Equal(2, n);
+                Assert.EndsWith(Globals.getLocale().msg(eMsgSta.WashManualGruppo), list[0]);
+                Assert.EndsWith(Globals.getLocale().msg(eMsgSta.WashManualMixer), list[1]);
+            }
+            finally
+            {
+                SetGlobal("vmcDataFile", oldData);
+                SetGlobal("vmcLocale", oldLocale);
+            }
         }
     }
 }

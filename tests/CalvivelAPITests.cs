@@ -51,7 +51,7 @@ namespace galneTra.Tests
         }
 
         [Fact]
-        public void AnswersOnCOM3_MachineIdOfTheLoadedSettings_ErrorForAChunkBeforeAnyHeader()
+        public void AnswersOnCOM3_MachineIdOfTheLoadedSettings_ErrorForAChunkBeforeAnyHeader_DropsABadPacket()
         {
             string dir = Path.Combine(Path.GetTempPath(), "api-" + Guid.NewGuid().ToString("N"));
             string oldDir = Environment.CurrentDirectory;
@@ -79,6 +79,14 @@ namespace galneTra.Tests
                 byte[] sent = Packet("A2").Concat(WithCrc((byte)'#', (byte)'X', (byte)'1', 0, 0, 3, 0, 0x41, 0x42, 0x43)).ToArray();
                 write(master, sent, (IntPtr)sent.Length);
                 byte[] expected = Packet("A2", Encoding.ASCII.GetBytes("RHV20000004711")).Concat(WithCrc((byte)'#', (byte)'X', (byte)'1', 128)).ToArray();
+                Assert.Equal(expected, Answer(master, expected.Length));
+
+                // a request with a wrong checksum is dropped and the next one is answered
+                byte[] bad = Packet("A2");
+                bad[bad.Length - 1]++;
+                sent = bad.Concat(Packet("A2")).ToArray();
+                write(master, sent, (IntPtr)sent.Length);
+                expected = Packet("A2", Encoding.ASCII.GetBytes("RHV20000004711"));
                 Assert.Equal(expected, Answer(master, expected.Length));
             }
             finally

@@ -52,6 +52,24 @@ namespace galneTra.Tests
             Assert.Equal("5§10§20", Value(again, "VMCPay", 0, "Coin"));
             Assert.Equal("Tea", Value(again, "VMCSel", 1, "SelFriendlyName"));
             Assert.Null(Value(again, "VMCPay", 0, "Spare"));
+
+            // negative and decimal numbers are written bare, a quote in a string escaped: all of them read back
+            DA2Parser p = Parse(Settings);
+            DA2Parser.Section gen = p.getRoot().findSubsectionByName("VMCGen", 0);
+            gen.getVoceByName("Price").replaceValue("-3");
+            gen.addVoce("Factor", "2.5");
+            gen.getVoceByName("VMCModelName").replaceValue("Luce \"X2\"");
+            again = Parse(p.getDA2AsXMLString(true, "\r\n"));
+            Assert.Equal("-3", Value(again, "VMCGen", 0, "Price"));
+            Assert.Equal("2.5", Value(again, "VMCGen", 0, "Factor"));
+            Assert.Equal("Luce \"X2\"", Value(again, "VMCGen", 0, "VMCModelName"));
+            Assert.Equal("2", Value(again, "VMCGen", 0, "NumSelections"));
+        }
+
+        [Fact]
+        public void AFieldThatDoesNotParseIsReported()
+        {
+            Assert.Contains("expected [=]", new DA2Parser().parseXMLFromString(Settings.Replace("Decimals=2;", "Decimals 2;")));
         }
 
         [Fact]
