@@ -23,7 +23,7 @@ namespace galneTra
         Disabled,
     }
 
-    // device macinatura (calibrazione macine, VMCstatus.DeviceID): le macine sono i device 0x15/0x16 (FormProg_00)
+    // device macinatura (calibrazione macine, VMCstatus.DeviceID): le macine sono i device 0x15/0x16 (FormProg01.ParamButton)
     public enum eSelectionDevice : byte
     {
         DEV_GRIND_2 = 0x15,

@@ -4,7 +4,7 @@
 The program serves an outside controller (telemetry module / app, "CALVIVEL device") on the first port COMn with n > 2;
 that device isn't here, so this plain program plays it on a pseudo-terminal linked where Mono looks for the port
 (DIR/COM3). A person types commands on the control FIFO or stdin (`help` lists them); each is sent as the code frames
-it ('#', label, payload, 8-bit sum; X0/X1 with the CRC-16 of Calvivel_Functions_Files.cs instead), and each answer is
+it ('#', label, payload, 8-bit sum; X0/X1 with the CRC-16 of MineRel_Files.cs instead), and each answer is
 logged decoded on stderr. `send TYPE FILE` transfers a file with X0 and X1 chunks, one chunk per answer.
 
     python3 stubs/apipeer/apipeer.py --dir DIR [--port COM3] [--control FIFO]

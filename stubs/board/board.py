@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the machine's controller board (the "CPU") and its front key board (the "touch"/CIO board).
 
-The program (the "GPU") talks to the board over a serial line (VMCcom, src/beldeMex/VMC_01_Com.cs); the board isn't
+The program (the "GPU") talks to the board over a serial line (VMCcom, src/VMCcom.cs); the board isn't
 here, so this plain program plays its side of the protocol (see protocol.md) on two pseudo-terminals linked where Mono
 looks for the ports (DIR/COM1 for the CPU, DIR/COM2 for the touch board).
 It keeps a small machine model (state, credit, keys, errors, drinks, descaling, sanitary wash, printer, coin tubes,
@@ -21,7 +21,7 @@ import sys
 import time
 import tty
 
-# eVMCState values (src/Exec/Panel_Custom/fenlaRa/1.0.0.0/eUtilities.cs)
+# eVMCState values (src/eUtilities.cs)
 READY, DRINK, ERROR, INITIAL_CHECK, SANITARY, DESCALING, WARMUP = 2, 3, 6, 5, 17, 21, 22
 KEYS = {'prog': 0x01, 'freevend': 0x02, 'totcount': 0x04, 'key12': 0x08}
 FORMS = {1: 'user', 2: 'prog', 3: 'boot', 4: 'pinCode', 5: 'start', 6: 'main', 7: 'descaling'}
