@@ -392,19 +392,19 @@ namespace galneTra {
 
                 // il mio contenuto inizia con il mettere prima tutte le voci di questa section
                 for (int i = 0; i < vociList.Count; i++) {
-                    Voce vClkH23 = vociList[i];
+                    Voce voce = vociList[i];
 
-                    if (!vClkH23.isAQuestion()) {
+                    if (!voce.isAQuestion()) {
                         // devo inserirlo solo se non è un punto di domanda. In caso contrario non esiste proprio !!!
 
-                        if (vClkH23.isArray()) {
+                        if (voce.isArray()) {
                             // per le voci che sono array, visto che nell'elenco possono comparire anche le voci
                             // non advertise, posso comunque dover scrivere comunque N volte, se di esso sono
                             // advertise anche solo 1 volta. Infatti tutti i ? vengono trattati diversamente e, 
                             // del resto, non appartenendo essi ai dati da prelevare in maniera implicita ma bensì
                             // a quelli da richiedere, ciò non influenza il resto delle valorizzazioni.
 
-                            string[] items = vClkH23.getValueAsString().Split(ARRAY_SEP);
+                            string[] items = voce.getValueAsString().Split(ARRAY_SEP);
 
                             // cerco in tutti gli elementi se c'è almeno uno diverso da "0" o da "".
                             // il tipo di codifica (se come stringhe o come numeri) è opzionale
@@ -430,25 +430,25 @@ namespace galneTra {
                                     // e la differenza è TUTTO ... grr.
                                     if (subTrim == "?") subTrim = "";
 
-                                    psXMLContent += vClkH23.getName() + "=\"" + System.Security.SecurityElement.Escape(subTrim) + "\";";
+                                    psXMLContent += voce.getName() + "=\"" + System.Security.SecurityElement.Escape(subTrim) + "\";";
                                     continue;
                                 }
 
                                 // invece se preferisco le codifiche numeriche, scrivo prima per gli spazi o ? 
                                 if (subTrim == "" || subTrim == "?") subTrim = "0";
 
-                                psXMLContent += vClkH23.getName() + "=" + subTrim + ";";
+                                psXMLContent += voce.getName() + "=" + subTrim + ";";
                             }
 
                         // fine dell'if
                         }
-                        else if (vClkH23.isANumber()) {
+                        else if (voce.isANumber()) {
                             // scrivo i valori numerici così come sono
-                            psXMLContent += vClkH23.getName() + "=" + vClkH23.getValueAsString() + ";";
+                            psXMLContent += voce.getName() + "=" + voce.getValueAsString() + ";";
                         }
                         else {
                             // altrimenti converto le stringhe
-                            psXMLContent += vClkH23.getName() + "=\"" + System.Security.SecurityElement.Escape(vClkH23.getValueAsString()) + "\";";
+                            psXMLContent += voce.getName() + "=\"" + System.Security.SecurityElement.Escape(voce.getValueAsString()) + "\";";
                         }
                     }
                 }
