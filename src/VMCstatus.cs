@@ -221,7 +221,7 @@ namespace galneTra
         this.ClearVMCstatusCom();
         this.SelectionPressed = 0;
         this.SelectionStatus = 0;
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < NumMaxPreselActive; i++)
         {
             this.PreselActive[i] = 0;
             this.PreselActiveFlags[i] = 0;
@@ -619,7 +619,7 @@ namespace galneTra
                     }
                     return;
                 }
-                for (byte i = 0; i < 6; i++)
+                for (byte i = 0; i < NumMaxPreselActive; i++)
                 {
                     if (this.PreselActive[i] == SelNum)
                     {
@@ -627,7 +627,7 @@ namespace galneTra
                     }
                 }
                 byte slot = 0;
-                for (; slot < 6; slot++)
+                for (; slot < NumMaxPreselActive; slot++)
                 {
                     if (this.PreselActive[slot] == 0)
                     {
@@ -737,7 +737,7 @@ namespace galneTra
         if (performDataAudit)
         {
             this.getVMCDataAudit().UpdateDataAudit();
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < NumMaxPreselActive; i++)
             {
                 this.PreselActive[i] = 0;
                 this.PreselActiveFlags[i] = 0;
@@ -953,7 +953,7 @@ namespace galneTra
         else if (this.getVMCDataFile().isTherePreSel_NoCup)
         {
             bool noCupPreselActive = false;
-            for (byte i = 0; i < 6; i++)
+            for (byte i = 0; i < NumMaxPreselActive; i++)
             {
                 if (this.PreselActive[i] == this.getVMCDataFile().isTherePreSel_NoCup_SelNum)
                 {
@@ -1600,12 +1600,12 @@ namespace galneTra
         {
             case 0:
                 this.DeltaSug = this.DeltaSugDefault;
-                Globals.form38LuceY2.SugarBar.Value = this.DeltaSugDefault - -3;
+                Globals.form38LuceY2.SugarBar.Value = this.DeltaSugDefault - MinValDelta;
                 break;
 
             default:
                 Globals.form38LuceY2.SugarBar.Value = num - 1;
-                this.DeltaSug = Globals.form38LuceY2.SugarBar.Value - 3;
+                this.DeltaSug = Globals.form38LuceY2.SugarBar.Value + MinValDelta;
                 break;
         }
         Globals.form38LuceY2.sugarChangedFlag = true;

@@ -902,7 +902,7 @@ namespace galneTra
 				{
 					this.sugarChangedFlag = false;
 					vmcStatus.DeltaSug = vmcStatus.DeltaSugDefault;
-					this.SetSugarBarVal(vmcStatus.DeltaSugDefault + 3);
+					this.SetSugarBarVal(vmcStatus.DeltaSugDefault - VMCstatus.MinValDelta);
 				}
 			}
 
@@ -1649,7 +1649,7 @@ namespace galneTra
 			int val = this.GetSugarBarVal();
 			if (val > 0) val--;
 			this.SetSugarBarVal(val);
-			getVMCStatus().DeltaSug = val - 3;
+			getVMCStatus().DeltaSug = val + VMCstatus.MinValDelta;
 			this.sugarChangedFlag = true;
 			this.sugarChangedCounter = 0;
 		}
@@ -1660,7 +1660,7 @@ namespace galneTra
 			int val = this.GetSugarBarVal();
 			if (val < 6) val++;
 			this.SetSugarBarVal(val);
-			getVMCStatus().DeltaSug = val - 3;
+			getVMCStatus().DeltaSug = val + VMCstatus.MinValDelta;
 			this.sugarChangedFlag = true;
 			this.sugarChangedCounter = 0;
 		}
@@ -2024,7 +2024,7 @@ namespace galneTra
 			this.SugarMinusButton.Visible = false;
 			this.SugarPlusButton.Visible = false;
 
-			this.SugarBar.Value = getVMCStatus().DeltaSugDefault + 3;
+			this.SugarBar.Value = getVMCStatus().DeltaSugDefault - VMCstatus.MinValDelta;
 			this.SugarPlusButton.Text = TRANSLATE(eMsgUsr.SugarPlus);
 			this.SugarPlusButton.Click += new System.EventHandler(this.SugarPlus_Click);
 			this.SugarMinusButton.Text = TRANSLATE(eMsgUsr.SugarMinus);
@@ -2039,7 +2039,7 @@ namespace galneTra
 
 				this.cuteSugarBar.Maximum = 6;
 				this.cuteSugarBar.Minimum = 0;
-				this.cuteSugarBar.Value = getVMCStatus().DeltaSugDefault + 3; 
+				this.cuteSugarBar.Value = getVMCStatus().DeltaSugDefault - VMCstatus.MinValDelta; 
 				this.cuteSugarBar.Name = "cuteSugarBar";
 
 				if (Globals.getDirectories().SB_draw_background == 0)
@@ -2184,7 +2184,7 @@ namespace galneTra
 				this.SugarMinus.Visible = true;
 				this.SugarPlus.Visible = true;
 				getVMCStatus().DeltaSug = getVMCStatus().DeltaSugDefault;
-				this.SetSugarBarVal(getVMCStatus().DeltaSugDefault + 3);
+				this.SetSugarBarVal(getVMCStatus().DeltaSugDefault - VMCstatus.MinValDelta);
 				this.sugarChangedFlag = false;
 			}
 		}
@@ -2537,12 +2537,12 @@ namespace galneTra
 						return;
 					}
 
-					getVMCStatus().DeltaSug = this.GetSugarBarVal() - 3;
+					getVMCStatus().DeltaSug = this.GetSugarBarVal() + VMCstatus.MinValDelta;
 					if (this.mySugarBarCustomGUIPresent == true)
 					{
 						getVMCStatus().DeltaSug = this.GetUrlParameterValue(sUrl, "Sugar");
-						if (getVMCStatus().DeltaSug < -3) getVMCStatus().DeltaSug = -3;
-						if (getVMCStatus().DeltaSug > 3) getVMCStatus().DeltaSug = 3;
+						if (getVMCStatus().DeltaSug < VMCstatus.MinValDelta) getVMCStatus().DeltaSug = VMCstatus.MinValDelta;
+						if (getVMCStatus().DeltaSug > VMCstatus.MaxValDelta) getVMCStatus().DeltaSug = VMCstatus.MaxValDelta;
 
 						getVMCStatus().DeltaCof = this.GetUrlParameterValue(sUrl, "Cof");
 						getVMCStatus().DeltaCho = this.GetUrlParameterValue(sUrl, "Cho");
