@@ -164,8 +164,8 @@ namespace galneTra
                     
                     if ((EventCode)evntBuf[0] == EventCode.FreeVendStart)
                     {
-                        out_FreeVendStartEvent_Nhours = (int)((int)evntBuf[7] + 256 * (int)evntBuf[8]);
-                        out_FreeVendStartEvent_DateTimeStart = new DateTime((int)(evntBuf[3] + 2000), (int)(evntBuf[2]), (int)(evntBuf[1]), (int)(evntBuf[4]), (int)(evntBuf[5]), (int)(evntBuf[6]));
+                        out_FreeVendStartEvent_Nhours = evntBuf[7] + 256 * evntBuf[8];
+                        out_FreeVendStartEvent_DateTimeStart = new DateTime(evntBuf[3] + 2000, evntBuf[2], evntBuf[1], evntBuf[4], evntBuf[5], evntBuf[6]);
 
                         if ((DateTime.Now - out_FreeVendStartEvent_DateTimeStart).TotalHours >= out_FreeVendStartEvent_Nhours || 0 == out_FreeVendStartEvent_Nhours)
                         {
@@ -329,7 +329,7 @@ namespace galneTra
                             case (byte)EventCode.WashingStart:
                                 if ((lastMsg == EventCode.WashingEnd) && ((payload[7] == 0x02) || ((payload[7] == 0x01)) || ((payload[7] == 0x03)) || ((payload[7] == 0x00))))
                                 {
-                                    DateTime tw = new DateTime((int)(payload[3] + 2000), (int)(payload[2]), (int)(payload[1]), (int)(payload[4]), (int)(payload[5]), (int)(payload[6]));
+                                    DateTime tw = new DateTime(payload[3] + 2000, payload[2], payload[1], payload[4], payload[5], payload[6]);
                                     string tipoLavaggio = string.Empty;
                                     if (payload[7] == 0x02)
                                     {
@@ -375,7 +375,7 @@ namespace galneTra
                                 {
                                     if (0x02 == ctWash)
                                     {   // Ok, Questo era un Lavaggio Sanitario
-                                        DateTime tw = new DateTime((int)(payload[3] + 2000), (int)(payload[2]), (int)(payload[1]), (int)(payload[4]), (int)(payload[5]), (int)(payload[6]));
+                                        DateTime tw = new DateTime(payload[3] + 2000, payload[2], payload[1], payload[4], payload[5], payload[6]);
                                         string tipoLavaggio = Globals.getLocale().msg(eMsgSta.InitialCheck);
                                         buf[ctLav] = String.Format("{0:dd/MM/yyyy HH:mm} - {1}", tw, tipoLavaggio);
                                         // Inizio, qualora non siano pieno
@@ -550,7 +550,7 @@ namespace galneTra
                     byte[] evntBuf = br.ReadBytes(EVENT_SIZE);
 
                     out_eventCode = (VMCAuditEvent.EventCode)evntBuf[0];
-                    out_eventDatetime = new DateTime((int)(evntBuf[3] + 2000), (int)(evntBuf[2]), (int)(evntBuf[1]), (int)(evntBuf[4]), (int)(evntBuf[5]), (int)(evntBuf[6]));
+                    out_eventDatetime = new DateTime(evntBuf[3] + 2000, evntBuf[2], evntBuf[1], evntBuf[4], evntBuf[5], evntBuf[6]);
 
                     curEvento--;
                     return evntBuf;
