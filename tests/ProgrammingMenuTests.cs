@@ -143,9 +143,11 @@ namespace galneTra.Tests
                     m.AssertLogged("date set to ");
                     Assert.Contains("SetLocalTime(2031-02-03 04:05:06", m.StandInLog());
 
-                    // printer test: a ticket printed by the board's printer
+                    // printer test: a ticket of the last sale (1.10, 10 % VAT included) printed by the board's printer
+                    st.SelPriceCPU = 110;
                     Assert.Equal(Msg(eMsgProg.PrinterFinished), ProgMachine.Run(menu, "Printer_Test"));
                     m.AssertLogged("printer: ");
+                    m.AssertLogged("Dont TVA : " + Globals.getVMCDataFile().GetMoneyWithDecimalString(10));
 
                     // error log: the error is listed, the reset empties the list
                     Func<TreeNode> errorLog = () => ProgMachine.Element(menu, "EventLog_Reset").pNode.Parent;
