@@ -525,8 +525,7 @@ namespace galneTra {
                 ch = sXML[i];
                 if (ch == '"') {
                     int j = i + 1;
-                    while (j < n && sXML[j] == ' ') j++;
-                    if (j >= n || sXML[j] == ';') {
+                    if (!skipSpazi(ref sXML, ref j, n) || sXML[j] == ';') {
                         i++;
                         return true;
                     }
