@@ -138,15 +138,8 @@ namespace galneTra
         {
             Stream st = fs.BaseStream;
             long pos = st.Position;
-            byte[] buf = new byte[st.Length];
             st.Position = 0;
-            int letti = 0;
-            while (letti < buf.Length)
-            {
-                int n = st.Read(buf, letti, buf.Length - letti);
-                if (n <= 0) return false;
-                letti += n;
-            }
+            byte[] buf = fs.ReadBytes((int)st.Length);
             st.Position = pos;
             buf[0] = buf[1] = buf[2] = buf[3] = 0;
             return BufferUtils.calcChecksumAsUInt(buf, buf.Length) == checksum;
