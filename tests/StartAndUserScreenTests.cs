@@ -133,8 +133,12 @@ namespace galneTra.Tests
             VMCAuditContatoreDAv1 counters = Globals.getVMCDataAudit().DACounter;
             uint free = counters.selezioniFreevend.numSelezioni.totale, paid = counters.selezioniNormali.numSelezioni.totale;
             string title = Globals.getLocale().msg(eMsgProg.FreeVendTitle);
+            VMCdataFile.VMCSelectionType chocolate = Globals.getVMCDataFile().VMCSelections[2];
             try
             {
+                // selection 3 the most sold but no longer active: the best sellers handed to the menu page leave it out
+                counters.selezioniNormali.dettaglioPerSelezione[2].totale += 1000000;
+                chocolate.setSelectionType(eVMCSelectionType.notActive);
                 m.Tell("freevend");
                 Assert.True(Pump(() => Globals.getVMCStatus().isFreeVendActive() && form.Controls["labelStatus"].Text.Contains(title)), form.Controls["labelStatus"].Text);
 
@@ -142,6 +146,8 @@ namespace galneTra.Tests
                 Assert.True(Pump(() => counters.selezioniFreevend.numSelezioni.totale == free + 1), Url(form));
                 Assert.Equal(paid, counters.selezioniNormali.numSelezioni.totale);
                 Assert.True(Pump(() => m.BoardSaid("free vend of selection 1 (100) counted")));
+                Assert.Matches("[=@]1>", counters.bestseller_last);
+                Assert.DoesNotMatch("[=@]3>", counters.bestseller_last);
 
                 m.Tell("freevend");
                 Assert.True(Pump(() => !Globals.getVMCStatus().isFreeVendActive() && !form.Controls["labelStatus"].Text.Contains(title)));
@@ -151,6 +157,8 @@ namespace galneTra.Tests
             {
                 Close(form);
                 Globals.getVMCStatus().FreeVend_Disable();
+                counters.selezioniNormali.dettaglioPerSelezione[2].totale -= 1000000;
+                chocolate.setSelectionType(eVMCSelectionType.product);
             }
         }
 

@@ -330,7 +330,8 @@ namespace galneTra
             String command = "SC=";
             for (byte i = 0; i < numSels; i++)
             {
-                eVMCSelectionType tp = Globals.getVMCDataFile().VMCSelections[i].getSelectionType();
+                uint sel = bestseller.dettaglioPerSelezione[i].parziale;    // la selezione in classifica a questo posto (0: nessuna)
+                eVMCSelectionType tp = sel > 0 ? Globals.getVMCDataFile().VMCSelections[sel - 1].getSelectionType() : eVMCSelectionType.notActive;
                 if (tp == eVMCSelectionType.product || tp == eVMCSelectionType.menu)
                     command += bestseller.dettaglioPerSelezione[i].parziale.ToString() + ">" + bestseller.dettaglioPerSelezione[i].totale.ToString() + "@";
             }
