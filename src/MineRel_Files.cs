@@ -369,8 +369,7 @@ namespace galneTra
 
                 try
                 {
-                    dirs.ExtractZipContent(DataFileName(eFileType.GPU_FIRMWARE), null, scriptPath);
-                    unzip = true;
+                    unzip = dirs.ExtractZipContent(DataFileName(eFileType.GPU_FIRMWARE), null, scriptPath);
                 }
                 catch
                 {

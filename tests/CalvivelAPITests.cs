@@ -100,5 +100,32 @@ namespace galneTra.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        // the GPU firmware received by the API (auto\UpdateGPU.mh4): its upgrade script goes to the updater only when the archive opened
+        [Fact]
+        public void GpuFirmware_UpdaterGetsTheScriptFolderOnlyForAnArchive()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "gpufw-" + Guid.NewGuid().ToString("N")), content = Path.Combine(root, "content");
+            Directories oldDirs = Global<Directories>("directories"), d = TempDirectories(root);
+            Func<string> upgradeGpuFirmware = () => (string)typeof(MineRel_Files).GetMethod("UpgradeGpuFirmware", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(new MineRel_Files(), null);
+            try
+            {
+                SetGlobal("directories", d);
+                Directory.CreateDirectory(content);
+                Directory.CreateDirectory(d.autoUpdatePath);
+                File.WriteAllText(Path.Combine(content, "upgrade.txt"), "script");
+                new ICSharpCode.SharpZipLib.Zip.FastZip().CreateZip(d.AutoUpgradeGpuFileName(), content, true, null);
+                Assert.StartsWith(" -rS -m ", upgradeGpuFirmware());
+                Assert.True(File.Exists(Path.Combine(d.autoUpdatePath, "Temp", "upgrade.txt")));
+
+                File.WriteAllText(d.AutoUpgradeGpuFileName(), "not an archive");
+                Assert.Equal("", upgradeGpuFirmware());     // the updater only restarts the program
+            }
+            finally
+            {
+                SetGlobal("directories", oldDirs);
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
