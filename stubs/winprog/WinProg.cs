@@ -50,7 +50,8 @@ class WinProg
 			else if (args[i] == "-wd") wd = args[++i];
 		}
 
-		while (Running(caller))
+		// a launcher started by another one finds its own id in the file: the caller of the first has exited
+		while (caller != Process.GetCurrentProcess().Id && Running(caller))
 			Thread.Sleep(200);
 		Thread.Sleep(wait * 1000);
 
