@@ -333,7 +333,7 @@ namespace galneTra
                 uint sel = bestseller.dettaglioPerSelezione[i].parziale;    // la selezione in classifica a questo posto (0: nessuna)
                 eVMCSelectionType tp = sel > 0 ? Globals.getVMCDataFile().VMCSelections[sel - 1].getSelectionType() : eVMCSelectionType.notActive;
                 if (tp == eVMCSelectionType.product || tp == eVMCSelectionType.menu)
-                    command += bestseller.dettaglioPerSelezione[i].parziale.ToString() + ">" + bestseller.dettaglioPerSelezione[i].totale.ToString() + "@";
+                    command += sel.ToString() + ">" + bestseller.dettaglioPerSelezione[i].totale.ToString() + "@";
             }
             Globals.DEBUGMSG("CheckBestSeller(): " + command);
 
